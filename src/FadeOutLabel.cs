@@ -1,0 +1,81 @@
+using Sce.PlayStation.Core;
+using Sce.PlayStation.Core.Input;
+using Sce.PlayStation.Core.Graphics;
+using Sce.PlayStation.HighLevel.GameEngine2D;
+using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+
+namespace VelbeNix
+{
+	/// <summary>
+	/// Fades the target Label's alpha by 0.01 per step until it reaches zero, then stops.
+	/// </summary>
+	public class FadeOutLabel : ActionBase
+	{
+		Label sprite;
+		
+		float timer;
+
+		bool reverse = false;
+		
+		float speed = 1.0f;
+
+			
+		public FadeOutLabel(float duration)
+		{
+			// Alpha falls in 100 steps of 0.01, so each step takes duration/100; e.g. 2 seconds
+			// gives 0.02 s per step.
+			speed = duration / 100;
+		}
+		
+		public override void Run()
+		{
+			base.Run();
+			Reset();
+		}
+		
+		public override void Update(float dt)
+		{
+			base.Update(dt);
+			
+			timer += dt;
+
+			if (sprite != null)
+			{
+				if (!reverse)
+				{
+					if (sprite.Color.A > 0.0f)
+					{
+						if (timer >= speed)
+						{
+							sprite.Color.A -= 0.01f;
+							timer = 0f;
+						}
+					}
+					else Stop();
+				}
+			}
+			else
+			{
+				if (Target != null )
+				{
+					// The target is cast on the first update, so it must be a Label; no fading
+					// happens on that first frame.
+					sprite = (Label)Target;
+				}
+			}
+		}
+		
+		public void setDuration(float duration)
+		{
+			// Unlike the constructor, this sets the time per step directly, not the total
+			// duration.
+			speed = duration;
+		}
+		
+		public void Reset()
+		{
+			timer = 0.0f;
+		}
+
+	}
+}

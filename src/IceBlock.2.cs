@@ -1,0 +1,34 @@
+using Sce.PlayStation.HighLevel.GameEngine2D;
+using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+using Sce.PlayStation.Core;
+
+namespace VelbeNix
+{
+    /// <summary>
+    /// Crystal colours plus specials; None is the default value zero.
+    /// </summary>
+    public enum CrystalType
+    {
+        None,
+        Red,
+        Blue,
+        Green,
+        Yellow,
+        Purple,
+        Vortex,
+        Lightning,
+        Diamond
+    }
+
+    /// <summary>
+    /// Block lifecycle; Inactive is the default value zero.
+    /// </summary>
+    public enum BlockState
+    {
+        Inactive,
+        Falling,
+        Exploding,
+        Melting,
+        Stopped,
+    }
+}

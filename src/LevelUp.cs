@@ -1,0 +1,304 @@
+using Sce.PlayStation.Core;  
+using Sce.PlayStation.HighLevel.GameEngine2D;  
+using Sce.PlayStation.HighLevel.GameEngine2D.Base;  
+using Sce.PlayStation.Core.Graphics;  
+using ParticleSupport;  
+using System;  
+using System.Collections.Generic;  
+  
+namespace VelbeNix  
+{
+	/// <summary>
+	/// Level-up banner. The "level up" text slides in from the left with gravity and a bounce, the
+	/// digit sprites slide in from the right, and after a 2 second pause both slide back out.
+	/// </summary>
+	public class LevelUp:Node
+    {
+        public VelocityState velocityState;  
+        public VelocityState antiGravityState;  
+        public ParticleEffectsManager ParticleEffectsManager;  
+  
+        private float BOUNCE_VALUE = 0.3f;  
+        private float spriteVelocity_WithGravity;  
+        private float spriteVelocity_AntiGravity;  
+  
+        public SpriteUV sprite_LevelUp1;  
+        public SpriteUV sprite_LevelUp2;  
+        public SpriteUV sprite_LevelUp;  
+  
+        public enum VelocityState  {
+	    Falling, Rising, Stopped  
+        };  
+  
+        private bool	sequenceConditional1;  
+        private bool	sequenceConditional2;  
+        private bool	startReverseSeq;  
+        private bool	runOnce;  
+        private bool	twoDigits;  
+        private bool	emittedShards;  
+  
+        public LevelUp()  
+        {  
+            sprite_LevelUp = TextureCache.createWithSpriteFrameName("level_up.png");  
+            sprite_LevelUp.Position = new Vector2(  
+                CIConfig.DESIGN_RESOLUTION.X / 2 - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
+            AddChild(sprite_LevelUp);  
+        }  
+
+        public void RunLevelUpAnimation(int level)  
+        {  
+            // Only lengths 1 and 2 start an animation. Levels of 100 or more, and negative ones,
+            // do nothing.
+            int len = GetIntegerLength(level);  
+  
+            // Clean up sprites from the last level up  
+            if(sprite_LevelUp1 != null)  
+            {  
+                RemoveChild(sprite_LevelUp1, true);  
+                sprite_LevelUp1 = null;  
+            }  
+  
+            // The second digit sprite is removed only when the new level has two digits. For a
+            // one-digit level it stays as a child but is neither moved nor used.
+            if(level > 9 && sprite_LevelUp2 != null)  
+            {  
+                RemoveChild(sprite_LevelUp2, true);  
+                sprite_LevelUp2 = null;  
+            }  
+
+            switch(len)  
+            {  
+                case 1: CreateSingleLevelUp(level); break;  
+                case 2: CreateDoubleLevelUp(level); break;  
+            }  
+        }  
+  
+        private int GetIntegerLength(int number)  
+        {  
+            return number.ToString().Length;  
+        }  
+  
+        private int[] SplitIntToDigits(int number)  
+        {  
+            List<int> _digitList = new List<int>();  
+            // Returns an empty array for 0 or negative input.
+            while(number > 0)  
+            {  
+                _digitList.Add(number % 10);  
+                number = number / 10;  
+            }  
+            _digitList.Reverse();  
+            return _digitList.ToArray();  
+        }  
+
+        private void CreateSingleLevelUp(int imagenum)  
+        {  
+            // Always true here, because RunLevelUpAnimation has just cleared this sprite.
+            if(sprite_LevelUp1 == null)  
+            {  
+                sprite_LevelUp1 = TextureCache.createWithSpriteFrameName("level_up_" + imagenum + ".png");  
+                AddChild(sprite_LevelUp1);  
+            }  
+            sprite_LevelUp.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.MiddleRight);  
+            sprite_LevelUp1.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.MiddleLeft);  
+            sprite_LevelUp.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
+            sprite_LevelUp1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
+  
+            runOnce = false;  
+            twoDigits = false;  
+            sequenceConditional1 = false;  
+            sequenceConditional2 = false;  
+            startReverseSeq = false;  
+  
+            velocityState = VelocityState.Falling;  
+            antiGravityState = VelocityState.Rising;  
+            // Scheduling starts the per-frame Update. ReverseLevelUpSequence unschedules it once
+            // both sprites are offscreen again.
+            Scheduler.Instance.ScheduleUpdateForTarget(this, 0, false);  
+        }  
+  
+        private void CreateDoubleLevelUp(int imagenum)  
+        {  
+            int[] digitArray = new int[2];  
+            digitArray = SplitIntToDigits(imagenum);  
+            if(sprite_LevelUp1 == null)  
+            {  
+                sprite_LevelUp1 = TextureCache.createWithSpriteFrameName("level_up_" + digitArray[0] + ".png");  
+                AddChild(sprite_LevelUp1);  
+            }  
+            if(sprite_LevelUp2 == null)  
+            {  
+                sprite_LevelUp2 = TextureCache.createWithSpriteFrameName("level_up_" + digitArray[1] + ".png");  
+                AddChild(sprite_LevelUp2);  
+            }  
+            sprite_LevelUp.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.MiddleRight);  
+            sprite_LevelUp1.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.BottomLeft);  
+            sprite_LevelUp2.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.TopLeft);  
+  
+            float base1;  
+            Bounds2 tempBound1 = sprite_LevelUp1.GetlContentLocalBounds();  
+            Bounds2 tempBound2 = sprite_LevelUp2.GetlContentLocalBounds();  
+            // Two digits are stacked vertically. Their combined height centres the pair on the
+            // middle of the screen.
+            base1 = tempBound1.Size.Y + tempBound2.Size.Y;  
+  
+            // Uses the full width rather than half, unlike the one-digit case, so both the start
+            // and the return target differ from the single-digit layout.
+            sprite_LevelUp.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
+            sprite_LevelUp1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 - base1 / 2);  
+            sprite_LevelUp2.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 + base1 / 2);  
+  
+            runOnce = false;  
+            twoDigits = true;  
+            sequenceConditional1 = false;  
+            sequenceConditional2 = false;  
+            startReverseSeq = false;  
+  
+            antiGravityState = VelocityState.Rising;  
+            velocityState = VelocityState.Falling;  
+            Scheduler.Instance.ScheduleUpdateForTarget(this, 0, false);  
+        }  
+  
+        public void StartEmitShards()  
+        {  
+        }  
+  
+        public override void Update (float dt)  
+        {  
+            base.Update(dt);  
+            if(velocityState == VelocityState.Stopped &&
+				antiGravityState == VelocityState.Stopped)  
+            {  
+                if(!runOnce)  
+                {  
+                    // runOnce makes sure this delay and reverse are queued only once per
+                    // animation.
+                    Sequence actions = new Sequence();  
+                    actions.Add(new DelayTime(2f)); 
+                    actions.Add(new CallFunc(this.StartReverseSequence)); 
+                    this.RunAction(actions);  
+                    runOnce = true;  
+                }  
+            }
+		    else if(antiGravityState == VelocityState.Stopped)
+		    {
+		       	DropLevel(dt);
+		    }
+		    else
+		    {
+			    AntiGravity(dt);
+			}
+			ReverseLevelUpSequence();
+        }  
+
+        private void StartReverseSequence()  
+        {  
+            startReverseSeq = true;  
+        }  
+
+        private void ReverseLevelUpSequence()  
+        {  
+           
+            if(startReverseSeq)  
+            {  
+                float tempx = sprite_LevelUp.Position.X;  
+                float tempx1 = sprite_LevelUp1.Position.X;  
+  
+                // Each sprite moves 20 units per frame until it is back at its offscreen start.
+                // The animation ends only when both have arrived.
+                if(sprite_LevelUp.Position.X > CIConfig.DESIGN_RESOLUTION.X / 2 - 2000)  
+                {  
+                    tempx -= 20;  
+                    sprite_LevelUp.Position = new Vector2(tempx, sprite_LevelUp.Position.Y);  
+                }  
+                else  
+                {  
+                    sequenceConditional1 = true;  
+                }  
+                if(sprite_LevelUp1.Position.X < CIConfig.DESIGN_RESOLUTION.X / 2 + 2000)  
+                {  
+                    tempx1 += 20;  
+                    sprite_LevelUp1.Position = new Vector2(tempx1, sprite_LevelUp1.Position.Y);  
+                    if(twoDigits)  
+                    {  
+                        sprite_LevelUp2.Position = new Vector2(tempx1, sprite_LevelUp2.Position.Y);  
+                    }  
+                }  
+                else  
+                {  
+                    sequenceConditional2 = true;  
+                }  
+                if(sequenceConditional1 && sequenceConditional2)  
+                {  
+                    emittedShards = false;  
+                    this.UnscheduleAll();  
+                }  
+            }  
+        }  
+  
+        private void DropLevel(float dt)  
+        {
+		    float spritex;
+            switch(velocityState) 
+            {  
+                case VelocityState.Falling:  
+                    // Velocity grows by a fixed step each frame, independent of dt, while position
+                    // uses dt.
+                    spriteVelocity_WithGravity += GamePhysics.WORLD_GRAVITY;  
+                    spritex = sprite_LevelUp.Position.X;  
+                    spritex += (spriteVelocity_WithGravity * dt);  
+                    if(spritex >= CIConfig.DESIGN_RESOLUTION.X / 2)  
+                    {  
+                        spritex = CIConfig.DESIGN_RESOLUTION.X / 2;  
+                        // A hit faster than nine gravity steps bounces back at 30% speed. A slower
+                        // hit stops the text for good.
+                        if(spriteVelocity_WithGravity > GamePhysics.WORLD_GRAVITY * 9)  
+                        {  
+                            AudioCache.PlayRandomHit();  
+                            // The velocity that carries over is never reset between runs, except
+                            // when the text stops.
+                            spriteVelocity_WithGravity = -(spriteVelocity_WithGravity * BOUNCE_VALUE);  
+                        }  
+                        else  
+                        {  
+                            AudioCache.PlayRandomHit();  
+                            spriteVelocity_WithGravity = 0;  
+                            velocityState = VelocityState.Stopped;  
+                        }  
+                    }  
+                    sprite_LevelUp.Position = new Vector2(spritex, sprite_LevelUp.Position.Y);  
+                    break;  
+            }  
+        }  
+  
+        private void AntiGravity(float dt)  
+        {
+          	float spritex;
+            switch(antiGravityState)  
+            {  
+                case VelocityState.Rising:  
+                    spriteVelocity_AntiGravity += GamePhysics.WORLD_GRAVITY;  
+                    spritex = sprite_LevelUp1.Position.X;  
+                    spritex -= (spriteVelocity_AntiGravity * dt);  
+                    if(spritex <= CIConfig.DESIGN_RESOLUTION.X / 2)  
+                    {  
+                        spritex = CIConfig.DESIGN_RESOLUTION.X / 2;  
+                        // The digits stop only on a fast arrival. A slower arrival keeps them
+                        // pinned at the centre while velocity keeps building until it passes the
+                        // threshold.
+                        if(spriteVelocity_AntiGravity > GamePhysics.WORLD_GRAVITY * 9)  
+                        {  
+                            spriteVelocity_AntiGravity = 0;  
+                            antiGravityState = VelocityState.Stopped;  
+                        }  
+                    }  
+                    sprite_LevelUp1.Position = new Vector2(spritex, sprite_LevelUp1.Position.Y);  
+                    if(twoDigits)  
+                    {  
+                        sprite_LevelUp2.Position = new Vector2(spritex, sprite_LevelUp2.Position.Y);  
+                    }  
+                    break;  
+            }             
+        }  
+    }  
+}

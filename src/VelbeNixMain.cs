@@ -1,0 +1,51 @@
+using Sce.PlayStation.Core;
+using Sce.PlayStation.Core.Input;
+using Sce.PlayStation.Core.Graphics;
+using Sce.PlayStation.Core.Environment;
+using Sce.PlayStation.HighLevel.GameEngine2D;
+using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+using Sce.PlayStation.HighLevel.UI;
+
+
+namespace VelbeNix
+{
+	public class VelbeNixMain
+	{
+		public static void Main (string[] args)
+		{
+			// Must run first: the UI system below is initialised with the director's GL context.
+			// The sizes are capacities for sprites and draw helpers, and a null context lets the
+			// director create its own.
+			Director.Initialize (500u, 400u, (GraphicsContext)null);
+			
+			// set up the UI system
+			UISystem.Initialize (Director.Instance.GL.Context);
+			
+			// start the scene with a splash screen
+			Director.Instance.RunWithScene (new SplashScreen1 (), false);
+		}
+		
+		/// <summary>
+		/// Each flag is OR-ed in, so flags already set stay on.
+		/// </summary>
+		private static void EnableDebug ()
+		{
+			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawContentLocalBounds;
+			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawContentWorldBounds;
+			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawGrid;
+			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawPivot;
+			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawTransform;
+			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.Log;
+		}
+		
+		private static void DebugInitAudio ()
+		{
+			// Initialize audio and start playing music
+			AudioCache.init ();
+			// The audio cache must be initialised before a track is loaded. Playback then takes
+			// slot 0 of BgmFiles.
+			AudioCache.LoadRamdonBgm ();
+			AudioCache.PlayBgm (AudioCache.BgmFiles [0]);
+		}
+	}
+}
