@@ -3,6 +3,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using System.Collections.Generic;
+using Math = System.Math;
 
 namespace VelbeNix
 {

@@ -24,9 +24,9 @@ namespace VelbeNix
 		
 		public override void OnEnter()
 		{
-			FrameCache.addSpriteFramesWithFile("spritesheet_menu");
+			FrameCache.addSpriteFramesWithFile("spritesheet_menu", false);
 
-			FrameCache.addSpriteFramesWithFile("spritesheet_game");
+			FrameCache.addSpriteFramesWithFile("spritesheet_game", false);
 			
 			sprite_Background = TextureCache.createWithSpriteFrameName("Crystals_Bottom.png");
 			sprite_Background.CenterSprite();
@@ -97,7 +97,7 @@ namespace VelbeNix
 		/// </summary>
 		public virtual void OnBackTouched()
 		{
-			Director.Instance.ReplaceScene(new MenuScreen());
+			Director.Instance.ReplaceScene(new MenuScreen(false));
 		}
 		
 		private Particles getMistParticles()

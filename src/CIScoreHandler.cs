@@ -1,6 +1,7 @@
 using System;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+using Math = System.Math;
 
 namespace VelbeNix
 {

@@ -7,6 +7,7 @@ namespace VelbeNix
 	using Sce.PlayStation.Core.Input;
 	using Sce.PlayStation.HighLevel.GameEngine2D;
 	using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+	using Math = System.Math;
 	
 	/// <summary>
 	/// Label that shows whole seconds left (or elapsed) beside a target ice block, ticking louder

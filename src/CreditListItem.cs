@@ -4,6 +4,7 @@ using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.UI;
 using Sce.PlayStation.Core.Imaging;
+using Label = Sce.PlayStation.HighLevel.UI.Label;
 
 namespace VelbeNix
 {

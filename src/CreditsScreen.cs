@@ -5,6 +5,8 @@ using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.UI;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Input;
+using Label = Sce.PlayStation.HighLevel.UI.Label;
+using Scene = Sce.PlayStation.HighLevel.UI.Scene;
 
 namespace VelbeNix
 {

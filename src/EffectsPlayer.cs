@@ -70,7 +70,7 @@ namespace VelbeNix
 			sprite_Steam.Quad.S = SIZE_EXPLOSION;
 			sprite_Steam.CenterSprite();
 
-			TileAnimation anim_Steam = new TileAnimation(18, 23, 0.4f);
+			TileAnimation anim_Steam = new TileAnimation(18, 23, 0.4f, false);
 
 			// The steam waits 0.15 s, then plays tiles 18 to 23 over 0.4 s.
 			steamSequence.Add(new DelayTime(0.15f));
@@ -114,7 +114,7 @@ namespace VelbeNix
 			sprite_Lightning.Quad.S *= scale;
 			sprite_Lightning.CenterSprite();
 
-			TileAnimation anim_Lightning = new TileAnimation(0, 8, 0.3f);
+			TileAnimation anim_Lightning = new TileAnimation(0, 8, 0.3f, false);
 
 			lightningSequence.Add(anim_Lightning);
 			lightningSequence.Add(new CallFunc(delegate
@@ -213,7 +213,7 @@ namespace VelbeNix
 
 			Sequence seq_Base = new Sequence();
 
-			seq_Base.Add(new TileAnimation(explosionBase, 0, 16, explosionSpeed));
+			seq_Base.Add(new TileAnimation(explosionBase, 0, 16, explosionSpeed, false));
 			// Only the base sequence cleans up. All three tiles go back to the pool together once
 			// the 16-frame base animation ends, after 0.4 s.
 			seq_Base.Add(new CallFunc(delegate
@@ -227,8 +227,8 @@ namespace VelbeNix
 				explosionBlendList.RemoveChild(explosionTop, true);
 			}));
 
-			explosionMid.RunAction(new TileAnimation(explosionBase, 0, 16, explosionSpeed));
-			explosionTop.RunAction(new TileAnimation(explosionBase, 0, 16, explosionSpeed));
+			explosionMid.RunAction(new TileAnimation(explosionBase, 0, 16, explosionSpeed, false));
+			explosionTop.RunAction(new TileAnimation(explosionBase, 0, 16, explosionSpeed, false));
 			explosionBase.RunAction(seq_Base);
 
 			AudioCache.PlayEffect("icepop.wav");

@@ -8,5 +8,6 @@ namespace VelbeNix
         Marathon,
         Challenge,
         Puzzle,
+        Clear = Marathon,
     }
 }

@@ -314,7 +314,7 @@ namespace VelbeNix
 		{
 			// Labels are rotated to read vertically. The X position moves along the row and Y is
 			// fixed near one edge of the dialog.
-			float labelsY = labelBorderPadding - GameoverDialog.DIALOG_SIZE.Y/2;
+			float labelsY = labelBorderPadding - DIALOG_SIZE.Y/2;
 			
 			labelSpacing = 20f;
 			
@@ -413,7 +413,7 @@ namespace VelbeNix
 		
 		private void CreateMarathonGameOver()
 		{
-			float labelsY = labelBorderPadding - GameoverDialog.DIALOG_SIZE.Y/2;
+			float labelsY = labelBorderPadding - DIALOG_SIZE.Y/2;
 			
 			Label label1 = new Label();
 			label1.FontMap = myFontMap;

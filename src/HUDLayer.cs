@@ -3,6 +3,7 @@ using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
+using Math = System.Math;
 
 using VelbeNix;
 

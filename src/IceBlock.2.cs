@@ -17,7 +17,9 @@ namespace VelbeNix
         Purple,
         Vortex,
         Lightning,
-        Diamond
+        Diamond,
+        Goo = Purple,
+        Multi = Vortex
     }
 
     /// <summary>

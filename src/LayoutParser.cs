@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;  
 using System.Linq;  
 using System.Xml.Linq;  
+using Math = System.Math;
   
 namespace VelbeNix  
 {  

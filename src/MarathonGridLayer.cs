@@ -61,7 +61,7 @@ namespace VelbeNix
 			base.ResetGrid ();
 			specialDropRow = 0;
 			
-			powerUpScale = 0f;
+			powerUpScale = 0;
 			
 			ScoreHandler.AddClusterToScore = true;
 			ScoreHandler.AddClusterToBlocks = true;

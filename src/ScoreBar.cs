@@ -2,6 +2,7 @@ using System;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
+using Math = System.Math;
 
 
 namespace VelbeNix
@@ -53,7 +54,7 @@ namespace VelbeNix
             // Additive blending of source alpha onto the destination. Drawing the same fill twice
             // brightens it.
             var add_blendmode = new BlendMode( true, 
-                                              new BlendFunc( Sce.PlayStation.Core.Graphics.BlendFuncMode.Add,
+                                              new Sce.PlayStation.Core.Graphics.BlendFunc( Sce.PlayStation.Core.Graphics.BlendFuncMode.Add,
                                                             Sce.PlayStation.Core.Graphics.BlendFuncFactor.SrcAlpha,
                                                             Sce.PlayStation.Core.Graphics.BlendFuncFactor.One ) );
             sprite_ScoreBar.BlendMode = add_blendmode;

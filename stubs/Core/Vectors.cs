@@ -1,0 +1,96 @@
+// Stand-in for the PlayStation Mobile SDK's Sce.PlayStation.Core maths types (Vector2, Vector4, FMath):
+// plain float arithmetic with the members the game uses.
+using System;
+
+namespace Sce.PlayStation.Core
+{
+	public static class FMath
+	{
+		public const float PI = (float)Math.PI;
+
+		public static float Radians (float d)
+		{
+			return d * PI / 180f;
+		}
+	}
+
+	public struct Vector2 : IEquatable<Vector2>
+	{
+		public float X;
+		public float Y;
+
+		public Vector2 (float f)
+		{
+			X = f;
+			Y = f;
+		}
+
+		public Vector2 (float x, float y)
+		{
+			X = x;
+			Y = y;
+		}
+
+		public float Length ()
+		{
+			return (float)Math.Sqrt (X * X + Y * Y);
+		}
+
+		public Vector2 Normalize ()
+		{
+			float l = Length ();
+			return l == 0 ? this : new Vector2 (X / l, Y / l);
+		}
+
+		public float Dot (Vector2 o)
+		{
+			return X * o.X + Y * o.Y;
+		}
+
+		public static Vector2 operator + (Vector2 a, Vector2 b) { return new Vector2 (a.X + b.X, a.Y + b.Y); }
+		public static Vector2 operator + (Vector2 a, float b) { return new Vector2 (a.X + b, a.Y + b); }
+		public static Vector2 operator - (Vector2 a, Vector2 b) { return new Vector2 (a.X - b.X, a.Y - b.Y); }
+		public static Vector2 operator - (Vector2 a, float b) { return new Vector2 (a.X - b, a.Y - b); }
+		public static Vector2 operator - (Vector2 a) { return new Vector2 (-a.X, -a.Y); }
+		public static Vector2 operator * (Vector2 a, Vector2 b) { return new Vector2 (a.X * b.X, a.Y * b.Y); }
+		public static Vector2 operator * (Vector2 a, float b) { return new Vector2 (a.X * b, a.Y * b); }
+		public static Vector2 operator * (float b, Vector2 a) { return new Vector2 (a.X * b, a.Y * b); }
+		public static Vector2 operator / (Vector2 a, Vector2 b) { return new Vector2 (a.X / b.X, a.Y / b.Y); }
+		public static Vector2 operator / (Vector2 a, float b) { return new Vector2 (a.X / b, a.Y / b); }
+		public static bool operator == (Vector2 a, Vector2 b) { return a.X == b.X && a.Y == b.Y; }
+		public static bool operator != (Vector2 a, Vector2 b) { return !(a == b); }
+
+		public bool Equals (Vector2 o) { return this == o; }
+		public override bool Equals (object o) { return o is Vector2 && this == (Vector2)o; }
+		public override int GetHashCode () { return X.GetHashCode () ^ (Y.GetHashCode () * 31); }
+		public override string ToString () { return string.Format (System.Globalization.CultureInfo.InvariantCulture, "({0:0.##},{1:0.##})", X, Y); }
+	}
+
+	public struct Vector4
+	{
+		public float X;
+		public float Y;
+		public float Z;
+		public float W;
+
+		public Vector4 (float x, float y, float z, float w)
+		{
+			X = x;
+			Y = y;
+			Z = z;
+			W = w;
+		}
+
+		// Colour names of the components.
+		public float R { get { return X; } set { X = value; } }
+		public float G { get { return Y; } set { Y = value; } }
+		public float B { get { return Z; } set { Z = value; } }
+		public float A { get { return W; } set { W = value; } }
+
+		public static Vector4 operator + (Vector4 a, Vector4 b) { return new Vector4 (a.X + b.X, a.Y + b.Y, a.Z + b.Z, a.W + b.W); }
+		public static Vector4 operator - (Vector4 a, Vector4 b) { return new Vector4 (a.X - b.X, a.Y - b.Y, a.Z - b.Z, a.W - b.W); }
+		public static Vector4 operator * (Vector4 a, float b) { return new Vector4 (a.X * b, a.Y * b, a.Z * b, a.W * b); }
+		public static Vector4 operator / (Vector4 a, float b) { return new Vector4 (a.X / b, a.Y / b, a.Z / b, a.W / b); }
+		public override string ToString () { return string.Format (System.Globalization.CultureInfo.InvariantCulture, "({0:0.##},{1:0.##},{2:0.##},{3:0.##})", X, Y, Z, W); }
+	}
+}

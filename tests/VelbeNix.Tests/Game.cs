@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using Sce.PlayStation.HighLevel.GameEngine2D;
+using StandIn;
+using VelbeNix;
+using Xunit;
+
+namespace VelbeNix.Tests
+{
+	[CollectionDefinition ("game")]
+	public class GameCollection : ICollectionFixture<Game>
+	{
+	}
+
+	/// <summary>
+	/// The game, started once per test run through VelbeNixMain.Main on the device stand-in (the game keeps its state
+	/// in statics, as on the device), with its save file in a fresh folder. Tests then drive it with the run protocol.
+	/// </summary>
+	public class Game
+	{
+		public const string StartScript = "wait 5\nscreen\nwait 180\nscreen\ntap 640 450\nwait 2\nscreen\ntap 640 450\nwait 2\nscreen\nwait 150\ntap 640 450\nwait 2\nscreen\n";
+
+		public readonly string StartOutput;
+		public readonly string SaveFile;
+
+		public Game ()
+		{
+			string repo = AppContext.BaseDirectory;
+			while (!File.Exists (Path.Combine (repo, "VelbeNix.csproj")))
+				repo = Path.GetDirectoryName (repo);
+			Link ("/Application", Path.Combine (repo, "Application"));
+			Link ("/Documents", Path.Combine (repo, "Documents"));
+			string saves = Directory.CreateTempSubdirectory ("velbenix").FullName;
+			SaveFile = Path.Combine (saves, "fileinfo.dat");
+			CIFileIO.DATA_FILE_LOC = SaveFile;
+			UserDefault.FILELOCATION = Path.Combine (saves, "ScoreStore.xml");
+			Device.Paced = false;
+			StartOutput = Capture (() => {
+				Console.SetIn (new StringReader (StartScript));
+				VelbeNixMain.Main (new string[0]);
+			});
+		}
+
+		static void Link (string path, string target)
+		{
+			Directory.CreateDirectory (target);
+			if (!Directory.Exists (path))
+				File.CreateSymbolicLink (path, target);
+		}
+
+		static string Capture (Action run)
+		{
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter ();
+			Console.SetOut (output);
+			try {
+				run ();
+			} finally {
+				Console.SetOut (console);
+			}
+			return output.ToString ();
+		}
+
+		/// <summary>Runs run-protocol lines; returns what they and the game printed.</summary>
+		public string Run (string script)
+		{
+			return Capture (() => {
+				foreach (string line in script.Split ('\n'))
+					Device.Execute (line, Console.Out);
+			});
+		}
+
+		/// <summary>Replaces the current scene and lets it run a few frames.</summary>
+		public void Show (Scene scene, int frames = 5)
+		{
+			Director.Instance.ReplaceScene (scene);
+			Run ("wait " + frames);
+		}
+
+		/// <summary>The lines of the last `screen` listing in the output that contain the text.</summary>
+		public static string[] Lines (string output, string text)
+		{
+			string last = output.Substring (output.LastIndexOf ("scene ", StringComparison.Ordinal));
+			return last.Split ('\n').Where (l => l.Contains (text)).ToArray ();
+		}
+	}
+}
