@@ -6,5 +6,7 @@ cd "$(dirname "$0")"
 mkdir -p Documents
 ln -sfn "$PWD/Application" /Application
 ln -sfn "$PWD/Documents" /Documents
-dotnet build VelbeNix.csproj -nologo -v q -clp:ErrorsOnly >&2
+out=$(dotnet build VelbeNix.csproj -nologo -v q 2>&1) || { echo "$out" >&2; exit 1; }
+# The connectivity check (Web.CheckNetworkConnection) asks this machine: online when something listens there.
+export NETWORK_CHECK_ENDPOINT="${NETWORK_CHECK_ENDPOINT:-127.0.0.1:8631}"
 exec dotnet bin/Debug/net10.0/VelbeNix.dll

@@ -162,7 +162,7 @@ namespace VelbeNix
 			
 			public class Web
 			{			
-						private static IPEndPoint endPoint = new IPEndPoint( IPAddress.Parse("173.194.37.88"), 80);
+						private static IPEndPoint endPoint = Environment.GetEnvironmentVariable("NETWORK_CHECK_ENDPOINT") != null ? IPEndPoint.Parse(Environment.GetEnvironmentVariable("NETWORK_CHECK_ENDPOINT")) : new IPEndPoint( IPAddress.Parse("173.194.37.88"), 80);
 			
 						public Web ()
 						{
@@ -175,7 +175,7 @@ namespace VelbeNix
 						}
 			
 						/// <summary>
-						/// Counts as online only if a TCP connect to the fixed endpoint on port 80
+						/// Counts as online only if a TCP connect to NETWORK_CHECK_ENDPOINT (ip:port), else the fixed endpoint on port 80,
 						/// succeeds. Any exception returns false, and the socket is closed on both
 						/// paths.
 						/// </summary>

@@ -1,5 +1,5 @@
 // Stand-in for the GameEngine2D Director, Scene, Camera2D and TransitionSolidFade: one current scene, replaced with
-// OnExit/OnEnter; a transition scene enters the next scene at once and hands over to it after its Duration; the
+// OnExit/OnEnter; a transition scene is current for its Duration, then the next scene replaces it and enters; the
 // camera maps the device's normalized touch positions to world points. RunWithScene(scene, false) hands the main
 // loop to the device stand-in (StandIn.Device), which reads the run protocol on standard input.
 using System;
@@ -81,12 +81,12 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		}
 	}
 
+	/// <summary>Shows for its Duration, then the director puts the next scene in its place and enters it.</summary>
 	public class TransitionScene : Scene
 	{
 		public float Duration = 1f;
 		public Scene NextScene { get; private set; }
 		float elapsed;
-		bool handedOver;
 
 		public TransitionScene (Scene next_scene)
 		{
@@ -99,25 +99,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		{
 			base.OnEnter ();
 			elapsed = 0;
-			NextScene.OnEnter ();
-		}
-
-		public override void OnExit ()
-		{
-			// Replaced before it finished: the next scene, already entered, leaves with it.
-			if (!handedOver) {
-				NextScene.OnExit ();
-				NextScene.Cleanup ();
-			}
-			base.OnExit ();
-		}
-
-		/// <summary>Leaves once the next scene has taken over, which stays entered.</summary>
-		internal void HandOver ()
-		{
-			handedOver = true;
-			OnExit ();
-			Cleanup ();
 		}
 
 		/// <summary>Returns true once the transition has run its Duration.</summary>
@@ -180,24 +161,22 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			new_scene.OnEnter ();
 		}
 
-		/// <summary>One frame of 1/60 s: the scheduler, then the actions, then a finished transition hands over.</summary>
+		/// <summary>One frame of 1/60 s: work come due on the main loop, the scheduler, the actions, then a finished transition hands over.</summary>
 		public void Update ()
 		{
 			Frame++;
+			StandIn.MainLoop.RunDue ();
 			Scheduler.Instance.Update (FrameTime);
 			ActionManager.Instance.Update (FrameTime);
 			TransitionScene transition = CurrentScene as TransitionScene;
-			if (transition != null && CurrentScene == transition && transition.Advance (FrameTime)) {
-				CurrentScene = transition.NextScene;
-				transition.HandOver ();
-			}
+			if (transition != null && transition.Advance (FrameTime))
+				ReplaceScene (transition.NextScene);
 		}
 
 		/// <summary>Walks the current scene calling Draw on every visible node; the stand-in draws nothing.</summary>
 		public void Render ()
 		{
-			TransitionScene transition = CurrentScene as TransitionScene;
-			(transition != null ? transition.NextScene : CurrentScene).DrawHierarchy ();
+			CurrentScene.DrawHierarchy ();
 		}
 	}
 }

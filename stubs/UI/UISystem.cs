@@ -52,6 +52,13 @@ namespace Sce.PlayStation.HighLevel.UI
 
 		static readonly object sync = new object ();
 		static Scene current;
+
+		internal static RootWidget CurrentRoot {
+			get {
+				Scene scene = current;
+				return scene == null ? null : scene.RootWidget;
+			}
+		}
 		static readonly HashSet<int> pressed = new HashSet<int> ();
 		static readonly Dictionary<int, Drag> drags = new Dictionary<int, Drag> ();
 
@@ -73,8 +80,15 @@ namespace Sce.PlayStation.HighLevel.UI
 			}
 		}
 
+		/// <summary>Draws nothing; the lists on show fill the rows that have come into view.</summary>
 		public static void Render ()
 		{
+			Scene scene = current;
+			if (scene == null)
+				return;
+			foreach (Placed p in Collect (scene))
+				if (p.Widget is ListPanel)
+					((ListPanel)p.Widget).DrawRows ();
 		}
 
 		/// <summary>
@@ -140,7 +154,7 @@ namespace Sce.PlayStation.HighLevel.UI
 				Widget w = p.Widget;
 				if (w == scene.RootWidget)
 					continue;
-				Vector2 screen = ToScreen (scene, p.Left + w.Width / 2, p.Top + w.Height / 2);
+				Vector2 screen = ToScreen (scene, p.Left + TextCentre (w), p.Top + w.Height / 2);
 				views.Add (new WidgetView {
 					Type = w.GetType ().Name,
 					Name = w.Name ?? "",
@@ -175,6 +189,16 @@ namespace Sce.PlayStation.HighLevel.UI
 				pressed.Clear ();
 				drags.Clear ();
 			}
+		}
+
+		/// <summary>Where a label's text sits across it (by its alignment); the middle of any other widget.</summary>
+		static float TextCentre (Widget w)
+		{
+			Label label = w as Label;
+			if (label == null || label.Font == null || string.IsNullOrEmpty (label.Text) || label.HorizontalAlignment == HorizontalAlignment.Center)
+				return w.Width / 2;
+			float text = Math.Min (w.Width, label.Font.font.GetTextWidth (label.Text));
+			return label.HorizontalAlignment == HorizontalAlignment.Left ? text / 2 : w.Width - text / 2;
 		}
 
 		static string TextOf (Widget w)

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using StandIn;
 using VelbeNix;
@@ -23,6 +26,7 @@ namespace VelbeNix.Tests
 
 		public readonly string StartOutput;
 		public readonly string SaveFile;
+		readonly TcpListener network;
 
 		public Game ()
 		{
@@ -36,6 +40,14 @@ namespace VelbeNix.Tests
 			CIFileIO.DATA_FILE_LOC = SaveFile;
 			UserDefault.FILELOCATION = Path.Combine (saves, "ScoreStore.xml");
 			Device.Paced = false;
+			// The game's background workers must not wait for the test runner's busy pool threads.
+			ThreadPool.SetMinThreads (16, 16);
+			// The connectivity check asks this machine; it is online while the listener runs.
+			TcpListener free = new TcpListener (IPAddress.Loopback, 0);
+			free.Start ();
+			network = new TcpListener ((IPEndPoint)free.LocalEndpoint);
+			free.Stop ();
+			Environment.SetEnvironmentVariable ("NETWORK_CHECK_ENDPOINT", network.LocalEndpoint.ToString ());
 			StartOutput = Capture (() => {
 				Console.SetIn (new StringReader (StartScript));
 				VelbeNixMain.Main (new string[0]);
@@ -51,6 +63,8 @@ namespace VelbeNix.Tests
 
 		static string Capture (Action run)
 		{
+			// As on the device, the game's background workers report back on pool threads, not the test runner's.
+			SynchronizationContext.SetSynchronizationContext (null);
 			TextWriter console = Console.Out;
 			StringWriter output = new StringWriter ();
 			Console.SetOut (output);
@@ -69,6 +83,36 @@ namespace VelbeNix.Tests
 				foreach (string line in script.Split ('\n'))
 					Device.Execute (line, Console.Out);
 			});
+		}
+
+		public void Online (bool online)
+		{
+			if (online)
+				network.Start ();
+			else
+				network.Stop ();
+		}
+
+		/// <summary>Runs frames with a little real time each, for the game's background workers.</summary>
+		public string Idle (int frames)
+		{
+			string screen = "";
+			for (int i = 0; i < frames; i++) {
+				Thread.Sleep (2);
+				screen = Run ("wait 1\nscreen");
+			}
+			return screen;
+		}
+
+		/// <summary>Runs frames (a little real time each) until the screen shows the text.</summary>
+		public string WaitFor (string text, int frames = 300)
+		{
+			string screen = "";
+			for (int i = 0; i < frames && !screen.Contains (text); i++)
+				screen = Idle (1);
+			if (!screen.Contains (text)) File.WriteAllText ("/tmp/waitfor.txt", screen);
+			Assert.Contains (text, screen);
+			return screen;
 		}
 
 		/// <summary>Replaces the current scene and lets it run a few frames.</summary>
