@@ -237,6 +237,9 @@ namespace VelbeNix
 			ShowErrorMessageBox(true);
 			// Change the retry button state to show it as disabled
 			sprite_retryButton.Color.A = 0.5f;
+			// Polls the connection once a second until it is found online.
+			CreateNetworkPollingBackgroundWorker();
+			Scheduler.Instance.Schedule(this, PollOnlineState, 1.0f, false);
 
 			// dispose all the UI resources
 			base.RegisterDisposeOnExitRecursive();
@@ -301,6 +304,7 @@ namespace VelbeNix
 								sprite_retryButton.Color.A = 1.0f;
 								errorboxState = ErrorBoxState.Offline;
 								SetMessageBoxLabels("You are now Online, Retry", "Connecting to PlayStation Network?");
+								ShowErrorMessageBox(false);
 							}
 						}
                     }

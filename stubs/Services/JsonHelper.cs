@@ -7,8 +7,8 @@
 //     "scoreboard": { "<token>": { "<type>": [ { "user": "..", "score": "..", "metadata": ".." }, ... ] } } }
 // type is "4" all time, "3" monthly, "2" weekly, "1" daily and "f" friends; rows are in rank order and score and
 // metadata are strings. A Scoreboard request gets the asked tokens and types, at most limit rows each (0: all);
-// a ScoreboardFriends request gets the "f" board of the asked tokens. BeginGetResponse answers at once: it calls
-// the callback on the calling thread before it returns.
+// a ScoreboardFriends request gets the "f" board of the asked tokens. BeginGetResponse answers like a server over
+// the network: the callback runs on the game's main loop a few frames later (StandIn.MainLoop).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -153,6 +153,9 @@ namespace Sce.PlayStation.HighLevel.JsonHelper
 		string answer;
 		bool disposed;
 
+		/// <summary>The answer reaches the game's main loop this many frames after the request.</summary>
+		const int AnswerFrames = 10;
+
 		internal NetworkRequest (NetworkGetRequestData data)
 		{
 			this.data = data ?? new NetworkGetRequestData ();
@@ -165,7 +168,7 @@ namespace Sce.PlayStation.HighLevel.JsonHelper
 			answer = JsonHelper.Answer (data);
 			var result = new CompletedResult (this);
 			if (callback != null)
-				callback (result);
+				StandIn.MainLoop.Post (() => callback (result), AnswerFrames);
 			return result;
 		}
 
@@ -191,7 +194,7 @@ namespace Sce.PlayStation.HighLevel.JsonHelper
 			}
 
 			public object AsyncState { get; private set; }
-			public bool CompletedSynchronously { get { return true; } }
+			public bool CompletedSynchronously { get { return false; } }
 			public bool IsCompleted { get { return true; } }
 
 			public WaitHandle AsyncWaitHandle {

@@ -1,8 +1,8 @@
 // Stand-in for the UI toolkit's ListPanel with its sections, item creator and item updater. Whenever the sections,
 // the creator or UpdateItems change the list, one row per item is made through the creator (Index = the item's index
 // across all sections) and the rows are stacked from the top by their Height. Only rows that reach into the panel's
-// area are on show; the updater fills each row as it comes into view (again after it has left the view and comes
-// back, as the toolkit recycles rows). Move scrolls: a negative distance moves the rows up, bringing later rows into
+// area are on show; the updater fills each row as it comes into view while the list is on show, or when the list
+// is next drawn (again after it has left the view and comes back, as the toolkit recycles rows). Move scrolls: a negative distance moves the rows up, bringing later rows into
 // view; a positive one moves them down towards the first row. Section titles are not shown as rows.
 using System;
 using System.Collections.Generic;
@@ -195,8 +195,6 @@ namespace Sce.PlayStation.HighLevel.UI
 		/// <summary>Stacks the rows from the scroll position (kept within the rows) and fills those coming into view.</summary>
 		void Layout ()
 		{
-			ListItemUpdater update = updater;
-			List<ListPanelItem> entering = new List<ListPanelItem> ();
 			lock (rows) {
 				float total = 0;
 				foreach (ListPanelItem row in rows)
@@ -209,12 +207,24 @@ namespace Sce.PlayStation.HighLevel.UI
 					row.InView = y < Height && y + row.Height > 0;
 					if (!row.InView)
 						row.Updated = false;
-					else if (!row.Updated && update != null) {
+					y += row.Height;
+				}
+			}
+			if (IsOnShow ())
+				DrawRows ();
+		}
+
+		/// <summary>Drawing the list: the updater fills each row that has come into view since it was last drawn.</summary>
+		internal void DrawRows ()
+		{
+			ListItemUpdater update = updater;
+			List<ListPanelItem> entering = new List<ListPanelItem> ();
+			lock (rows) {
+				foreach (ListPanelItem row in rows)
+					if (row.InView && !row.Updated && update != null) {
 						row.Updated = true;
 						entering.Add (row);
 					}
-					y += row.Height;
-				}
 			}
 			foreach (ListPanelItem row in entering)
 				update (row);

@@ -114,6 +114,23 @@ namespace Sce.PlayStation.HighLevel.UI
 			return Children ();
 		}
 
+		/// <summary>Whether the widget is drawn: it and its parents shown, up to the current scene's root.</summary>
+		internal bool IsOnShow ()
+		{
+			for (Widget w = this; w.Parent != null; w = w.Parent)
+				if (!w.Visible || w.Disposed || Array.IndexOf (w.Parent.ShownChildren (), w) < 0)
+					return false;
+			return UISystem.CurrentRoot != null && Root () == UISystem.CurrentRoot;
+		}
+
+		Widget Root ()
+		{
+			Widget w = this;
+			while (w.Parent != null)
+				w = w.Parent;
+			return w;
+		}
+
 		internal void Detach ()
 		{
 			Widget parent = Parent;
