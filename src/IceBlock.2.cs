@@ -12,13 +12,13 @@ namespace VelbeNix
         None,
         Red,
         Blue,
+        Purple,
         Green,
         Yellow,
-        Purple,
         Vortex,
         Lightning,
         Diamond,
-        Goo = Purple,
+        Goo = Yellow,
         Multi = Vortex
     }
 

@@ -52,7 +52,7 @@ namespace VelbeNix
 			onPosition = new Vector2(0, 0);
 			SetOffOnPositions(offPosition, onPosition);
 			
-			sprite_ButtonReset.Position = new Vector2(sprite_ButtonReset.Position.X, 0);
+			sprite_ButtonReset.Position = new Vector2(BUTTON_POSITIONS[0].X, 0);
 			sprite_ButtonShare.Position =OFFSCREEN_POSITION;
 			
 			sprite_TrackListBg = TextureCache.createWithSpriteFrameName("slider_background.png");

@@ -3,8 +3,8 @@ using System;
 namespace VelbeNix
 {
 	/// <summary>
-	/// One row of the local marathon table. Sorting a list of them puts the best score first, so
-	/// the list order is the rank order UserDefault stores.
+	/// One row of the local marathon table. Sorting a list of them puts the best score first and
+	/// empty slots last, so the list order is the rank order UserDefault stores.
 	/// </summary>
 	public class ScoreItem : IComparable<ScoreItem>
 	{
@@ -17,9 +17,16 @@ namespace VelbeNix
 			UserName = "";
 		}
 
+		/// <summary>
+		/// Higher scores first; on equal scores a named entry comes before an empty slot.
+		/// </summary>
 		public int CompareTo (ScoreItem other)
 		{
-			return other.Score.CompareTo (Score);
+			if (other.Score != Score)
+			{
+				return other.Score.CompareTo (Score);
+			}
+			return (UserName == "").CompareTo (other.UserName == "");
 		}
 	}
 }

@@ -313,7 +313,7 @@ namespace VelbeNix
 				int rank_score = ranked.Score;
 				int rank_level = ranked.Level;
 				string rank_name = ranked.UserName;
-				if (topten <= 10)
+				if (topten < 10)
 				{
 					topten++;
 					// topten is incremented first, so the first list entry becomes rank 1 at byte
@@ -340,7 +340,7 @@ namespace VelbeNix
 			
 			foreach (ScoreItem ranked in MarathonLocalScores)
 			{
-				if (topten <= 10)
+				if (topten < 10)
 				{
 					topten++;
 					Console.WriteLine("LIST! Username: " + ranked.UserName + " Score: " + ranked.Score);
@@ -837,7 +837,7 @@ namespace VelbeNix
 			//TRANSFER THE SCORES INTO NEW FORMAT
 			foreach (ScoreItem ranked in MarathonLocalScoresTransition)
 			{
-				if (topten <= 10)
+				if (topten < 10)
 				{
 					topten++;
 					// Level slots are not written here, so they stay zero from the clear.

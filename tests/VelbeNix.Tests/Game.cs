@@ -122,6 +122,27 @@ namespace VelbeNix.Tests
 			Run ("wait " + frames);
 		}
 
+		/// <summary>Starts a game through the loading screen, as the menus do, and lets the grid fill.</summary>
+		public GameScene Play (GameType type, int level = 1)
+		{
+			Show (new LoadingScreen (new GameScene (type, level), 1f), 600);
+			return Assert.IsType<GameScene> (Director.Instance.CurrentScene);
+		}
+
+		/// <summary>Runs frames until the condition holds (at most the given number).</summary>
+		public void RunUntil (Func<bool> done, int frames)
+		{
+			for (int i = 0; i < frames && !done (); i++)
+				Run ("wait 1");
+			Assert.True (done ());
+		}
+
+		/// <summary>The run protocol's tap on a grid block.</summary>
+		public static string Tap (IceBlock block)
+		{
+			return "tap " + (int)block.Position.X + " " + (int)block.Position.Y;
+		}
+
 		/// <summary>The lines of the last `screen` listing in the output that contain the text.</summary>
 		public static string[] Lines (string output, string text)
 		{
