@@ -1,0 +1,136 @@
+using System.Globalization;
+using System.Linq;
+using Sce.PlayStation.HighLevel.GameEngine2D;
+using Xunit;
+
+namespace VelbeNix.Tests
+{
+	[Collection ("game")]
+	public class PuzzleTests
+	{
+		readonly Game game;
+
+		public PuzzleTests (Game game)
+		{
+			this.game = game;
+		}
+
+		/// <summary>Taps on grid cells (column, row) as the cells stand at each tap, letting the blocks settle between.</summary>
+		void Taps (params int[] cells)
+		{
+			float size = 673.75f / 6;
+			for (int i = 0; i < cells.Length; i += 2)
+				game.Run (string.Format (CultureInfo.InvariantCulture, "tap {0} {1}\nwait 60", 135 + size * (8.5f - cells [i]), 112 + size * (cells [i + 1] + 0.5f)));
+		}
+
+		static string EndOf (Game game, GameScene scene)
+		{
+			game.RunUntil (() => scene.State == GameState.GameOver, 600);
+			return game.Run ("wait 400\nscreen");
+		}
+
+		[Fact]
+		public void EachTapIsAMoveAndClearingTheGridWithinTheTargetIsSavedAndShownOnTheLevelSelect ()
+		{
+			GameScene scene = game.Play (GameType.Puzzle, 1);
+			IceBlock[,] grid = scene.GridLayer.iceBlocks;
+			Assert.Equal (CrystalType.Red, grid [0, 0].crystalType);
+			Assert.Equal (CrystalType.Blue, grid [3, 5].crystalType);
+			Assert.Equal (CrystalType.Yellow, grid [4, 3].crystalType);
+			Assert.Equal (CrystalType.Green, grid [8, 0].crystalType);
+			Assert.Equal (54, grid.Cast<IceBlock> ().Count (b => b.State == BlockState.Stopped));
+			string hud = game.Run ("screen");
+			Assert.Contains ("Label \"4\" at (55,655)", hud);
+
+			Taps (0, 0);
+			Assert.Equal (1, scene.ScoreHandler.MovesUsed);
+			Assert.Contains ("Label \"1\" at (55,", game.Run ("screen"));
+			Taps (0, 3, 0, 0, 0, 3);
+			string dialog = EndOf (game, scene);
+			Assert.Contains ("well_done.png", dialog);
+			Assert.Contains ("next_block.png", dialog);
+			foreach (string label in new[] { "Moves", "Target", "Attempts", "Time" })
+				Assert.Contains ("Label \"" + label + "\"", dialog);
+			Assert.Equal (4, UserDefault.GetPuzzleMoves (1));
+			Assert.Equal (0, UserDefault.GetBlocksRemaining (1));
+			Assert.Equal (1, UserDefault.GetPuzzleAttempts (1));
+
+			game.Run ("tap 953 247");
+			string select = game.WaitFor ("scene PuzzleScreen", 600);
+			Assert.Contains ("puzzle_complete.png at (404,232)", select);
+			string overview = game.Run ("tap 300 232\nwait 5\nscreen");
+			Assert.Contains ("\"You successfully solved this Puzzle\"", overview);
+			Assert.Contains ("\"on your first attempt!\"", overview);
+		}
+
+		[Fact]
+		public void ClearingOverTheTargetIsAlmostAndRunningOutOfClustersIsTryAgain ()
+		{
+			GameScene scene = game.Play (GameType.Puzzle, 3);
+			Taps (0, 0, 2, 0, 1, 0, 1, 3, 0, 1, 0, 0, 0, 4);
+			string almost = EndOf (game, scene);
+			Assert.Contains ("puzzleAlmost.png", almost);
+			Assert.Contains ("next_block.png", almost);
+
+			game.Run ("tap 953 511\nwait 120");
+			Assert.Equal (GameState.Running, scene.State);
+			Taps (0, 0, 5, 0, 2, 0, 0, 1, 0, 3, 0, 3, 0, 4);
+			Assert.True (scene.GridLayer.iceBlocks.Cast<IceBlock> ().Any (b => b.State == BlockState.Stopped));
+			string stuck = EndOf (game, scene);
+			Assert.Contains ("try_again.png", stuck);
+			Assert.DoesNotContain ("next_block.png", stuck);
+			Assert.Contains ("retry_block.png at (953,643)", stuck);
+		}
+
+		[Fact]
+		public void APuzzleWithNoClusterLeftEndsWhateverColoursAreLeft ()
+		{
+			GameScene scene = game.Play (GameType.Puzzle, 7);
+			CrystalType[] colours = { CrystalType.Red, CrystalType.Blue, CrystalType.Purple, CrystalType.Green, CrystalType.Yellow };
+			Taps (5, 0);
+			foreach (IceBlock block in scene.GridLayer.iceBlocks)
+				if (block.State == BlockState.Stopped)
+					block.SetCrystalType (colours [(block.GridLocation.X + 2 * block.GridLocation.Y) % 5]);
+			Assert.Contains ("try_again.png", EndOf (game, scene));
+		}
+
+		[Fact]
+		public void RetryInGameSavesTheAttemptAndRestartsTheLevel ()
+		{
+			GameScene scene = game.Play (GameType.Puzzle, 6);
+			int attempts = UserDefault.GetPuzzleAttempts (6);
+			Taps (5, 0);
+			Assert.Equal (1, scene.ScoreHandler.MovesUsed);
+			game.Run ("tap 52 165\nwait 300");
+			Assert.Equal (attempts + 1, UserDefault.GetPuzzleAttempts (6));
+			Assert.Equal (0, scene.ScoreHandler.MovesUsed);
+			Assert.Equal (54, scene.GridLayer.iceBlocks.Cast<IceBlock> ().Count (b => b.State == BlockState.Stopped));
+		}
+
+		[Fact]
+		public void GameOverNextLoadsTheNextLevelInTheSameSceneRetryReplaysAndHomeReturnsToTheLevelSelect ()
+		{
+			GameScene scene = game.Play (GameType.Puzzle, 1);
+			Taps (0, 0, 0, 3, 0, 0, 0, 3);
+			EndOf (game, scene);
+			// A level entered for the first time shows its banner before the grid fills.
+			game.Run ("tap 953 643\nwait 600");
+			Assert.Same (scene, Director.Instance.CurrentScene);
+			Assert.Equal (2, scene.level);
+			Assert.Equal (CrystalType.Purple, scene.GridLayer.iceBlocks [4, 0].crystalType);
+			Assert.Contains ("Label \"6\" at (55,655)", game.Run ("screen"));
+
+			Taps (0, 0, 0, 0, 0, 0, 0, 0, 0, 2, 0, 4);
+			EndOf (game, scene);
+			game.Run ("tap 953 511\nwait 600");
+			Assert.Equal (2, scene.level);
+			Assert.Equal (GameState.Running, scene.State);
+			Assert.Equal (0, scene.ScoreHandler.MovesUsed);
+
+			Taps (0, 0, 0, 0, 0, 0, 0, 0, 0, 2, 0, 4);
+			EndOf (game, scene);
+			game.Run ("tap 953 247");
+			game.WaitFor ("scene PuzzleScreen", 600);
+		}
+	}
+}
