@@ -269,7 +269,7 @@ namespace VelbeNix
 				{
 					// A cluster of 4 or more adds power only while a multiplier is active or the
 					// bar is empty.
-					if (multiplier > 0 || powerUpScale == 0)
+					if (multiplier > 1 || powerUpScale == 0)
 					{
 						powerUpScale++;
 					}
@@ -290,9 +290,9 @@ namespace VelbeNix
 		{
 			if (GameConfig.PowerUpPopOnly)
 			{
-				// Only crystal types up to Red feed the power bar here, and their count is zeroed
-				// so the pop scores no blocks itself.
-				if (crystalType <= CrystalType.Red)	//Don't add uneligible clusters (gems, special)
+				// Only the crystal colours feed the power bar here, and their count is zeroed so the
+				// pop scores no blocks itself.
+				if (crystalType <= CrystalType.Goo)	//Don't add uneligible clusters (gems, special)
 				{
 					UpdatePowerUp( ScoreHandler.CurrentMultiplier, count );
 					count = 0;

@@ -137,6 +137,12 @@ namespace VelbeNix.Tests
 			Assert.True (done ());
 		}
 
+		/// <summary>The bottom block of the fullest grid row: with every block given one colour, a cluster as long as the row.</summary>
+		public static IceBlock FullestRow (IceBlock[] blocks)
+		{
+			return blocks.GroupBy (b => b.GridLocation.Y).OrderByDescending (row => row.Count ()).First ().OrderBy (b => b.GridLocation.X).First ();
+		}
+
 		/// <summary>The run protocol's tap on a grid block.</summary>
 		public static string Tap (IceBlock block)
 		{

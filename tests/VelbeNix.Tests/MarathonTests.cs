@@ -63,6 +63,7 @@ namespace VelbeNix.Tests
 			Assert.Equal (0, scene.ScoreHandler.BlocksDestroyed);
 
 			game.Run ("wait 200");
+			game.RunUntil (() => Enumerable.Range (0, 6).All (r => scene.GridLayer.iceBlocks [0, r].State == BlockState.Stopped || scene.GridLayer.iceBlocks [0, r].State == BlockState.Inactive), 600);
 			Colour (scene, CrystalType.Lightning, 2);
 			int standing = Enumerable.Range (0, 6).Count (r => scene.GridLayer.iceBlocks [0, r].State != BlockState.Inactive);
 			game.Run (Game.Tap (scene.GridLayer.iceBlocks [0, 2]) + "\nwait 60");
@@ -85,10 +86,11 @@ namespace VelbeNix.Tests
 			GameScene scene = game.Play (GameType.Marathon);
 			float delay = scene.GridLayer.blockDropDelay;
 			while (scene.ScoreHandler.BlocksDestroyed < 50) {
-				game.RunUntil (() => Stopped (scene).Length >= 30, 6000);
-				foreach (IceBlock block in Stopped (scene))
+				game.RunUntil (() => Stopped (scene).Length >= 20, 6000);
+				IceBlock[] blocks = Stopped (scene);
+				foreach (IceBlock block in blocks)
 					block.SetCrystalType (CrystalType.Green);
-				game.Run (Game.Tap (scene.GridLayer.iceBlocks [0, 0]) + "\nwait 30");
+				game.Run (Game.Tap (Game.FullestRow (blocks)) + "\nwait 30");
 			}
 			game.RunUntil (() => game.Run ("screen").Contains ("level_up.png"), 600);
 			Assert.Equal (2, scene.ScoreHandler.CurrentLevel);
