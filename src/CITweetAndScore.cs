@@ -1,17 +1,19 @@
+using System.ComponentModel;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.UI;
 using Label = Sce.PlayStation.HighLevel.UI.Label;
 using Scene = Sce.PlayStation.HighLevel.UI.Scene;
+using TweetSharp;
 
 namespace VelbeNix
 {
 	/// <summary>
 	/// Posts a finished run from the game-over dialog: a marathon score goes into the local top ten
-	/// under a name the player types. It shows a UI toolkit dialog over the dimmed game-over dialog;
-	/// GameoverDialog pumps the UI system and ignores its own buttons while IsSumbissionInProcess()
-	/// is true.
+	/// under a name the player types, and a result is shared on Twitter with the account signed in
+	/// under Settings. It shows a UI toolkit dialog over the dimmed game-over dialog; GameoverDialog
+	/// pumps the UI system and ignores its own buttons while IsSumbissionInProcess() is true.
 	/// </summary>
 	public class CITweetAndScore : Node
 	{
@@ -28,8 +30,11 @@ namespace VelbeNix
 		private Label label_OK;
 
 		private bool inProcess;
+		private bool postingScore;
+		private bool sending;
 		private int postScore;
 		private int postLevel;
+		private Twitter_Dispatcher dispatcher = new Twitter_Dispatcher ();
 
 		public CITweetAndScore ()
 		{
@@ -104,11 +109,87 @@ namespace VelbeNix
 			label_Message.Text = score + " points, level " + level;
 			text_Name.Text = "";
 			text_Name.Visible = true;
+			postingScore = true;
 			ShowDialog ();
 		}
 
+		/// <summary>
+		/// Tweets the result: the score in Marathon, the moves in Puzzle, the stars in Challenge.
+		/// The tweet is sent off the main thread; its outcome is shown when it comes back.
+		/// </summary>
 		public void SubmitTweet (GameType type, int level, int value)
 		{
+			text_Name.Visible = false;
+			postingScore = false;
+
+			Twitter_Settings settings = new Twitter_Settings ();
+			settings.Load ();
+			OAuthAccessToken accessToken = settings.Model == null ? null : settings.Model.AccessToken;
+			if (accessToken == null)
+			{
+				ShowMessage ("Not Signed In", "Please sign in to Twitter under Settings");
+				return;
+			}
+
+			string status;
+			switch (type)
+			{
+			case GameType.Puzzle:
+				status = "I cleared VelbeNix puzzle " + level + " in " + value + " moves!";
+				break;
+			case GameType.Challenge:
+				status = "I earned " + value + " of 3 stars on VelbeNix challenge " + level + "!";
+				break;
+			default:
+				status = "I scored " + value + " points in VelbeNix Marathon, reaching level " + level + "!";
+				break;
+			}
+
+			ShowMessage ("Please Wait", "Sending Tweet...");
+			sending = true;
+			ScheduleUpdate ();
+
+			BackgroundWorker bw = new BackgroundWorker ();
+			bw.DoWork += (bw_sender, bw_e) =>
+			{
+				TwitterService service = new TwitterService (SettingsScreen.TWITTER_CONSUMER_KEY, SettingsScreen.TWITTER_CONSUMER_SECRET);
+				service.AuthenticateWith (accessToken.Token, accessToken.TokenSecret);
+				bw_e.Result = service.SendTweet (new SendTweetOptions { Status = status });
+			};
+			bw.RunWorkerCompleted += (bw_sender, bw_e) =>
+			{
+				// The outcome is shown from Update, on the game's own thread.
+				dispatcher.BeginInvoke (() =>
+				{
+					sending = false;
+					if (bw_e.Error != null || bw_e.Result == null)
+					{
+						ShowMessage ("Tweet Failed", "Please try again later");
+					}
+					else
+					{
+						ShowMessage ("Tweet Sent", status);
+					}
+				});
+			};
+			bw.RunWorkerAsync ();
+		}
+
+		private void ShowMessage (string title, string message)
+		{
+			label_Title.Text = title;
+			label_Message.Text = message;
+			ShowDialog ();
+		}
+
+		public override void Update (float dt)
+		{
+			base.Update (dt);
+			dispatcher.DoEvents ();
+			if (!sending)
+			{
+				UnscheduleUpdate ();
+			}
 		}
 
 		private void ShowDialog ()
@@ -118,14 +199,26 @@ namespace VelbeNix
 			inProcess = true;
 		}
 
+		/// <summary>
+		/// Records the typed name with the score, or closes a message; a tweet still sending keeps
+		/// the dialog open.
+		/// </summary>
 		private void OnOK ()
 		{
-			string name = text_Name.Text;
-			if (name.Length > NAME_LENGTH)
+			if (sending)
 			{
-				name = name.Substring (0, NAME_LENGTH);
+				return;
 			}
-			UserDefault.UpdateMarathonLocalScore (name, postScore, postLevel);
+			if (postingScore)
+			{
+				string name = text_Name.Text;
+				if (name.Length > NAME_LENGTH)
+				{
+					name = name.Substring (0, NAME_LENGTH);
+				}
+				UserDefault.UpdateMarathonLocalScore (name, postScore, postLevel);
+				postingScore = false;
+			}
 
 			panel_Dialog.Visible = false;
 			inProcess = false;

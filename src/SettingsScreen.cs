@@ -40,8 +40,8 @@ namespace VelbeNix
         //Twitter 
         private TwitterService myTwitterService;
         private OAuthRequestToken requestToken;
-        private static readonly string TWITTER_CONSUMER_KEY = "YOUR_TWITTER_CONSUMER_KEY";
-        private static readonly string TWITTER_CONSUMER_SECRET = "YOUR_TWITTER_CONSUMER_SECRET";
+        public static readonly string TWITTER_CONSUMER_KEY = "YOUR_TWITTER_CONSUMER_KEY";
+        public static readonly string TWITTER_CONSUMER_SECRET = "YOUR_TWITTER_CONSUMER_SECRET";
         private static readonly string TWITTER_ACCESS_TOKEN = "YOUR_TWITTER_ACCESS_TOKEN";
         private static readonly string TWITTER_ACCESS_TOKEN_SECRET = "YOUR_TWITTER_ACCESS_TOKEN_SECRET";
         public Twitter_Settings Twitter_Settings { get; private set; }

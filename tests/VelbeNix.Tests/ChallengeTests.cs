@@ -20,7 +20,7 @@ namespace VelbeNix.Tests
 		}
 
 		/// <summary>Every few seconds, colours the grid's blocks alike and pops the fullest row's cluster, until the game ends.</summary>
-		static void ClearEverything (Game game, GameScene scene)
+		internal static void ClearEverything (Game game, GameScene scene)
 		{
 			while (scene.State != GameState.GameOver) {
 				game.Run ("wait 300");

@@ -61,19 +61,22 @@ namespace VelbeNix.Tests
 				File.CreateSymbolicLink (path, target);
 		}
 
+		/// <summary>All the game prints, its background workers included, from the start on.</summary>
+		static readonly StringWriter printed = new StringWriter ();
+		static readonly TextWriter console = TextWriter.Synchronized (printed);
+
+		/// <summary>Runs the action; returns what was printed since the last capture ended.</summary>
 		static string Capture (Action run)
 		{
 			// As on the device, the game's background workers report back on pool threads, not the test runner's.
 			SynchronizationContext.SetSynchronizationContext (null);
-			TextWriter console = Console.Out;
-			StringWriter output = new StringWriter ();
-			Console.SetOut (output);
-			try {
-				run ();
-			} finally {
-				Console.SetOut (console);
+			Console.SetOut (console);
+			run ();
+			lock (console) {
+				string text = printed.ToString ();
+				printed.GetStringBuilder ().Clear ();
+				return text;
 			}
-			return output.ToString ();
 		}
 
 		/// <summary>Runs run-protocol lines; returns what they and the game printed.</summary>
@@ -93,26 +96,27 @@ namespace VelbeNix.Tests
 				network.Stop ();
 		}
 
-		/// <summary>Runs frames with a little real time each, for the game's background workers.</summary>
+		/// <summary>Runs frames with a little real time each, for the game's background workers; returns all that was printed.</summary>
 		public string Idle (int frames)
 		{
-			string screen = "";
+			string printed = "";
 			for (int i = 0; i < frames; i++) {
 				Thread.Sleep (2);
-				screen = Run ("wait 1\nscreen");
+				printed += Run ("wait 1");
 			}
-			return screen;
+			return printed + Run ("screen");
 		}
 
-		/// <summary>Runs frames (a little real time each) until the screen shows the text.</summary>
+		/// <summary>Runs frames (a little real time each) until the screen shows the text; returns all that was printed.</summary>
 		public string WaitFor (string text, int frames = 300)
 		{
-			string screen = "";
-			for (int i = 0; i < frames && !screen.Contains (text); i++)
+			string printed = "", screen = "";
+			for (int i = 0; i < frames && !screen.Contains (text); i++) {
 				screen = Idle (1);
-			if (!screen.Contains (text)) File.WriteAllText ("/tmp/waitfor.txt", screen);
+				printed += screen;
+			}
 			Assert.Contains (text, screen);
-			return screen;
+			return printed;
 		}
 
 		/// <summary>Replaces the current scene and lets it run a few frames.</summary>
