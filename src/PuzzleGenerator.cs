@@ -213,10 +213,10 @@ namespace VelbeNix
 						
 						if(clusterTotal[chosen] >= clusterMaxTotal[chosen])
 						{
-							// Swap-remove of a full cluster; this reads the slot at index
-							// available, one past the last valid entry.
-							available_columns[chosenColumn] = available_columns[available];
+							// Swap-remove of a full cluster: the last available entry takes its
+							// slot.
 							available--;
+							available_columns[chosenColumn] = available_columns[available];
 							
 						}
 					}
