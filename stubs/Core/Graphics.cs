@@ -78,7 +78,6 @@ namespace Sce.PlayStation.Core.Graphics
 		public string FileName { get; private set; }
 		public int Width { get; private set; }
 		public int Height { get; private set; }
-		public bool IsDisposed { get; private set; }
 
 		public Texture2D (string fileName, bool mipmap) : this (fileName, mipmap, PixelFormat.Rgba)
 		{
@@ -99,7 +98,6 @@ namespace Sce.PlayStation.Core.Graphics
 
 		public void Dispose ()
 		{
-			IsDisposed = true;
 		}
 	}
 }

@@ -31,22 +31,6 @@ namespace Sce.PlayStation.Core
 			Y = y;
 		}
 
-		public float Length ()
-		{
-			return (float)Math.Sqrt (X * X + Y * Y);
-		}
-
-		public Vector2 Normalize ()
-		{
-			float l = Length ();
-			return l == 0 ? this : new Vector2 (X / l, Y / l);
-		}
-
-		public float Dot (Vector2 o)
-		{
-			return X * o.X + Y * o.Y;
-		}
-
 		public static Vector2 operator + (Vector2 a, Vector2 b) { return new Vector2 (a.X + b.X, a.Y + b.Y); }
 		public static Vector2 operator + (Vector2 a, float b) { return new Vector2 (a.X + b, a.Y + b); }
 		public static Vector2 operator - (Vector2 a, Vector2 b) { return new Vector2 (a.X - b.X, a.Y - b.Y); }

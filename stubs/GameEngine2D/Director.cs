@@ -128,8 +128,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public GraphicsContextAlpha GL;
 		public uint DebugFlags;
 		public Scene CurrentScene { get; private set; }
-		/// <summary>Frames run since start.</summary>
-		public long Frame { get; private set; }
 
 		Director (GraphicsContext context)
 		{
@@ -164,7 +162,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		/// <summary>One frame of 1/60 s: work come due on the main loop, the scheduler, the actions, then a finished transition hands over.</summary>
 		public void Update ()
 		{
-			Frame++;
 			StandIn.MainLoop.RunDue ();
 			Scheduler.Instance.Update (FrameTime);
 			ActionManager.Instance.Update (FrameTime);

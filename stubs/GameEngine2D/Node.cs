@@ -177,11 +177,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			return m;
 		}
 
-		public Vector2 LocalToWorld (Vector2 p)
-		{
-			return GetWorldTransform ().TransformPoint (p);
-		}
-
 		public Vector2 WorldToLocal (Vector2 p)
 		{
 			return GetWorldTransform ().Inverse ().TransformPoint (p);
