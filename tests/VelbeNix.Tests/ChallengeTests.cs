@@ -14,17 +14,12 @@ namespace VelbeNix.Tests
 			this.game = game;
 		}
 
-		static IceBlock[] Stopped (GameScene scene)
-		{
-			return scene.GridLayer.iceBlocks.Cast<IceBlock> ().Where (b => b.State == BlockState.Stopped && !b.IsStatic).ToArray ();
-		}
-
 		/// <summary>Every few seconds, colours the grid's blocks alike and pops the fullest row's cluster, until the game ends.</summary>
 		internal static void ClearEverything (Game game, GameScene scene)
 		{
 			while (scene.State != GameState.GameOver) {
 				game.Run ("wait 300");
-				IceBlock[] blocks = Stopped (scene).Where (b => b.crystalType <= CrystalType.Yellow).ToArray ();
+				IceBlock[] blocks = Game.Stopped (scene).Where (b => b.crystalType <= CrystalType.Yellow).ToArray ();
 				if (scene.State == GameState.GameOver || blocks.Length < 3)
 					continue;
 				foreach (IceBlock block in blocks)
@@ -85,7 +80,7 @@ namespace VelbeNix.Tests
 			GameScene scene = game.Play (GameType.Challenge, 6);
 			// Three static layers of two triples; a matching crystal on a triple's top pops it.
 			while (scene.State != GameState.GameOver) {
-				IceBlock top = Stopped (scene).FirstOrDefault (b => b.GridLocation.X > 0 && scene.GridLayer.iceBlocks [b.GridLocation.X - 1, b.GridLocation.Y].IsStatic);
+				IceBlock top = Game.Stopped (scene).FirstOrDefault (b => b.GridLocation.X > 0 && scene.GridLayer.iceBlocks [b.GridLocation.X - 1, b.GridLocation.Y].IsStatic);
 				if (top == null) {
 					game.Run ("wait 60");
 					continue;
@@ -141,8 +136,7 @@ namespace VelbeNix.Tests
 		{
 			UserDefault.SetIntegerForKey (UserDefault.CHALLENGE_STARS, 2);
 			GameScene scene = game.Play (GameType.Challenge, 1);
-			game.RunUntil (() => scene.State == GameState.GameOver, 12000);
-			string dialog = game.Run ("wait 600\nscreen");
+			string dialog = game.UntilGameOver (scene, 12000);
 			Assert.Contains ("try_again.png", dialog);
 			Assert.DoesNotContain ("next_block.png", dialog);
 			Assert.Equal (2, UserDefault.GetChallengeStarCount (1));

@@ -141,6 +141,19 @@ namespace VelbeNix.Tests
 			Assert.True (done ());
 		}
 
+		/// <summary>The grid's settled blocks that a tap can pop (preset static blocks left out).</summary>
+		public static IceBlock[] Stopped (GameScene scene)
+		{
+			return scene.GridLayer.iceBlocks.Cast<IceBlock> ().Where (b => b.State == BlockState.Stopped && !b.IsStatic).ToArray ();
+		}
+
+		/// <summary>Runs the game until it is over (at most the given frames), then lets the game-over dialog reveal itself.</summary>
+		public string UntilGameOver (GameScene scene, int frames)
+		{
+			RunUntil (() => scene.State == GameState.GameOver, frames);
+			return Run ("wait 600\nscreen");
+		}
+
 		/// <summary>The bottom block of the fullest grid row: with every block given one colour, a cluster as long as the row.</summary>
 		public static IceBlock FullestRow (IceBlock[] blocks)
 		{

@@ -14,11 +14,6 @@ namespace VelbeNix.Tests
 			this.game = game;
 		}
 
-		static IceBlock[] Stopped (GameScene scene)
-		{
-			return scene.GridLayer.iceBlocks.Cast<IceBlock> ().Where (b => b.State == BlockState.Stopped).ToArray ();
-		}
-
 		/// <summary>Gives blocks of the bottom grid column the type, so that they form a cluster.</summary>
 		static void Colour (GameScene scene, CrystalType type, params int[] rows)
 		{
@@ -86,8 +81,8 @@ namespace VelbeNix.Tests
 			GameScene scene = game.Play (GameType.Marathon);
 			float delay = scene.GridLayer.blockDropDelay;
 			while (scene.ScoreHandler.BlocksDestroyed < 50) {
-				game.RunUntil (() => Stopped (scene).Length >= 20, 6000);
-				IceBlock[] blocks = Stopped (scene);
+				game.RunUntil (() => Game.Stopped (scene).Length >= 20, 6000);
+				IceBlock[] blocks = Game.Stopped (scene);
 				foreach (IceBlock block in blocks)
 					block.SetCrystalType (CrystalType.Green);
 				game.Run (Game.Tap (Game.FullestRow (blocks)) + "\nwait 30");
@@ -95,13 +90,6 @@ namespace VelbeNix.Tests
 			game.RunUntil (() => game.Run ("screen").Contains ("level_up.png"), 600);
 			Assert.Equal (2, scene.ScoreHandler.CurrentLevel);
 			Assert.Equal (delay - 0.1f, scene.GridLayer.blockDropDelay, 3);
-		}
-
-		/// <summary>Plays until the countdown of a block at the top runs out.</summary>
-		static string UntilGameOver (Game game, GameScene scene)
-		{
-			game.RunUntil (() => scene.State == GameState.GameOver, 12000);
-			return game.Run ("wait 600\nscreen");
 		}
 
 		[Fact]
@@ -121,7 +109,7 @@ namespace VelbeNix.Tests
 			game.RunUntil (() => scene.GridLayer.iceBlocks.Cast<IceBlock> ().Any (b => b.countdownBlock), 12000);
 			Assert.Contains ("Label \"9\"", game.Run ("wait 90\nscreen"));
 
-			string dialog = UntilGameOver (game, scene);
+			string dialog = game.UntilGameOver (scene, 12000);
 			Assert.Contains ("game_over_text.png", dialog);
 			Assert.Contains ("Label \"400\"", dialog);
 			Assert.Contains ("new-icon.png", dialog);
@@ -147,7 +135,7 @@ namespace VelbeNix.Tests
 		public void GameOverContinuePlaysAgainFromLevelOneAndHomeGoesToTheMenu ()
 		{
 			GameScene scene = game.Play (GameType.Marathon);
-			string dialog = UntilGameOver (game, scene);
+			string dialog = game.UntilGameOver (scene, 12000);
 			if (dialog.Contains ("ui EditableText"))
 				game.Run ("type X\ntap 819 450\nwait 60");
 			game.Run ("tap 953 643\nwait 30");
@@ -155,7 +143,7 @@ namespace VelbeNix.Tests
 			Assert.Equal (1, scene.ScoreHandler.CurrentLevel);
 			Assert.Equal (0, scene.ScoreHandler.Score);
 
-			dialog = UntilGameOver (game, scene);
+			dialog = game.UntilGameOver (scene, 12000);
 			if (dialog.Contains ("ui EditableText"))
 				game.Run ("type X\ntap 819 450\nwait 60");
 			game.Run ("tap 953 247\nwait 5");

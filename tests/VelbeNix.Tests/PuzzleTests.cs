@@ -23,12 +23,6 @@ namespace VelbeNix.Tests
 				game.Run (string.Format (CultureInfo.InvariantCulture, "tap {0} {1}\nwait 60", 135 + size * (8.5f - cells [i]), 112 + size * (cells [i + 1] + 0.5f)));
 		}
 
-		static string EndOf (Game game, GameScene scene)
-		{
-			game.RunUntil (() => scene.State == GameState.GameOver, 600);
-			return game.Run ("wait 400\nscreen");
-		}
-
 		[Fact]
 		public void EachTapIsAMoveAndClearingTheGridWithinTheTargetIsSavedAndShownOnTheLevelSelect ()
 		{
@@ -46,7 +40,7 @@ namespace VelbeNix.Tests
 			Assert.Equal (1, scene.ScoreHandler.MovesUsed);
 			Assert.Contains ("Label \"1\" at (55,", game.Run ("screen"));
 			Taps (0, 3, 0, 0, 0, 3);
-			string dialog = EndOf (game, scene);
+			string dialog = game.UntilGameOver (scene, 600);
 			Assert.Contains ("well_done.png", dialog);
 			Assert.Contains ("next_block.png", dialog);
 			foreach (string label in new[] { "Moves", "Target", "Attempts", "Time" })
@@ -68,7 +62,7 @@ namespace VelbeNix.Tests
 		{
 			GameScene scene = game.Play (GameType.Puzzle, 3);
 			Taps (0, 0, 2, 0, 1, 0, 1, 3, 0, 1, 0, 0, 0, 4);
-			string almost = EndOf (game, scene);
+			string almost = game.UntilGameOver (scene, 600);
 			Assert.Contains ("puzzleAlmost.png", almost);
 			Assert.Contains ("next_block.png", almost);
 
@@ -76,7 +70,7 @@ namespace VelbeNix.Tests
 			Assert.Equal (GameState.Running, scene.State);
 			Taps (0, 0, 5, 0, 2, 0, 0, 1, 0, 3, 0, 3, 0, 4);
 			Assert.True (scene.GridLayer.iceBlocks.Cast<IceBlock> ().Any (b => b.State == BlockState.Stopped));
-			string stuck = EndOf (game, scene);
+			string stuck = game.UntilGameOver (scene, 600);
 			Assert.Contains ("try_again.png", stuck);
 			Assert.DoesNotContain ("next_block.png", stuck);
 			Assert.Contains ("retry_block.png at (953,643)", stuck);
@@ -91,7 +85,7 @@ namespace VelbeNix.Tests
 			foreach (IceBlock block in scene.GridLayer.iceBlocks)
 				if (block.State == BlockState.Stopped)
 					block.SetCrystalType (colours [(block.GridLocation.X + 2 * block.GridLocation.Y) % 5]);
-			Assert.Contains ("try_again.png", EndOf (game, scene));
+			Assert.Contains ("try_again.png", game.UntilGameOver (scene, 600));
 		}
 
 		[Fact]
@@ -112,7 +106,7 @@ namespace VelbeNix.Tests
 		{
 			GameScene scene = game.Play (GameType.Puzzle, 1);
 			Taps (0, 0, 0, 3, 0, 0, 0, 3);
-			EndOf (game, scene);
+			game.UntilGameOver (scene, 600);
 			// A level entered for the first time shows its banner before the grid fills.
 			game.Run ("tap 953 643\nwait 600");
 			Assert.Same (scene, Director.Instance.CurrentScene);
@@ -121,14 +115,14 @@ namespace VelbeNix.Tests
 			Assert.Contains ("Label \"6\" at (55,655)", game.Run ("screen"));
 
 			Taps (0, 0, 0, 0, 0, 0, 0, 0, 0, 2, 0, 4);
-			EndOf (game, scene);
+			game.UntilGameOver (scene, 600);
 			game.Run ("tap 953 511\nwait 600");
 			Assert.Equal (2, scene.level);
 			Assert.Equal (GameState.Running, scene.State);
 			Assert.Equal (0, scene.ScoreHandler.MovesUsed);
 
 			Taps (0, 0, 0, 0, 0, 0, 0, 0, 0, 2, 0, 4);
-			EndOf (game, scene);
+			game.UntilGameOver (scene, 600);
 			game.Run ("tap 953 247");
 			game.WaitFor ("scene PuzzleScreen", 600);
 		}
