@@ -135,7 +135,7 @@ namespace VelbeNix
 			switch (type)
 			{
 			case GameType.Puzzle:
-				status = "I cleared VelbeNix puzzle " + level + " in " + value + " moves!";
+				status = "I played VelbeNix puzzle " + level + " using " + value + " moves!";
 				break;
 			case GameType.Challenge:
 				status = "I earned " + value + " of 3 stars on VelbeNix challenge " + level + "!";

@@ -815,6 +815,7 @@ namespace VelbeNix
 		/// </summary>
 		public void ShowOfflineOnly()
 		{
+			Scheduler.Instance.Unschedule(this, this.PollOnlineState);
 			DisposeOnlineObjects();
 			online = false;
 			sprite_MenuBack.Visible = true;

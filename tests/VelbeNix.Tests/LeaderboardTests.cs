@@ -45,6 +45,21 @@ namespace VelbeNix.Tests
 		}
 
 		[Fact]
+		public void ShowLocalStaysWhenTheConnectionComesUp ()
+		{
+			game.Show (new PSNLeaderboard (false));
+			game.Run ("tap 760 450\nwait 5");
+			game.Online (true);
+			try {
+				string later = game.Idle (150);
+				Assert.DoesNotContain ("\"You are now Online, Retry\"", later);
+				Assert.Contains ("ui Label \"Local Leaderboard\"", later);
+			} finally {
+				game.Online (false);
+			}
+		}
+
+		[Fact]
 		public void OnlineRetrySignsInAndFillsTheBoardsOfEachModeWithJumpToRank ()
 		{
 			game.Show (new PSNLeaderboard (false));

@@ -55,7 +55,7 @@ namespace VelbeNix.Tests
 
 				GameScene puzzle = game.Play (GameType.Puzzle, 1);
 				GameOver (puzzle, "tap 1089 168\nwait 60\ntap 1089 505\nwait 60\ntap 1089 168\nwait 60\ntap 1089 505\nwait 60");
-				Assert.Contains ("tweet: I cleared VelbeNix puzzle 1 in 4 moves!", game.Run ("tap 953 379") + game.WaitFor ("\"Tweet Sent\""));
+				Assert.Contains ("tweet: I played VelbeNix puzzle 1 using 4 moves!", game.Run ("tap 953 379") + game.WaitFor ("\"Tweet Sent\""));
 
 				GameScene challenge = game.Play (GameType.Challenge, 1);
 				ChallengeTests.ClearEverything (game, challenge);
