@@ -1,5 +1,5 @@
-// Stand-in for Sce.PlayStation.Core.Audio: no sound is made. Bgm and Sound check that their file exists; the players
-// keep their status, volume, loop points and time. The device stand-in reads the playing music and the effects
+// Stand-in for Sce.PlayStation.Core.Audio: no sound is made. Bgm and Sound check that their file exists; the music
+// player keeps its status, and the players their volume, loop points and time. The device stand-in reads the playing music and the effects
 // volume through BgmPlayer.Current and SoundPlayer.LastVolume.
 using System;
 using System.IO;
@@ -11,12 +11,6 @@ namespace Sce.PlayStation.Core.Audio
 		Stopped,
 		Playing,
 		Paused,
-	}
-
-	public enum SoundStatus
-	{
-		Stopped,
-		Playing,
 	}
 
 	public class Bgm : IDisposable
@@ -95,18 +89,15 @@ namespace Sce.PlayStation.Core.Audio
 
 	public class Sound : IDisposable
 	{
-		public string FileName { get; private set; }
-
 		public Sound (string filename)
 		{
 			if (!File.Exists (filename))
 				throw new FileNotFoundException ("sound not found", filename);
-			FileName = filename;
 		}
 
 		public SoundPlayer CreatePlayer ()
 		{
-			return new SoundPlayer (this);
+			return new SoundPlayer ();
 		}
 
 		public void Dispose ()
@@ -121,8 +112,6 @@ namespace Sce.PlayStation.Core.Audio
 
 		float volume = 1f;
 
-		public Sound Sound { get; private set; }
-		public SoundStatus Status { get; private set; }
 		public bool Loop { get; set; }
 		public float PlaybackRate { get; set; }
 		public double Time { get; set; }
@@ -132,25 +121,21 @@ namespace Sce.PlayStation.Core.Audio
 			set { volume = value; LastVolume = value; }
 		}
 
-		internal SoundPlayer (Sound sound)
+		internal SoundPlayer ()
 		{
-			Sound = sound;
 			PlaybackRate = 1f;
 		}
 
 		public void Play ()
 		{
-			Status = SoundStatus.Playing;
 		}
 
 		public void Stop ()
 		{
-			Status = SoundStatus.Stopped;
 		}
 
 		public void Dispose ()
 		{
-			Status = SoundStatus.Stopped;
 		}
 	}
 }

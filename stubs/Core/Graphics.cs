@@ -8,7 +8,6 @@ namespace Sce.PlayStation.Core.Graphics
 {
 	public enum PixelFormat
 	{
-		None,
 		Rgba,
 		Rgba4444,
 		Rgba4 = Rgba4444,
@@ -16,7 +15,6 @@ namespace Sce.PlayStation.Core.Graphics
 
 	public enum TextureFilterMode
 	{
-		Nearest,
 		Linear,
 	}
 
@@ -24,8 +22,6 @@ namespace Sce.PlayStation.Core.Graphics
 	{
 		Add,
 		ADD = Add,
-		Subtract,
-		ReverseSubtract,
 	}
 
 	public enum BlendFuncFactor
@@ -33,15 +29,10 @@ namespace Sce.PlayStation.Core.Graphics
 		Zero,
 		One,
 		ONE = One,
-		SrcColor,
-		OneMinusSrcColor,
 		SrcAlpha,
 		SRC_ALPHA = SrcAlpha,
 		OneMinusSrcAlpha,
 		DstColor,
-		OneMinusDstColor,
-		DstAlpha,
-		OneMinusDstAlpha,
 	}
 
 	public struct BlendFunc

@@ -1,4 +1,4 @@
-// Stand-in for Sce.PlayStation.Core.Imaging: fonts are names and sizes (a font file must exist), and ImageRect
+// Stand-in for Sce.PlayStation.Core.Imaging: fonts are sizes (a font file must exist), and ImageRect
 // is a plain pixel rectangle.
 using System;
 using System.IO;
@@ -14,7 +14,6 @@ namespace Sce.PlayStation.Core.Imaging
 	{
 		Regular,
 		Bold,
-		Italic,
 	}
 
 	public struct ImageRect
@@ -35,24 +34,18 @@ namespace Sce.PlayStation.Core.Imaging
 
 	public class Font : IDisposable
 	{
-		public string Name { get; private set; }
 		public int Size { get; private set; }
-		public FontStyle Style { get; private set; }
 
 		public Font (FontAlias alias, int size, FontStyle style)
 		{
-			Name = alias.ToString ();
 			Size = size;
-			Style = style;
 		}
 
 		public Font (string filename, int size, FontStyle style)
 		{
 			if (!File.Exists (filename))
 				throw new FileNotFoundException ("font not found", filename);
-			Name = Path.GetFileName (filename);
 			Size = size;
-			Style = style;
 		}
 
 		/// <summary>Width of a text in pixels: the stand-in gives every character 0.6 of the size.</summary>

@@ -10,7 +10,6 @@ namespace Sce.PlayStation.Core.Input
 		Down,
 		Up,
 		Move,
-		Canceled,
 	}
 
 	public struct TouchData

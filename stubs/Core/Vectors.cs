@@ -14,7 +14,7 @@ namespace Sce.PlayStation.Core
 		}
 	}
 
-	public struct Vector2 : IEquatable<Vector2>
+	public struct Vector2
 	{
 		public float X;
 		public float Y;
@@ -34,20 +34,16 @@ namespace Sce.PlayStation.Core
 		public static Vector2 operator + (Vector2 a, Vector2 b) { return new Vector2 (a.X + b.X, a.Y + b.Y); }
 		public static Vector2 operator + (Vector2 a, float b) { return new Vector2 (a.X + b, a.Y + b); }
 		public static Vector2 operator - (Vector2 a, Vector2 b) { return new Vector2 (a.X - b.X, a.Y - b.Y); }
-		public static Vector2 operator - (Vector2 a, float b) { return new Vector2 (a.X - b, a.Y - b); }
 		public static Vector2 operator - (Vector2 a) { return new Vector2 (-a.X, -a.Y); }
 		public static Vector2 operator * (Vector2 a, Vector2 b) { return new Vector2 (a.X * b.X, a.Y * b.Y); }
 		public static Vector2 operator * (Vector2 a, float b) { return new Vector2 (a.X * b, a.Y * b); }
-		public static Vector2 operator * (float b, Vector2 a) { return new Vector2 (a.X * b, a.Y * b); }
 		public static Vector2 operator / (Vector2 a, Vector2 b) { return new Vector2 (a.X / b.X, a.Y / b.Y); }
 		public static Vector2 operator / (Vector2 a, float b) { return new Vector2 (a.X / b, a.Y / b); }
 		public static bool operator == (Vector2 a, Vector2 b) { return a.X == b.X && a.Y == b.Y; }
 		public static bool operator != (Vector2 a, Vector2 b) { return !(a == b); }
 
-		public bool Equals (Vector2 o) { return this == o; }
 		public override bool Equals (object o) { return o is Vector2 && this == (Vector2)o; }
 		public override int GetHashCode () { return X.GetHashCode () ^ (Y.GetHashCode () * 31); }
-		public override string ToString () { return string.Format (System.Globalization.CultureInfo.InvariantCulture, "({0:0.##},{1:0.##})", X, Y); }
 	}
 
 	public struct Vector4
@@ -65,16 +61,12 @@ namespace Sce.PlayStation.Core
 			W = w;
 		}
 
-		// Colour names of the components.
-		public float R { get { return X; } set { X = value; } }
-		public float G { get { return Y; } set { Y = value; } }
-		public float B { get { return Z; } set { Z = value; } }
+		// The colour name of the alpha component.
 		public float A { get { return W; } set { W = value; } }
 
 		public static Vector4 operator + (Vector4 a, Vector4 b) { return new Vector4 (a.X + b.X, a.Y + b.Y, a.Z + b.Z, a.W + b.W); }
 		public static Vector4 operator - (Vector4 a, Vector4 b) { return new Vector4 (a.X - b.X, a.Y - b.Y, a.Z - b.Z, a.W - b.W); }
 		public static Vector4 operator * (Vector4 a, float b) { return new Vector4 (a.X * b, a.Y * b, a.Z * b, a.W * b); }
 		public static Vector4 operator / (Vector4 a, float b) { return new Vector4 (a.X / b, a.Y / b, a.Z / b, a.W / b); }
-		public override string ToString () { return string.Format (System.Globalization.CultureInfo.InvariantCulture, "({0:0.##},{1:0.##},{2:0.##},{3:0.##})", X, Y, Z, W); }
 	}
 }

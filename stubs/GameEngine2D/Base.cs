@@ -121,13 +121,11 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 		{
 			public static readonly Vector2 TopLeft = new Vector2 (0, 1);
 			public static readonly Vector2 TopCenter = new Vector2 (0.5f, 1);
-			public static readonly Vector2 TopRight = new Vector2 (1, 1);
 			public static readonly Vector2 MiddleLeft = new Vector2 (0, 0.5f);
 			public static readonly Vector2 Center = new Vector2 (0.5f, 0.5f);
 			public static readonly Vector2 MiddleRight = new Vector2 (1, 0.5f);
 			public static readonly Vector2 BottomLeft = new Vector2 (0, 0);
 			public static readonly Vector2 BottomCenter = new Vector2 (0.5f, 0);
-			public static readonly Vector2 BottomRight = new Vector2 (1, 0);
 		}
 	}
 
@@ -172,12 +170,10 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 	/// <summary>A font rasterised into a character map: here only its character height.</summary>
 	public class FontMap : IDisposable
 	{
-		public Font Font { get; private set; }
 		public float CharPixelHeight;
 
 		public FontMap (Font font, int fontmap_width = 512)
 		{
-			Font = font;
 			CharPixelHeight = font.Size;
 		}
 

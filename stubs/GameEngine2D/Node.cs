@@ -246,7 +246,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public void ResumeSchedulerAndActions ()
 		{
 			SchedulerPaused = false;
-			Scheduler.Instance.ResumeEntries (this);
 		}
 
 		public void Schedule (DSchedulerFunc func, int priority = 0)

@@ -15,7 +15,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			public float Interval;
 			public float Elapsed;
 			public int Priority;
-			public bool Paused;
 			public bool Removed;
 		}
 
@@ -37,7 +36,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 						e.Interval = interval;
 						return;
 					}
-				entries.Add (new Entry { Node = node, Func = target, Interval = interval, Priority = repeat, Paused = paused });
+				entries.Add (new Entry { Node = node, Func = target, Interval = interval, Priority = repeat });
 			}
 		}
 
@@ -55,7 +54,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 				foreach (Entry e in entries)
 					if (!e.Removed && e.Node == node && e.Func == null)
 						return;
-				entries.Add (new Entry { Node = node, Priority = priority, Paused = paused });
+				entries.Add (new Entry { Node = node, Priority = priority });
 			}
 		}
 
@@ -75,14 +74,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 						e.Removed = true;
 		}
 
-		internal void ResumeEntries (Node node)
-		{
-			lock (gate)
-				foreach (Entry e in entries)
-					if (e.Node == node)
-						e.Paused = false;
-		}
-
 		/// <summary>One frame: update targets and due functions, by priority, skipping paused nodes.</summary>
 		internal void Update (float dt)
 		{
@@ -92,7 +83,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 				frame = entries.OrderBy (e => e.Priority).ToList ();
 			}
 			foreach (Entry e in frame) {
-				if (e.Removed || e.Paused || e.Node.SchedulerPaused)
+				if (e.Removed || e.Node.SchedulerPaused)
 					continue;
 				if (e.Func == null) {
 					e.Node.Update (dt);

@@ -29,8 +29,6 @@ namespace TweetSharp
 
 	public class TwitterStatus
 	{
-		public long Id { get; set; }
-		public string Text { get; set; }
 	}
 
 	public class TwitterService
@@ -76,7 +74,7 @@ namespace TweetSharp
 			if (options == null || string.IsNullOrEmpty (options.Status))
 				return null;
 			Console.WriteLine ("tweet: " + options.Status);
-			return new TwitterStatus { Id = Interlocked.Increment (ref counter), Text = options.Status };
+			return new TwitterStatus ();
 		}
 
 		static string MakeToken (string kind)

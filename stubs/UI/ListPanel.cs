@@ -16,12 +16,10 @@ namespace Sce.PlayStation.HighLevel.UI
 
 	public class ListSection
 	{
-		internal readonly string Title;
 		internal readonly int ItemCount;
 
 		public ListSection (string title, int itemCount)
 		{
-			Title = title;
 			ItemCount = itemCount;
 		}
 	}
@@ -45,20 +43,6 @@ namespace Sce.PlayStation.HighLevel.UI
 		{
 			lock (sync)
 				base.InsertItem (index, item);
-			Changed ();
-		}
-
-		protected override void SetItem (int index, ListSection item)
-		{
-			lock (sync)
-				base.SetItem (index, item);
-			Changed ();
-		}
-
-		protected override void RemoveItem (int index)
-		{
-			lock (sync)
-				base.RemoveItem (index);
 			Changed ();
 		}
 

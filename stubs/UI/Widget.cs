@@ -18,7 +18,6 @@ namespace Sce.PlayStation.HighLevel.UI
 		internal float X;
 		internal float Y;
 		internal bool Disposed;
-		internal bool Focused;
 
 		public string Name { get; set; }
 		public bool Visible { get; set; }
@@ -61,7 +60,6 @@ namespace Sce.PlayStation.HighLevel.UI
 
 		public void SetFocus (bool focus)
 		{
-			Focused = focus;
 		}
 
 		public void AddChildLast (Widget child)
