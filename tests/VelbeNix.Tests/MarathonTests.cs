@@ -81,7 +81,8 @@ namespace VelbeNix.Tests
 			GameScene scene = game.Play (GameType.Marathon);
 			float delay = scene.GridLayer.blockDropDelay;
 			while (scene.ScoreHandler.BlocksDestroyed < 50) {
-				game.RunUntil (() => Game.Stopped (scene).Length >= 20, 6000);
+				// A row that reaches the far end starts the countdown: clear it before it ends the game.
+				game.RunUntil (() => Game.Stopped (scene).Length >= 20 || Game.Stopped (scene).Any (b => b.countdownBlock), 6000);
 				IceBlock[] blocks = Game.Stopped (scene);
 				foreach (IceBlock block in blocks)
 					block.SetCrystalType (CrystalType.Green);
