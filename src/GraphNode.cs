@@ -14,9 +14,9 @@ namespace VelbeNix
 		public int val;
 		public bool equateByDegree;
 
-		private List<GraphNode> neighbours = new List<GraphNode>();
+		private List<GraphNode> neighbours = new List<GraphNode> ();
 
-		public GraphNode(int id)
+		public GraphNode (int id)
 		{
 			this.id = id;
 		}
@@ -24,15 +24,15 @@ namespace VelbeNix
 		/// <summary>
 		/// Joins the two nodes; the edge is known to both, and joining twice changes nothing.
 		/// </summary>
-		public void Connect(GraphNode other)
+		public void Connect (GraphNode other)
 		{
-			if (other == this || neighbours.Contains(other))
+			if (other == this || neighbours.Contains (other))
 				return;
-			neighbours.Add(other);
-			other.neighbours.Add(this);
+			neighbours.Add (other);
+			other.neighbours.Add (this);
 		}
 
-		public bool ValueInNeighbour(int value)
+		public bool ValueInNeighbour (int value)
 		{
 			foreach (GraphNode neighbour in neighbours)
 			{
@@ -45,11 +45,11 @@ namespace VelbeNix
 		/// <summary>
 		/// By degree, most neighbours first, while equateByDegree is set; otherwise by colour.
 		/// </summary>
-		public int CompareTo(GraphNode other)
+		public int CompareTo (GraphNode other)
 		{
 			if (equateByDegree)
-				return other.neighbours.Count.CompareTo(neighbours.Count);
-			return val.CompareTo(other.val);
+				return other.neighbours.Count.CompareTo (neighbours.Count);
+			return val.CompareTo (other.val);
 		}
 	}
 }
