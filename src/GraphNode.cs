@@ -10,7 +10,6 @@ namespace VelbeNix
 	/// </summary>
 	public class GraphNode : IComparable<GraphNode>
 	{
-		public int id;
 		public int val;
 		public bool equateByDegree;
 
@@ -18,7 +17,6 @@ namespace VelbeNix
 
 		public GraphNode (int id)
 		{
-			this.id = id;
 		}
 
 		/// <summary>
