@@ -1,6 +1,6 @@
 // Stand-in for Sce.PlayStation.Core.Audio: no sound is made. Bgm and Sound check that their file exists; the music
-// player keeps its status, and the players their volume, loop points and time. The device stand-in reads the playing music and the effects
-// volume through BgmPlayer.Current and SoundPlayer.LastVolume.
+// player keeps its status, and the players their volume, loop points and time. The device stand-in reads the playing
+// music and the effects volume through BgmPlayer.Current and SoundPlayer.LastVolume.
 using System;
 using System.IO;
 

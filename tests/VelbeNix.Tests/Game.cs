@@ -99,24 +99,24 @@ namespace VelbeNix.Tests
 		/// <summary>Runs frames with a little real time each, for the game's background workers; returns all that was printed.</summary>
 		public string Idle (int frames)
 		{
-			string printed = "";
+			string output = "";
 			for (int i = 0; i < frames; i++) {
 				Thread.Sleep (2);
-				printed += Run ("wait 1");
+				output += Run ("wait 1");
 			}
-			return printed + Run ("screen");
+			return output + Run ("screen");
 		}
 
 		/// <summary>Runs frames (a little real time each) until the screen shows the text; returns all that was printed.</summary>
 		public string WaitFor (string text, int frames = 300)
 		{
-			string printed = "", screen = "";
+			string output = "", screen = "";
 			for (int i = 0; i < frames && !screen.Contains (text); i++) {
 				screen = Idle (1);
-				printed += screen;
+				output += screen;
 			}
 			Assert.Contains (text, screen);
-			return printed;
+			return output;
 		}
 
 		/// <summary>Replaces the current scene and lets it run a few frames.</summary>
