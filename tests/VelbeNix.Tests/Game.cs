@@ -126,9 +126,10 @@ namespace VelbeNix.Tests
 			Run ("wait " + frames);
 		}
 
-		/// <summary>Starts a game through the loading screen, as the menus do, and lets the grid fill.</summary>
+		/// <summary>Starts a game through the loading screen, as the menus do, and lets the grid fill; the drops are seeded, so a random row cannot end a timed level early.</summary>
 		public GameScene Play (GameType type, int level = 1)
 		{
+			CIConfig.RANDOM = new Random (1);
 			Show (new LoadingScreen (new GameScene (type, level), 1f), 600);
 			return Assert.IsType<GameScene> (Director.Instance.CurrentScene);
 		}
