@@ -57,6 +57,9 @@ namespace VelbeNix.Tests
 		static void Link (string path, string target)
 		{
 			Directory.CreateDirectory (target);
+			FileInfo link = new FileInfo (path);
+			if (link.LinkTarget != null && link.LinkTarget != target)
+				link.Delete ();
 			if (!Directory.Exists (path))
 				File.CreateSymbolicLink (path, target);
 		}
