@@ -18,6 +18,8 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 			X = x;
 			Y = y;
 		}
+
+		public override string ToString () { return "(" + X + "," + Y + ")"; }
 	}
 
 	/// <summary>An affine 2D transform: p' = (X.X*p.X + Y.X*p.Y + Z.X, X.Y*p.X + Y.Y*p.Y + Z.Y).</summary>
