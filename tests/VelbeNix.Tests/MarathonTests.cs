@@ -82,7 +82,10 @@ namespace VelbeNix.Tests
 			float delay = scene.GridLayer.blockDropDelay;
 			while (scene.ScoreHandler.BlocksDestroyed < 50) {
 				// A row that reaches the far end starts the countdown: clear it before it ends the game.
-				game.RunUntil (() => Game.Stopped (scene).Length >= 20 || Game.Stopped (scene).Any (b => b.countdownBlock), 6000);
+				game.RunUntil (() => {
+					IceBlock[] stopped = Game.Stopped (scene);
+					return stopped.Length >= 20 || stopped.Any (b => b.countdownBlock);
+				}, 6000);
 				IceBlock[] blocks = Game.Stopped (scene);
 				foreach (IceBlock block in blocks)
 					block.SetCrystalType (CrystalType.Green);
