@@ -395,10 +395,9 @@ namespace VelbeNix
 		/// <param name="col">Col.</param>
 		private CountdownText GetCountdownBlock (int row, int col)
 		{
-			// Countdowns were filled column-major, with gridRows entries per column, but this
-			// multiplies by gridColumns. Callers pass GridLocation.X as row and GridLocation.Y as
-			// col, so this index differs from the constructor's c * gridRows + r layout.
-			return countdown [col * gridColumns + row];
+			// Callers pass GridLocation.X as row and GridLocation.Y as col, so this matches the
+			// constructor's c * gridRows + r layout.
+			return countdown [row * gridRows + col];
 		}
 
 		/// <summary>

@@ -78,8 +78,7 @@ namespace VelbeNix
                 AudioCache.PlayBgm (AudioCache.BgmFiles [1]);	// Play game over music
             }
             gameOverDialog.OpenDialog (success);
-            // Passes false, so the unlucky text plays even on a success.
-            base.OnGameOver (false);
+            base.OnGameOver (success);
         }
 
         public override void Reset ()

@@ -45,7 +45,7 @@ namespace VelbeNix
             // field is reset here whether the tile is new or reused.
             tile.Quad.S = _size;
             tile.CenterSprite();
-            tile.Rotation = new Vector2(0.0f);
+            tile.Rotation = new Vector2(1.0f, 0.0f);
             tile.TileIndex1D = 0;
             tile.Visible = true;
 

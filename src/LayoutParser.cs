@@ -75,8 +75,8 @@ namespace VelbeNix
                         {  
                             // Digit j-1 of the row goes to column j-1, so each column gains one
                             // cell per row and ends with nine. A row value with fewer than six
-                            // digits makes this index run past the array and throw.
-                            colArray[j-1].Add(PuzzleDataToCrystalType(digitsArray[j - 1]));  
+                            // digits lost its leading zeros, which are empty (None) cells.
+                            colArray[j-1].Add(PuzzleDataToCrystalType(j + digitsArray.Length > 6 ? digitsArray[j + digitsArray.Length - 7] : 0));  
                         }  
                     }  
                     break;  

@@ -188,6 +188,7 @@ namespace VelbeNix
 			ScoreHandler.UpdateSessionTime(gameTime);
 			Game.HUD.OnMovesChanged(ScoreHandler.MovesUsed);
 			
+			blocksLeft = (gridRows * gridColumns) - ScoreHandler.BlocksDestroyed;
 			OnDropBlockIntensityCheck();
 		}
 		

@@ -229,13 +229,12 @@ namespace VelbeNix
         }
         
         /// <summary>
-        /// The flat index is split column by column using the tile count in Y. With NumTiles.Y = 4,
-        /// n = 6 gives (1, 2). GetTileIndex2D below uses the row-major order instead, so the two
-        /// functions only round-trip on grids where the two layouts agree.
+        /// The flat index is split row by row using the tile count in X, the engine's tile order.
+        /// With NumTiles.X = 4, n = 6 gives (2, 1); GetTileIndex2D below turns it back into n.
         /// </summary>
         public static void SetTile(SpriteTile sprite,int n){
-            int mNumTilesY = sprite.TextureInfo.NumTiles.Y;
-            sprite.TileIndex2D = new Vector2i( n / mNumTilesY, n % mNumTilesY );
+            int mNumTilesX = sprite.TextureInfo.NumTiles.X;
+            sprite.TileIndex2D = new Vector2i( n % mNumTilesX, n / mNumTilesX );
                       
         }
         

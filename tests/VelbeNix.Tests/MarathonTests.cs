@@ -108,10 +108,15 @@ namespace VelbeNix.Tests
 				UserDefault.SetIntegerForKey (record, 0);
 			UserDefault.SetFloatForKey (UserDefault.MARATHON_HIGH_TIME, 0);
 			GameScene scene = game.Play (GameType.Marathon);
-			Colour (scene, CrystalType.Yellow, 0, 1, 2, 3);
-			game.Run (Game.Tap (scene.GridLayer.iceBlocks [0, 0]));
+			foreach (IceBlock block in new[] { scene.GridLayer.iceBlocks [0, 4], scene.GridLayer.iceBlocks [1, 4], scene.GridLayer.iceBlocks [0, 5], scene.GridLayer.iceBlocks [1, 5] })
+				block.SetCrystalType (CrystalType.Yellow);
+			game.Run (Game.Tap (scene.GridLayer.iceBlocks [0, 5]));
 			game.RunUntil (() => scene.GridLayer.iceBlocks.Cast<IceBlock> ().Any (b => b.countdownBlock), 12000);
+			// The countdown ticks with the sound of its block's row.
+			string tick = "tick" + (scene.GridLayer.iceBlocks.Cast<IceBlock> ().First (b => b.countdownBlock).GridLocation.Y + 1) + ".wav";
+			AudioCache.SetEffectVolume (tick, 0);
 			Assert.Contains ("Label \"9\"", game.Run ("wait 90\nscreen"));
+			Assert.True (AudioCache.GetEffectVolume (tick) > 0);
 
 			string dialog = game.UntilGameOver (scene, 12000);
 			Assert.Contains ("game_over_text.png", dialog);

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Xunit;
@@ -32,6 +34,8 @@ namespace VelbeNix.Tests
 			Assert.Equal (CrystalType.Blue, grid [3, 5].crystalType);
 			Assert.Equal (CrystalType.Yellow, grid [4, 3].crystalType);
 			Assert.Equal (CrystalType.Green, grid [8, 0].crystalType);
+			// The crystal's entry animation ends on its last tile, in the engine's row-major tile order.
+			Assert.Equal (((int)CrystalType.Red + 1) * IceBlock.ANIM_CRYS_FRAMES + IceBlock.ANIM_CRYS_OFFSET - 1, grid [0, 0].sprite.TileIndex1D);
 			Assert.Equal (54, grid.Cast<IceBlock> ().Count (b => b.State == BlockState.Stopped));
 			string hud = game.Run ("screen");
 			Assert.Contains ("Label \"4\" at (55,655)", hud);
@@ -55,6 +59,23 @@ namespace VelbeNix.Tests
 			string overview = game.Run ("tap 300 232\nwait 5\nscreen");
 			Assert.Contains ("\"You successfully solved this Puzzle\"", overview);
 			Assert.Contains ("\"on your first attempt!\"", overview);
+		}
+
+		[Fact]
+		public void ARowWhoseLeadingCellsAreEmptyLoadsThemAsNone ()
+		{
+			string folder = Directory.CreateTempSubdirectory ("levels").FullName + "/";
+			File.WriteAllText (folder + "levels.xml", "<levels><puzzle n=\"1\" row1=\"002345\"" + string.Concat (Enumerable.Range (2, 8).Select (k => " row" + k + "=\"111111\"")) + "/></levels>");
+			string textures = TextureCache.FILE_PATH;
+			TextureCache.FILE_PATH = folder;
+			List<CrystalType>[] columns;
+			try {
+				columns = LayoutParser.ParsePuzzleLevel (1, "levels.xml");
+			} finally {
+				TextureCache.FILE_PATH = textures;
+			}
+			Assert.Equal (new[] { CrystalType.None, CrystalType.None, CrystalType.Blue, CrystalType.Purple, CrystalType.Green, CrystalType.Yellow }, columns.Select (column => column [0]));
+			Assert.All (columns, column => Assert.Equal (9, column.Count));
 		}
 
 		[Fact]

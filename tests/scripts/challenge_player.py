@@ -31,7 +31,7 @@ def read(lines):
         m = re.match(r"\s+SpriteTile game_atlas_objects.png\S* tile \((\d+),(\d+)\) at \((-?\d+),(-?\d+)\)", line)
         if not m:
             continue
-        n, x, y = int(m[1]) * 9 + int(m[2]), int(m[3]), int(m[4])
+        n, x, y = int(m[2]) * 19 + int(m[1]), int(m[3]), int(m[4])
         if (x, y) == (1140, 455):
             held = n // 7 + 1 if n < 35 else n - 114 if 115 <= n <= 119 else held
             continue
