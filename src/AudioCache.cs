@@ -518,11 +518,13 @@ namespace VelbeNix
 					// Next(0, 3) returns 0 to 2, so only the first three voice files are used.
 					int soundTrack = CIConfig.RANDOM.Next(0,3);
 					// Voice lines are set to full volume each time, apart from sfxVolume.
+					AudioCache.LoadEffect(MVOFiles[soundTrack]);
 					AudioCache.SetEffectVolume(MVOFiles[soundTrack], 1f);
 					PlayEffect (MVOFiles [soundTrack]);
 				} 
 				else if (femaleVoiceOver) {
 					int soundTrack = CIConfig.RANDOM.Next(0,3);
+					AudioCache.LoadEffect(FVOFiles[soundTrack]);
 					AudioCache.SetEffectVolume(FVOFiles[soundTrack], 1f);
 					PlayEffect (FVOFiles [soundTrack]);
 				}

@@ -78,6 +78,7 @@ namespace VelbeNix
 				{
 					UserDefault.SetIntegerForKey(UserDefault.MARATHON_HIGH_LEVEL, highScore);
 					UserDefault.Flush();
+					maxLevel = highScore;
 				}
 
 				if (Game.ScoreHandler.LargestCluster > maxCluster)

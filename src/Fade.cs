@@ -18,6 +18,7 @@ namespace VelbeNix
 		private float time;
 		private float duration;
 		private float speed = 1;
+		private float start;
 		private float finish;
 		private bool reverse;
 		private bool manual;
@@ -34,24 +35,23 @@ namespace VelbeNix
 		public Fade(float duration, bool reverse, float start, float finish)
 		{
 			speed = duration / 100;
+			this.duration = duration;
 			
 			this.reverse = reverse;
+			this.start = start;
 			this.finish = finish;
 			
 			manual = true;
-			
-			// This constructor reads Target, so the action must already have a target when this
-			// runs.
-			if(Target.GetType() == typeof(BgmHolder))
-				AudioCache.SetFadeVolume(start);
 		}
 		
 		public override void Run ()
 		{
 			base.Run ();
 			
-			// Run only clears the step timer. Elapsed time is never reset, so a music fade that is
-			// run again starts with the time already used.
+			// A music fade built with a start volume begins there; the target is known only now.
+			if(manual && Target.GetType() == typeof(BgmHolder))
+				AudioCache.SetFadeVolume(start);
+			// Clears the step timer and the elapsed time, so a fade run again takes its full time.
 			Reset();
 		}
 
@@ -212,6 +212,7 @@ namespace VelbeNix
 		public void Reset()
 		{
 			timer = 0;
+			time = 0;
 		}
 	}
 	

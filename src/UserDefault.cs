@@ -270,8 +270,9 @@ namespace VelbeNix
 	 	*/
 		public static void GetMarathonLocalScores()
 		{
-			// Appends all ten stored ranks to MarathonLocalScores. An empty slot gives score 0,
+			// Refills MarathonLocalScores with the ten stored ranks. An empty slot gives score 0,
 			// level 0 and an empty name.
+			MarathonLocalScores.Clear();
 			for (int i = 1; i <= 10; i++)
 			{
 				int s = GetIntegerForKey(MARATHON_LOCAL_SCORES + (i * 4) - 4);
@@ -568,7 +569,9 @@ namespace VelbeNix
 			int offset_bytes = GetLocalStringOffset(rank);
 			int users_bytes = GetLocalByteOffset(rank);
 			// Stores val.Length, a character count, which GetStringForKey doubles back into bytes.
-			// The encoded name has to fit the 32-byte slot.
+			// The encoded name is cut to the 32-byte slot, 16 characters.
+			if (val.Length > 16)
+				val = val.Substring(0, 16);
 			int bytecount = val.Length;
 			
 			byte[] bytes = Encoding.Unicode.GetBytes(val);
@@ -848,6 +851,7 @@ namespace VelbeNix
 				}
 			}
 			
+			Flush();
 			//Delete the XML
 			File.Delete(FILELOCATION);
 			
