@@ -92,7 +92,7 @@ namespace VelbeNix
 			// subTitleFont.
 			if (credit == "LEAD ENGINEERS" | credit == "ENGINEERS" | credit == "ART" | credit == "QA" | credit == "PRODUCTION") {
 				this.credit.Font = subTitleFont;
-				this.credit.TextColor = new UIColor (0f, 5f, 255f, 1.0f);
+				this.credit.TextColor = new UIColor (0f, 5f / 255f, 255f / 255f, 1.0f);
 			} 
 
 		}

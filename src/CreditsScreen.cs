@@ -132,9 +132,6 @@ namespace VelbeNix
 		public override void Update(float dt)
 		{
 			base.Update(dt);
-			// UISystem.Update runs twice per frame here, once with a fresh touch read and once
-			// with the stored touches.
-			UISystem.Update(Touch.GetData(0));
 			var touches = Touch.GetData(0);
 			UISystem.Update(touches);
 			CheckBackTouch();

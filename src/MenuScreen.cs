@@ -221,7 +221,8 @@ namespace VelbeNix
 			// The touch position is read in the current scene's camera space so it can be tested
 			// against the sprites' world bounds.
 			Vector2 touchPos = Director.Instance.CurrentScene.Camera.GetTouchPos (0, false);
-			if (Input2.Touch00.Press)
+			// Once a block has exploded, the hidden blocks take no more presses.
+			if (Input2.Touch00.Press && sceneButton == ButtonType.None)
 			{
 				if (sprite_Leaderboard.IsWorldPointInsideContentLocalBounds (touchPos))
 				{

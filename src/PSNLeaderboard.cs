@@ -80,6 +80,8 @@ namespace VelbeNix
 		private static	NetworkResponseData		m_friendData	= null;
 		private static	NetworkRequest 			m_request		= null;
 		private			System.Timers.Timer		timer			= new System.Timers.Timer();
+		private			ElapsedEventHandler		timeout;
+		private volatile bool					timedOut;
 		/// <summary>
 		/// Width and height are swapped on purpose because the UI runs in portrait orientation.
 		/// </summary>
@@ -252,7 +254,7 @@ namespace VelbeNix
 		/// </summary>
 		private void PollOnlineState(float dt)
 		{
-			if (!detectingOnline)
+			if (!bw.IsBusy)
 			{
 				bw.RunWorkerAsync();
 			}
@@ -461,6 +463,11 @@ namespace VelbeNix
 		public override void Update (float dt)
 		{
 			base.Update(dt);
+			if (timedOut)
+			{
+				timedOut = false;
+				timeout(null, null);
+			}
 			// update the UI System - as long as the dialog chooser isnt up
 			if (sprite_dialogbackground.Visible	== false)
 			{
@@ -914,8 +921,10 @@ namespace VelbeNix
 				timer.Interval = countdown*1000;
 				timer.Enabled = true;
 				timer.AutoReset = true;
-				// System.Timers raises Elapsed on a thread-pool thread, not the game loop thread.
-				timer.Elapsed += delegate(object sender_t, ElapsedEventArgs e_t)
+				// System.Timers raises Elapsed on a thread-pool thread, not the game loop thread, so
+				// it only marks the timeout and Update runs the handler on the game loop.
+				timer.Elapsed += delegate(object sender_t, ElapsedEventArgs e_t) { timedOut = true; };
+				timeout = delegate(object sender_t, ElapsedEventArgs e_t)
 				{
 					// A timeout during the score fetch offers retry (two buttons). A timeout
 					// during login can only fall back to local scores.

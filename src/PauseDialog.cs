@@ -317,6 +317,7 @@ namespace VelbeNix
 			else if( (sprite_SoundSlider.Position.Y + sliderBottom) < soundBarBottom)
 			{
 				AudioCache.SetBackGroundVolume(0);
+				bgmOldVolume = 0;
 				// The 0.01 offset leaves the knob strictly inside the bar, so the next frame takes
 				// the in-range branch.
 				sprite_SoundSlider.Position = new Vector2(sliderXPos, soundBarBottom - sliderBottom + .01f);
@@ -373,6 +374,7 @@ namespace VelbeNix
 			else if( (sprite_SoundFXSlider.Position.Y + sliderBottom) < soundBarBottom)
 			{
 				AudioCache.SetEffectVolume(0);
+				sfxOldVolume = 0;
 				
 				// The effects knob is offset by 1 unit from the end, unlike the 0.01 used for
 				// music.

@@ -445,7 +445,7 @@ namespace VelbeNix
 					label_Result2.Text = "in " + numAttempts + " attempts!";
 				}
 			}
-			else if (blocksRemaining > 1)
+			else if (blocksRemaining != 1)
 			{
 				if(numAttempts == 1)
 				{
@@ -507,6 +507,8 @@ namespace VelbeNix
 
 			pagePanel.Dispose();
 			contentPanel.Dispose();
+			label_Result1.FontMap.Dispose();
+			label_Result2.FontMap.Dispose();
 
 			base.OnExit ();
 			RemoveAllChildren (true);

@@ -336,8 +336,8 @@ namespace VelbeNix
 
             bw.DoWork += (bw_sender, bw_e) =>
             {
-                // With no network the stored tokens are cleared and an error is shown. Result
-                // stays null, so the completed handler returns early.
+                // With no network the stored tokens are cleared and an error is shown, both on the
+                // dispatcher. Result stays null, so the completed handler returns early.
                 if (Web.CheckNetworkConnection())
                 {
                     requestToken = myTwitterService.GetRequestToken();
@@ -345,10 +345,13 @@ namespace VelbeNix
                 }
                 else
                 {
-                    this.Twitter_Settings.Delete();
-                    this.Twitter_Settings.Model.AccessToken = null;
-                    this.Twitter_Settings.Model.RequestToken = null;
-                    Form_ShowGenericError("Login Failed", "Network Unavailable");
+                    Twitter_Dispatcher.BeginInvoke(() =>
+                    {
+                        this.Twitter_Settings.Delete();
+                        this.Twitter_Settings.Model.AccessToken = null;
+                        this.Twitter_Settings.Model.RequestToken = null;
+                        Form_ShowGenericError("Login Failed", "Network Unavailable");
+                    });
                 }
             };
 
@@ -357,10 +360,14 @@ namespace VelbeNix
                 Twitter_Dispatcher.BeginInvoke(() =>
                 {
 
-                    // Any error, cancellation or non-token result stops here and leaves the
-                    // loading dialog on screen.
+                    // Any error, cancellation or non-token result stops here; an error replaces the
+                    // loading dialog with a failed login.
                     if (bw_e.Error != null || bw_e.Cancelled || bw_e.Result is OAuthRequestToken == false)
+                    {
+                        if (bw_e.Error != null)
+                            Form_ShowGenericError("Login Failed", "");
                         return;
+                    }
 
                     requestToken = bw_e.Result as OAuthRequestToken;
 
@@ -643,6 +650,7 @@ namespace VelbeNix
             {
 
                 AudioCache.SetBackGroundVolume(0f);
+                this.bgmOldVolume = 0;
                 // The 0.01 nudge puts the slider just inside the bar, so the next frame sees it as
                 // in range instead of clamping again.
                 this.sprite_BgmSlider.Position = new Vector2(sliderXPos, soundBarBottom - sliderBottom + 0.01f);
@@ -665,6 +673,7 @@ namespace VelbeNix
             else if (sprite_SfxSlider.Position.Y + sliderBottom < soundBarBottom)
             {
                 AudioCache.SetEffectVolume(0f);
+                this.sfxOldVolume = 0;
                 // Same clamping as the music slider, but nudged by a full unit. Bar bounds are
                 // shared because both bars use the same sprite and Y position.
                 this.sprite_SfxSlider.Position = new Vector2(sliderFX_XPos, soundBarBottom - sliderBottom + 1); ;
@@ -843,10 +852,10 @@ namespace VelbeNix
             this.ui_TextBox.Dispose();
             this._uiScene.RootWidget.Dispose();
 
-            // These are the last values accepted by SetBGMVolume and SetSFXVolume. Small values
-            // have already been snapped to 0 there.
-            UserDefault.SetFloatForKey(UserDefault.BGM_VOLUME, this.bgmVolume);
-            UserDefault.SetFloatForKey(UserDefault.SFX_VOLUME, this.sfxVolume);
+            // These are the last values accepted by SetBGMVolume and SetSFXVolume, or 0 from a
+            // slider pushed past the bottom. Small values have already been snapped to 0 there.
+            UserDefault.SetFloatForKey(UserDefault.BGM_VOLUME, this.bgmOldVolume);
+            UserDefault.SetFloatForKey(UserDefault.SFX_VOLUME, this.sfxOldVolume);
             UserDefault.Flush();
             base.OnExit();
         }

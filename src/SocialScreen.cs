@@ -136,7 +136,7 @@ namespace VelbeNix
 								// that row is shaded.
 								if(rankNo % 2 == 0)
 								{
-										label_Rank.BackgroundColor = new UIColor(196.0f, 190.0f, 193.0f, 0.15f);
+										label_Rank.BackgroundColor = new UIColor(196.0f / 255.0f, 190.0f / 255.0f, 193.0f / 255.0f, 0.15f);
 								}
 								else
 								{
@@ -147,7 +147,7 @@ namespace VelbeNix
 								// always gets this color whatever its rank.
 								if(userName)
 								{
-										label_Rank.BackgroundColor = new UIColor(16.0f, 130.0f, 255.0f, 0.5f);
+										label_Rank.BackgroundColor = new UIColor(16.0f / 255.0f, 130.0f / 255.0f, 255.0f / 255.0f, 0.5f);
 										userName = false;
 								}
 								

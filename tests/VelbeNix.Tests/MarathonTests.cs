@@ -187,6 +187,12 @@ namespace VelbeNix.Tests
 			Assert.Equal (GameState.Running, scene.State);
 			Assert.True (scene.GridLayer.gameTime < 1);
 
+			// The music knob dragged past the bottom of its bar mutes, and the mute is saved.
+			game.Run ("tap 50 740\nwait 90\ndown 630 450\nmove 630 100\nup 630 100\nwait 2\ntap 953 643\nwait 90");
+			Assert.Equal (0f, UserDefault.GetFloatForKey (UserDefault.BGM_VOLUME));
+			UserDefault.SetFloatForKey (UserDefault.BGM_VOLUME, 0.5f);
+			AudioCache.SetBackGroundVolume (0.5f);
+
 			game.Run ("tap 50 740\nwait 90\ntap 953 247\nwait 5");
 			game.WaitFor ("scene MenuScreen", 600);
 		}

@@ -34,6 +34,9 @@ namespace VelbeNix.Tests
 			Assert.Single (Game.Lines (overview, "difficulty_bar_white.png"));
 
 			Assert.Empty (Game.Lines (game.Run ("tap 1150 450\nwait 5\nscreen"), "dialog_background-menu.png"));
+			// Cleared over the target: no blocks left.
+			UserDefault.UpdatePuzzleStats (4, PuzzleCache.GetPuzzleLevelTarget (4) + 2, 0, 30f);
+			Assert.Contains ("\"You got down to 0 blocks\"", game.Run ("tap 516 232\nwait 5\nscreen\ntap 1150 450\nwait 5"));
 
 			string play = game.Run ("tap 300 232\nwait 5\ntap 965 735\nwait 5\nscreen");
 			Assert.Contains ("scene TransitionSolidFade -> LoadingScreen", play);
