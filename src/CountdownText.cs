@@ -54,13 +54,13 @@ namespace VelbeNix
 
 		private IceBlock targetBlock;
 		/// <summary>
-		/// The time argument only sets the starting text width; the displayed count comes from
-		/// loopTime, which StopCountdown resets to 10.
+		/// The count runs from the time argument, which also sets the starting text width.
 		/// </summary>
 		public void StartCountdown (IceBlock targetBlock, int time)
 		{
 			this.targetBlock = targetBlock;
 			timer = time;
+			loopTime = time;
 			previousTimeDigits = GetIntegerLength (time);
 			UpdatePosition ();
 			label_Countdown.Visible = true;
@@ -80,6 +80,7 @@ namespace VelbeNix
 			label_Countdown.Visible = false;
 			timer = 10;
 			loopTime = 10;
+			vol = 0;
 			targetBlock=null;
 		}
 
@@ -119,8 +120,7 @@ namespace VelbeNix
 			// Ceiling shows 10 for the whole first second: loopTime 9.4 gives 10, 8.9 gives 9.
 			timer = (int)Math.Ceiling (loopTime);
 			if (priorTime != timer) {
-				// Volume grows by 0.1 per tick and is never reset, so it keeps rising across
-				// countdowns.
+				// Volume grows by 0.1 per tick; StopCountdown sets it back to quiet.
 				vol = vol + .1f;
 				AudioCache.PlayEffect ("tick"+colNum+".wav");
 				AudioCache.SetEffectVolume ("tick"+colNum+".wav", vol);

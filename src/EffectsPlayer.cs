@@ -77,8 +77,8 @@ namespace VelbeNix
 			steamSequence.Add(anim_Steam);
 			steamSequence.Add(new CallFunc(delegate
 			{
-				base.Position = POS_OFFSCREEN;
-				Visible = false;
+				sprite_Steam.Position = POS_OFFSCREEN;
+				sprite_Steam.Visible = false;
 			}));
 
 			explosionBlendList.AddChild(sprite_Steam);

@@ -50,6 +50,7 @@ namespace VelbeNix
                 SpriteTile testAsplode3 = TextureCache.SpriteFromFile("game_atlas_explosion.png");
                 testAsplode3.Quad.S = new Vector2(320.0f);
                 testAsplode3.CenterSprite();
+                testAsplode3.Position = blockPos[i];
                 testAsplode3.BlendMode = blend;
                 testAsplode3.Rotate(ranAngle);
                 topLayer.AddChild(testAsplode3);

@@ -45,10 +45,10 @@ namespace VelbeNix
 				{
 					if (sprite.Color.A > 0.0f)
 					{
-						if (timer >= speed)
+						while (timer >= speed)
 						{
 							sprite.Color.A -= 0.01f;
-							timer = 0f;
+							timer -= speed;
 						}
 					}
 					else Stop();

@@ -103,6 +103,7 @@ namespace VelbeNix
 			UpdateLabelLeft(leftDefault);
 			UpdateLabelRight(rightDefault);
 			UnscheduleAll();
+			scoreScheduled = false;
 			
 			displayScore = 0f;
 			actualScore = 0;

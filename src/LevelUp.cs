@@ -51,6 +51,9 @@ namespace VelbeNix
             // do nothing.
             int len = GetIntegerLength(level);  
   
+            // Drop a reverse still queued by the last level up.
+            StopAllActions();
+
             // Clean up sprites from the last level up  
             if(sprite_LevelUp1 != null)  
             {  
@@ -142,11 +145,10 @@ namespace VelbeNix
             // middle of the screen.
             base1 = tempBound1.Size.Y + tempBound2.Size.Y;  
   
-            // Uses the full width rather than half, unlike the one-digit case, so both the start
-            // and the return target differ from the single-digit layout.
-            sprite_LevelUp.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
-            sprite_LevelUp1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 - base1 / 2);  
-            sprite_LevelUp2.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 + base1 / 2);  
+            // Starts where the one-digit case does, which is also where the return ends.
+            sprite_LevelUp.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
+            sprite_LevelUp1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 - base1 / 2);  
+            sprite_LevelUp2.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 + base1 / 2);  
   
             runOnce = false;  
             twoDigits = true;  

@@ -90,8 +90,8 @@ namespace VelbeNix
 		}
 
 		/// <summary>
-		/// Ignored while a previous effect is still running. Unknown words set no assets and, with
-		/// playSmoke true, build layers from a stale or null texture path.
+		/// Ignored while a previous effect is still running. Words with no image (Awesome and
+		/// unknown values) set no assets and show no mist.
 		/// </summary>
 		public void PlayRewardText(RewardWord word, bool playSmoke)
 		{
@@ -204,6 +204,7 @@ namespace VelbeNix
 					rewardAsset = TextureCache.FILE_PATH+"reward_brilliant.png";
 					break;
 				default:
+					playSmoke = false;
 					break;
 			}
 

@@ -119,9 +119,9 @@ namespace VelbeNix
             }
             else
             {
-                // Only the first fill is clamped to full here. The second keeps its last partial
-                // scale.
+                // Both fills are clamped to full here.
                 sprite_ScoreBar.Scale =  new Vector2(1.0f, barWidth);
+                sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
             }
             
         }
@@ -210,9 +210,9 @@ namespace VelbeNix
             sprite_StarOne_Hit.Visible = true;
             sprite_StarTwo_Hit.Visible = true;
             sprite_StarThree_Hit.Visible = true;
-            // Equals barWidth, a full bar. Only the first fill is set here, so the second shows
-            // its previous scale until the first tick.
+            // Equals barWidth, a full bar, for both fills.
             sprite_ScoreBar.Scale =  new Vector2(1.0f, (barWidth/(levelDuration))* levelDuration);
+            sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
             // Ticks every 1 second. Unscheduling happens when the timer reaches zero.
             Scheduler.Instance.Schedule(this, this.UpdateScoreBarChallengeSix, 1.0f, false, 0);
         }
@@ -228,9 +228,9 @@ namespace VelbeNix
         
         public void UpdateScoreBarChallengeSix(float dt)
         {
-            // Ceiling makes every tick subtract at least 1, even if dt is slightly under a second.
-            // For example, a dt of 1.02 subtracts 2.
-            challenge6_Timer -= (Int32)Math.Ceiling(dt);
+            // Rounding takes the whole seconds that passed, so timing jitter still subtracts 1.
+            // For example, a dt of 0.98 or 1.02 subtracts 1.
+            challenge6_Timer -= (Int32)Math.Round(dt);
             if(challenge6_TimeBonus > 0)
             {
                 challenge6_Timer +=  challenge6_TimeBonus;

@@ -72,10 +72,8 @@ namespace VelbeNix
         }
 
         public void setDuration(float duration){
-            // This divides by the span (endTile - startTile), not by the frame count, so the
-            // timing differs from the constructor's. It also divides by zero when there is a
-            // single frame.
-            frameDuration = duration / (endTile - startTile);
+            // Divides by the frame count, as the constructor does.
+            frameDuration = duration / (endTile - startTile + 1);
         }
 
         public void Reset()

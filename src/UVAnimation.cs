@@ -85,9 +85,9 @@ namespace VelbeNix
                 counter -= frame_time;
                 frame ++;
 
-                // Frame numbers are 1-based, so frame == Length means the last frame has already
-                // been shown.
-                if (frame == frames.Length){
+                // Frame numbers are 1-based, so frame > Length means the last frame has had its
+                // time.
+                if (frame > frames.Length){
 
                     runCount -= 1;
 
@@ -95,8 +95,9 @@ namespace VelbeNix
                     // stops after a single pass.
                     if(!looping && runCount <= 0){
                         Stop();
+                        frame = frames.Length;
                         if(restoreFrame)
-                            attached_sprite.UV = frames[0];
+                            frame = 1;
                     }else{
                         // Starting the next loop restarts the delay and hides the sprite for the
                         // delay's duration.
@@ -107,8 +108,7 @@ namespace VelbeNix
                         frame = 1;
                     }
                 }
-                // This runs even right after Stop, so the last frame is what is displayed rather
-                // than the restored frame 0.
+                // Right after Stop this shows the last frame, or frame 0 when it is restored.
                 attached_sprite.UV = frames[frame-1];
                 attached_sprite.Quad.S = attached_sprite.UV.S * attached_sprite.TextureInfo.TextureSizef * scale;
                 attached_sprite.CenterSprite(pivot);

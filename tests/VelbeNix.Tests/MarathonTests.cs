@@ -30,6 +30,8 @@ namespace VelbeNix.Tests
 			CrystalType dealt = scene.carouselLayer.draggableCrystal._crystalType;
 			game.Run ("down 1160 455\nmove 1000 300\nup " + (int)target.Position.X + " " + (int)target.Position.Y + "\nwait 30");
 			Assert.Equal (dealt, target.crystalType);
+			// The drop's steam puff is gone once it has played.
+			Assert.DoesNotContain ("game_atlas_explosion.png", game.Run ("wait 30\nscreen"));
 
 			CrystalType other = dealt == CrystalType.Red ? CrystalType.Blue : CrystalType.Red;
 			Colour (scene, other, 3, 4, 5);
@@ -183,9 +185,16 @@ namespace VelbeNix.Tests
 			game.Run ("wait 30");
 			Assert.True (scene.GridLayer.gameTime > time);
 
+			// Retry while the score still rolls up: the next game's score rolls too.
+			Colour (scene, CrystalType.Red, 0, 1, 2);
+			game.Run (Game.Tap (scene.GridLayer.iceBlocks [0, 1]) + "\nwait 10");
 			game.Run ("tap 50 740\nwait 90\ntap 953 450\nwait 30");
 			Assert.Equal (GameState.Running, scene.State);
 			Assert.True (scene.GridLayer.gameTime < 1);
+			game.Run ("wait 300");
+			Colour (scene, CrystalType.Red, 0, 1, 2);
+			game.Run (Game.Tap (scene.GridLayer.iceBlocks [0, 1]));
+			Assert.Contains ("Label \"" + scene.ScoreHandler.Score + "\" at (55,", game.Run ("wait 240\nscreen"));
 
 			// The music knob dragged past the bottom of its bar mutes, and the mute is saved.
 			game.Run ("tap 50 740\nwait 90\ndown 630 450\nmove 630 100\nup 630 100\nwait 2\ntap 953 643\nwait 90");
