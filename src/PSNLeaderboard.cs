@@ -93,7 +93,6 @@ namespace VelbeNix
 		private 	bool		showRank;
 		private 	bool 		recievingData;
 		private	 	DateTime 	m_timer 		= DateTime.MinValue;
-		private 	bool 		detectingOnline;
 		private 	bool		stateChanged;
 		private 	bool		online;
 		private 	bool 		gettingScores;
@@ -273,10 +272,6 @@ namespace VelbeNix
             (
                     delegate(object bw_sender, DoWorkEventArgs bw_e)
                     {
-						
-                        // This flag is set inside DoWork, so it becomes true only once the worker
-                        // has started.
-                        detectingOnline = true;
 						online = Web.CheckNetworkConnection();
                     }
             );
@@ -285,7 +280,6 @@ namespace VelbeNix
             (
                     delegate(object bw_sender, RunWorkerCompletedEventArgs bw_e)
                     {
-						detectingOnline = false;
                         // An error or cancellation counts as offline, so retry stays disabled.
                         if ((bw_e.Error != null) || (bw_e.Cancelled == true))
                         {
@@ -960,7 +954,6 @@ namespace VelbeNix
 		/// </summary>
 		private void GetScores()
 		{
-			detectingOnline = false;
 			// scoreboardKeys are hard coded for this rather than retrieving the Group from trophies
 			if(retrievalState == RetrievalState.GetMarathon)
 			{
