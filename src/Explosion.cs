@@ -75,7 +75,7 @@ namespace VelbeNix
                     testAsplode3.RunAction(action);
                 }
                 else
-                    testAsplode3.RunAction(new TileAnimation(testAsplode2, 0, 16, 0.5f, false));
+                    testAsplode3.RunAction(new TileAnimation(testAsplode3, 0, 16, 0.5f, false));
                 
                 testAsplode1.RunAction(new TileAnimation(testAsplode1, 0, 16, 0.5f, false));
                 testAsplode2.RunAction(new TileAnimation(testAsplode2, 0, 16, 0.5f, false));
