@@ -21,16 +21,4 @@ namespace VelbeNix
         Goo = Yellow,
         Multi = Vortex
     }
-
-    /// <summary>
-    /// Block lifecycle; Inactive is the default value zero.
-    /// </summary>
-    public enum BlockState
-    {
-        Inactive,
-        Falling,
-        Exploding,
-        Melting,
-        Stopped,
-    }
 }

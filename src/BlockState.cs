@@ -1,0 +1,14 @@
+namespace VelbeNix
+{
+    /// <summary>
+    /// Block lifecycle; Inactive is the default value zero.
+    /// </summary>
+    public enum BlockState
+    {
+        Inactive,
+        Falling,
+        Exploding,
+        Melting,
+        Stopped,
+    }
+}
