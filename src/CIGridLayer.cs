@@ -263,13 +263,13 @@ namespace VelbeNix
 		/// Gets the gird size.
 		/// </summary>
 		/// <value>The gird size.</value>
-		public readonly Sce.PlayStation.Core.Vector2 gridSize = new Sce.PlayStation.Core.Vector2(1011.875f, 673.75f);
+		public readonly Vector2 gridSize = new Vector2(1011.875f, 673.75f);
 
 		/// <summary>
 		/// Gets the gird offset.
 		/// </summary>
 		/// <value>The gird offset.</value>
-		public readonly Sce.PlayStation.Core.Vector2 gridOffset = new Sce.PlayStation.Core.Vector2(135f, 112f);
+		public readonly Vector2 gridOffset = new Vector2(135f, 112f);
 
 		/// <summary>
 		/// Gets the number of grid rows.
@@ -988,10 +988,9 @@ namespace VelbeNix
 		/// <returns>The random row that is not full.</returns>
 		protected int GetRandomNotFullRow() {
 			int randomRow = -1;
-			// The row is picked with a hardcoded % 6 rather than gridRows. This loops forever if
-			// every row is full, so callers check AllCellsFull first.
+			// This loops forever if every row is full, so callers check AllCellsFull first.
 			while (randomRow == -1 || IsRowFull(randomRow)) {
-				randomRow = CIConfig.RANDOM.Next() % 6;
+				randomRow = CIConfig.RANDOM.Next() % gridRows;
 			}
 			return randomRow;
 		}
@@ -1076,8 +1075,8 @@ namespace VelbeNix
 		protected void DropPowerUp(CrystalType type = CrystalType.None)
 		{
 			if (type == CrystalType.None) {
-				// With no type given, this picks one of the two enum values 6 or 7.
-				type = (CrystalType)(CIConfig.RANDOM.Next (2) + 6);
+				// With no type given, this picks Vortex or Lightning.
+				type = CrystalType.Vortex + CIConfig.RANDOM.Next (2);
 			}
 			AudioCache.PlayEffect ("powerupdrop.wav");
 			DropRandomBlock (type);
@@ -1091,10 +1090,8 @@ namespace VelbeNix
 		{
 			List<IceBlock> singleBlocks = new List<IceBlock>();
 			List<IceBlock> clusterList = GetAllClusters (singleBlocks);
-			int i = -1;
 
 			foreach (IceBlock block in clusterList) {
-				++i;
 				if (block.State == BlockState.Stopped) {
 					block.PlayShimmer ();
 				}

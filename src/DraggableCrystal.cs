@@ -99,7 +99,7 @@ namespace VelbeNix
 		}
 
 		public void PosReset() {
-			Position = new Vector2 (1215f, 455f);
+			Position = CarouselLayer.BURNER_POSITION;
 			heatCounter = 0f;
 			RemoveChild(fireNode, true);
 			isOnFire = false;

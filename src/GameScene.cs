@@ -106,7 +106,7 @@ namespace VelbeNix
         static SpriteUV sprite_DimBG;
         ParticleSystem mist;
 
-        Sce.PlayStation.HighLevel.GameEngine2D.Particles mistNode;
+        Particles mistNode;
 
         #region Scene Setup
 

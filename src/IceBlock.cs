@@ -60,11 +60,11 @@ namespace VelbeNix
 			TileAnimation shimmer = new TileAnimation(137, 9, 0.3f, false);
 			// The shimmer snaps the overlay onto the block, plays, then resets and parks it
 			// offscreen. Parking it is what stops UpdateFalling from dragging the overlay along.
-			shimmerSequence.Add(new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(() => {
+			shimmerSequence.Add(new CallFunc(() => {
 				overlaySprite.Position = sprite.Position;
 			}));
 			shimmerSequence.Add(shimmer);
-			shimmerSequence.Add(new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(() => {
+			shimmerSequence.Add(new CallFunc(() => {
 				shimmer.Reset();
 				overlaySprite.Position = EffectsPlayer.POS_OFFSCREEN;
 			}));
@@ -212,7 +212,7 @@ namespace VelbeNix
 					crystalType = crystal;
 					// crystalType changes at once, but the image only animates. The start frame is
 					// type * 16 + 19, e.g. type 2 starts at 51.
-					sprite.RunAction (new TileAnimation (sprite, (int)crystalType * (int)ANIM_CRYS_FRAMES + (int)ANIM_CRYS_OFFSET, 
+					sprite.RunAction (new TileAnimation (sprite, (int)crystalType * ANIM_CRYS_FRAMES + ANIM_CRYS_OFFSET, 
 					                                     ANIM_CRYS_FRAMES, ANIM_CRYS_TIME, false));
 				}
 				// update the crystal type to a block
@@ -515,7 +515,7 @@ namespace VelbeNix
 		public SpriteTile overlaySprite;
 		public SpriteTile staticSprite;
 		
-		public Sce.PlayStation.HighLevel.GameEngine2D.Sequence shimmerSequence = new Sce.PlayStation.HighLevel.GameEngine2D.Sequence();
+		public Sequence shimmerSequence = new Sequence();
 
 		private BlockState state;
 		public BlockState State

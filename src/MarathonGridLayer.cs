@@ -10,13 +10,9 @@ namespace VelbeNix
 		private int blocksAtLevelStart;
 		private int blocksNeeded;
 		private int levelUpIncrease;
-		
-		private GameScene Game;
 
 		public MarathonGridLayer (GameScene game) : base (game)
 		{
-			Game = game;
-			
 		}
 		
 		public override void OnEnter ()
@@ -109,7 +105,7 @@ namespace VelbeNix
 		{
 			// Ratio of dropped blocks to this level's quota; only one intensity step can happen
 			// per call because of the else-if chain.
-			float percentToEnd = (float)droppedBlockTotal/(float)blocksNeeded;
+			float percentToEnd = (float)droppedBlockTotal/blocksNeeded;
 			
 			if (AudioCache.currentIntensity < 1 && percentToEnd > .4f)
 			{
