@@ -31,7 +31,7 @@ namespace VelbeNix
             // Throws if the file is missing or a puzzle lacks any of the attributes n or
             // row1..row9, since the int casts on a missing attribute fail.
             XDocument doc = XDocument.Load(TextureCache.FILE_PATH + filename);  
-            var Elist = doc.Root.Elements("puzzle").Select(puzzle =>  
+            var puzzles = doc.Root.Elements("puzzle").Select(puzzle =>  
                 new  
                 {  
                     num = (int)puzzle.Attribute("n"),  
@@ -45,11 +45,11 @@ namespace VelbeNix
                     col_8 = (int)puzzle.Attribute("row8"),  
                     col_9 = (int)puzzle.Attribute("row9")  
                 });  
-            foreach (var Ep in Elist)  
+            foreach (var puzzle in puzzles)  
             {  
                 // Only the first puzzle with a matching n is used; the break below skips any later
                 // duplicates.
-                if (Ep.num == levelID)  
+                if (puzzle.num == levelID)  
                 {  
                     // loop through each row of the puzzle data  
                     for (i = 1; i <= 9; i++)   
@@ -58,15 +58,15 @@ namespace VelbeNix
                         {  
                             // Each row value is a decimal number whose digits are the six cells of
                             // that row, left to right.
-                            case 1: digitsArray = ToDigitArray(Ep.col_1); break;  
-                            case 2: digitsArray = ToDigitArray(Ep.col_2); break;  
-                            case 3: digitsArray = ToDigitArray(Ep.col_3); break;  
-                            case 4: digitsArray = ToDigitArray(Ep.col_4); break;  
-                            case 5: digitsArray = ToDigitArray(Ep.col_5); break;  
-                            case 6: digitsArray = ToDigitArray(Ep.col_6); break;  
-                            case 7: digitsArray = ToDigitArray(Ep.col_7); break;  
-                            case 8: digitsArray = ToDigitArray(Ep.col_8); break;  
-                            case 9: digitsArray = ToDigitArray(Ep.col_9); break;  
+                            case 1: digitsArray = ToDigitArray(puzzle.col_1); break;  
+                            case 2: digitsArray = ToDigitArray(puzzle.col_2); break;  
+                            case 3: digitsArray = ToDigitArray(puzzle.col_3); break;  
+                            case 4: digitsArray = ToDigitArray(puzzle.col_4); break;  
+                            case 5: digitsArray = ToDigitArray(puzzle.col_5); break;  
+                            case 6: digitsArray = ToDigitArray(puzzle.col_6); break;  
+                            case 7: digitsArray = ToDigitArray(puzzle.col_7); break;  
+                            case 8: digitsArray = ToDigitArray(puzzle.col_8); break;  
+                            case 9: digitsArray = ToDigitArray(puzzle.col_9); break;  
                         }  
   
                         // Now map the digits to CrystalTypes  

@@ -41,8 +41,8 @@ namespace VelbeNix
 			int taken;
 			int available;
 			int chosen;
-			int chosenColumn;
-			int[] available_columns = new int[9];
+			int chosenIndex;
+			int[] available_clusters = new int[9];
 			int clusterID;
 			bool[] clusters_used = new bool[18];
 			
@@ -188,14 +188,14 @@ namespace VelbeNix
 			
 				if(columnHeight[i] < 9)
 				{
-					available_columns = new int[9];
+					available_clusters = new int[9];
 					available = 0;
 
 					for(j = 0; j < clusterNumber; j++)
 					{
 						if(columnClusterNumber[i,j] > 0 && clusterTotal[j] < clusterMaxTotal[j])
 						{
-							available_columns[available] = j;
+							available_clusters[available] = j;
 							available++;
 						}
 					}
@@ -204,8 +204,8 @@ namespace VelbeNix
 					// still have room.
 					while(columnHeight[i] < 9)
 					{
-						chosenColumn = rand.Next(available);
-						chosen = available_columns[chosenColumn];
+						chosenIndex = rand.Next(available);
+						chosen = available_clusters[chosenIndex];
 						
 						columnClusterNumber[i,chosen]++;
 						clusterTotal[chosen]++;
@@ -216,7 +216,7 @@ namespace VelbeNix
 							// Swap-remove of a full cluster: the last available entry takes its
 							// slot.
 							available--;
-							available_columns[chosenColumn] = available_columns[available];
+							available_clusters[chosenIndex] = available_clusters[available];
 							
 						}
 					}
