@@ -375,7 +375,7 @@ namespace VelbeNix
 			}
 		}
 		
-		public static void LoadRamdonBgm ()
+		public static void LoadRandomBgm ()
 		{
 
 			// Next(1, 9) excludes 9, so this picks tracks 1 to 8.
@@ -396,11 +396,9 @@ namespace VelbeNix
 
 		public static void PlayEffectWithEscalatingPitch (string filename, int multiplier)
 		{
-			int playbackrate = multiplier;
-
 			// Each step raises pitch one semitone, a factor of 2^(1/12); case 5 is five semitones
 			// up, about 1.3348. Other values play at normal rate.
-			switch (playbackrate) {
+			switch (multiplier) {
 			
 			case 0:
 				AudioCache.SetEffectPlayBackSpeed (filename, 1f);
@@ -446,7 +444,7 @@ namespace VelbeNix
 			string key = "";
 			foreach (KeyValuePair<string,int> sound in _backgroundMusic) 
 			{
-				if (sound.Value == currentBgm) { key = sound.Key.ToString (); }
+				if (sound.Value == currentBgm) { key = sound.Key; }
 			}
 			return key;
 		}

@@ -299,7 +299,7 @@ namespace VelbeNix
         {
         }
 
-        public static void LoadRamdonBgm()
+        public static void LoadRandomBgm()
         {
         }
 

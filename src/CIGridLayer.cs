@@ -580,7 +580,7 @@ namespace VelbeNix
 			// The first reset skips the bgm switch. After that, every reset loads and switches to
 			// a new random track.
 			if (firstBgm) {
-				AudioCache.LoadRamdonBgm ();
+				AudioCache.LoadRandomBgm ();
 				AudioCache.SwitchBgm (AudioCache.BgmFiles [0]);
 			}
 			firstBgm = true;

@@ -68,7 +68,7 @@ namespace VelbeNix
 			if (nextscene is GameScene)
 			{
 				// switch out the background music
-				AudioCache.LoadRamdonBgm ();
+				AudioCache.LoadRandomBgm ();
 				AudioCache.PlayBgm (AudioCache.BgmFiles [0]);
 			}
 			else

@@ -13,7 +13,7 @@ namespace VelbeNix
 	/// Posts a finished run from the game-over dialog: a marathon score goes into the local top ten
 	/// under a name the player types, and a result is shared on Twitter with the account signed in
 	/// under Settings. It shows a UI toolkit dialog over the dimmed game-over dialog; GameoverDialog
-	/// pumps the UI system and ignores its own buttons while IsSumbissionInProcess() is true.
+	/// pumps the UI system and ignores its own buttons while IsSubmissionInProcess() is true.
 	/// </summary>
 	public class CITweetAndScore : Node
 	{
@@ -92,7 +92,7 @@ namespace VelbeNix
 			return label;
 		}
 
-		public bool IsSumbissionInProcess ()
+		public bool IsSubmissionInProcess ()
 		{
 			return inProcess;
 		}

@@ -1080,7 +1080,7 @@ namespace VelbeNix
 			
 			// While a share or score submission is running, the dialog's own buttons are ignored.
 			// Only the UI system gets touch input, and the game behind is dimmed.
-			if (submitTweetScore.IsSumbissionInProcess())
+			if (submitTweetScore.IsSubmissionInProcess())
 			{
 				if (!sprite_DimBG.Visible)
 				{

@@ -44,7 +44,7 @@ namespace VelbeNix
 			AudioCache.init ();
 			// The audio cache must be initialised before a track is loaded. Playback then takes
 			// slot 0 of BgmFiles.
-			AudioCache.LoadRamdonBgm ();
+			AudioCache.LoadRandomBgm ();
 			AudioCache.PlayBgm (AudioCache.BgmFiles [0]);
 		}
 	}
