@@ -29,11 +29,11 @@ namespace VelbeNix
             // loaded through this call.
             if (!TextureCache.cachedInfos.ContainsKey(filename)) // not loaded yet
             {
-                // When the loading flag is false, the sheet is cached in the 16-bit Rgba4 format.
+                // When the loading flag is false, the sheet is cached in the 16-bit Rgba4444 format.
                 // When it is true, the sheet is cached in full Rgba.
                 if(!loading)
                 {
-                	TextureCache.PrecacheSprite(filename, PixelFormat.Rgba4);
+                	TextureCache.PrecacheSprite(filename, PixelFormat.Rgba4444);
                 }
                 else
                 {

@@ -10,7 +10,6 @@ namespace Sce.PlayStation.Core.Graphics
 	{
 		Rgba,
 		Rgba4444,
-		Rgba4 = Rgba4444,
 	}
 
 	public enum TextureFilterMode
