@@ -21,7 +21,6 @@ namespace VelbeNix
         {
             lock (m_SyncObject)
             {
-                m_Actions.Contains(action);
                 m_Actions.Remove(action);
             }
         }

@@ -23,8 +23,7 @@ namespace VelbeNix
 			//Marathon Mode
 			MARATHON_SCORE = 1,
 			/// <summary>
-			/// Older save layout. TransitionData repeats 1, 5, 9, 13, 61 and 181 as literals, so
-			/// editing these values does not change what it reads.
+			/// Older save layout, which TransitionData reads.
 			/// </summary>
 			MARATHON_CLUSTER = 5,
 			MARATHON_SESSION = 9,
@@ -126,21 +125,21 @@ namespace VelbeNix
 		
 		public static int SFX_VOLUME = CHALLENGE_STARS + (400);
 		/// <summary>
-		/// X + (X - (X - 4)) equals X + 4. From SFX_VOLUME at 2265, each key is 4 bytes on:
+		/// From SFX_VOLUME at 2265, each key is 4 bytes on:
 		/// BGM_VOLUME 2269, BGM_TRACK 2273, and so on up to FIRST_PLAY at 2309.
 		/// </summary>
-		public static int BGM_VOLUME = SFX_VOLUME + (SFX_VOLUME - (SFX_VOLUME - 4));
-		public static int BGM_TRACK = BGM_VOLUME + (BGM_VOLUME - (BGM_VOLUME - 4));
-		public static int PUZZLES_COMPLETE = BGM_TRACK + (BGM_TRACK - (BGM_TRACK - 4));
-		public static int PUZZLES_TIME = PUZZLES_COMPLETE + (PUZZLES_COMPLETE - (PUZZLES_COMPLETE - 4));
+		public static int BGM_VOLUME = SFX_VOLUME + 4;
+		public static int BGM_TRACK = BGM_VOLUME + 4;
+		public static int PUZZLES_COMPLETE = BGM_TRACK + 4;
+		public static int PUZZLES_TIME = PUZZLES_COMPLETE + 4;
 		
-		public static int MARATHON_PSN_SCORE = PUZZLES_TIME + (PUZZLES_TIME - (PUZZLES_TIME - 4));
-		public static int MARATHON_PSN_META = MARATHON_PSN_SCORE + (MARATHON_PSN_SCORE - (MARATHON_PSN_SCORE - 4));
-		public static int PUZZLES_PSN_SCORE = MARATHON_PSN_META + (MARATHON_PSN_META - (MARATHON_PSN_META - 4));
-		public static int PUZZLES_PSN_META = PUZZLES_PSN_SCORE + (PUZZLES_PSN_SCORE - (PUZZLES_PSN_SCORE - 4));
-		public static int CHALLENGE_PSN_SCORE = PUZZLES_PSN_META + (PUZZLES_PSN_META - (PUZZLES_PSN_META - 4));
-		public static int CHALLENGE_PSN_META = CHALLENGE_PSN_SCORE + (CHALLENGE_PSN_SCORE - (CHALLENGE_PSN_SCORE - 4));
-		public static int FIRST_PLAY = CHALLENGE_PSN_META + (CHALLENGE_PSN_META - (CHALLENGE_PSN_META - 4));
+		public static int MARATHON_PSN_SCORE = PUZZLES_TIME + 4;
+		public static int MARATHON_PSN_META = MARATHON_PSN_SCORE + 4;
+		public static int PUZZLES_PSN_SCORE = MARATHON_PSN_META + 4;
+		public static int PUZZLES_PSN_META = PUZZLES_PSN_SCORE + 4;
+		public static int CHALLENGE_PSN_SCORE = PUZZLES_PSN_META + 4;
+		public static int CHALLENGE_PSN_META = CHALLENGE_PSN_SCORE + 4;
+		public static int FIRST_PLAY = CHALLENGE_PSN_META + 4;
 		
 		/// <summary>
 		/// FIRST_PLAY gets 2 bytes. The name-length counts start at 2311 and take 4 bytes each, so
@@ -588,9 +587,7 @@ namespace VelbeNix
 		
 		private static int GetLocalStringOffset(int rank)
 		{
-			int x = rank;
-			
-			switch (x)
+			switch (rank)
 			{
 			case 1:
 				return MARATHON_USERNAME1;
@@ -621,9 +618,7 @@ namespace VelbeNix
 		
 		private static int GetLocalByteOffset(int rank)
 		{
-			int x = rank;
-			
-			switch (x)
+			switch (rank)
 			{
 			case 1:
 				return MARATHON_STRING1_BYTES;
@@ -687,7 +682,7 @@ namespace VelbeNix
 			
 			// Floats are kept to one decimal place, so 12.34 is stored as 12.3. Every accumulated
 			// time is rounded again on each write.
-			val = (float)Math.Round((double)val, 1);
+			val = (float)Math.Round(val, 1);
 			
 			byte[] bytes = BitConverter.GetBytes(val);
 			
@@ -773,7 +768,7 @@ namespace VelbeNix
 		{	
 			// The XML file marks an old save. TransitionData deletes it, so migration runs only
 			// once.
-			if (System.IO.File.Exists(FILELOCATION))
+			if (File.Exists(FILELOCATION))
 				TransitionData();	
 		}
 		
@@ -783,21 +778,21 @@ namespace VelbeNix
 			persistentMemoryData = new byte[4096];
 			// After this the buffer is non-null. The setters below therefore never call init, so
 			// they never re-enter this migration.
-			persistentMemoryData = Sce.PlayStation.Core.Environment.PersistentMemory.Read();
+			persistentMemoryData = PersistentMemory.Read();
 			
 			//Transfer all non-XML related (non-AlterStats related) data
-			int _MARATHON_HIGH_SCORE = GetIntegerForKey(1);
-			int _MARATHON_HIGH_CLUSTER = GetIntegerForKey(5);
-			float _MARATHON_HIGH_TIME = GetFloatForKey(9);
-			int _MARATHON_HIGH_LEVEL = GetIntegerForKey(13);
+			int _MARATHON_HIGH_SCORE = GetIntegerForKey((int)ADDR_OFFSET.MARATHON_SCORE);
+			int _MARATHON_HIGH_CLUSTER = GetIntegerForKey((int)ADDR_OFFSET.MARATHON_CLUSTER);
+			float _MARATHON_HIGH_TIME = GetFloatForKey((int)ADDR_OFFSET.MARATHON_SESSION);
+			int _MARATHON_HIGH_LEVEL = GetIntegerForKey((int)ADDR_OFFSET.MARATHON_LEVEL);
 			
-			// Old byte 181 becomes BGM_TRACK.
-			int _MusicSound = GetIntegerForKey(181);
+			// Old CURRENT_BGM becomes BGM_TRACK.
+			int _MusicSound = GetIntegerForKey((int)ADDR_OFFSET.CURRENT_BGM);
 			
 			int[] _Challenge_stars = new int[12]; //Challenge Mode
 			for (int i = 0; i < 12; i++)
 			{
-				_Challenge_stars[i] = GetIntegerForKey(61 + (i * 4));
+				_Challenge_stars[i] = GetIntegerForKey((int)ADDR_OFFSET.CHALLENGE_SCORE_LVL1 + (i * 4));
 			}
 			
 			//Clear out all contents and prepare for rewrite
@@ -806,7 +801,7 @@ namespace VelbeNix
 			//Rewrite all data taken from the old save file to the new schema
 			for (int i = 0; i < 12; i++)
 			{
-				// Stars move from old byte 61 + 4i to CHALLENGE_STARS + 4i.
+				// Stars move from old CHALLENGE_SCORE_LVL1 + 4i to CHALLENGE_STARS + 4i.
 				SetIntegerForKey(CHALLENGE_STARS + (i * 4), _Challenge_stars[i]);
 			}
 			
