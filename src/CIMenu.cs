@@ -68,13 +68,13 @@ namespace VelbeNix
 
 		public void CheckBackTouch()
 		{
-			Vector2 showclicktoWorldPos = Director.Instance.CurrentScene.Camera.GetTouchPos();
+			Vector2 touchPos = Director.Instance.CurrentScene.Camera.GetTouchPos();
 
 			if(Input2.Touch00.Down)
 			{
 				// The arrow enlarges only on the frame the touch starts and only within 15 units
 				// of its bounds.
-				if(Input2.Touch00.Press && Support.IsPointInPaddedBounds(sprite_MenuBack, showclicktoWorldPos, 15f))
+				if(Input2.Touch00.Press && Support.IsPointInPaddedBounds(sprite_MenuBack, touchPos, 15f))
 				{
 					sprite_MenuBack.Scale = new Vector2 (1.2f);
 				}
@@ -83,7 +83,7 @@ namespace VelbeNix
 			{
 				// The back action runs only if the finger is released over the arrow. The scale
 				// resets either way.
-				if (Support.IsPointInPaddedBounds(sprite_MenuBack, showclicktoWorldPos, 15f)) 
+				if (Support.IsPointInPaddedBounds(sprite_MenuBack, touchPos, 15f)) 
 				{
 					AudioCache.PlayEffect("gem-pickup.wav");
 					OnBackTouched();

@@ -84,10 +84,10 @@ namespace VelbeNix
                 burnerOff.Position = DraggableCrystal.BURNER_POSITION;
                 burnerOff.Visible = false;
 
-                float offScreenDistance = grid.blockSize + IceBlock.SPRITE_PADDING_BLOCK;
-                Vector2 offScreenPosition = new Vector2 (offScreenDistance);
+                float crystalSide = grid.blockSize + IceBlock.SPRITE_PADDING_BLOCK;
+                Vector2 crystalSize = new Vector2 (crystalSide);
                 draggableSprite = TextureCache.SpriteFromFile ("game_atlas_objects.png");
-                draggableCrystal = new DraggableCrystal (draggableSprite, offScreenPosition, this);
+                draggableCrystal = new DraggableCrystal (draggableSprite, crystalSize, this);
                 draggableCrystal.Position = EffectsPlayer.POS_OFFSCREEN;
 
                 RenderLayer.AddChild (trayOverlay, CIRenderLayer.LAYER_FOREGROUND_TOP);
@@ -112,15 +112,15 @@ namespace VelbeNix
             StartDraggableCrystal ();
             text_Info = TextureCache.cachedInfos ["game_atlas_objects.png"];
             crystalSpriteList = new SpriteList (text_Info);
-            float offScreenDistance = grid.blockSize + IceBlock.SPRITE_PADDING_BLOCK;
-            Vector2 offScreenPosition = new Vector2 (offScreenDistance);
+            float crystalSide = grid.blockSize + IceBlock.SPRITE_PADDING_BLOCK;
+            Vector2 crystalSize = new Vector2 (crystalSide);
 
             // Starts three slots below the burner so slot 3 of 7 sits at its height; with offset
             // 100 and Y 455 the slots run from 155 to 755.
             float spriteOffset = CarouselLayer.BURNER_POSITION.Y - (crystalOffset * 3f);
             for (int i = 0; i < crystalTrayLength; i++) {
                 SpriteTile s = TextureCache.SpriteFromFile ("game_atlas_objects.png");
-                Crystal c = new Crystal (s, offScreenPosition);
+                Crystal c = new Crystal (s, crystalSize);
                 c.Position = new Vector2 (CarouselLayer.BURNER_POSITION.X, spriteOffset + (crystalOffset * i));
                 s.Position = c.Position;
                 crystalTray [i] = c;

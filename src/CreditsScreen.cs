@@ -22,7 +22,7 @@ namespace VelbeNix
 		public string creditName;
 		public ListPanel creditsListPanel;
 		private readonly List<string> CreditListItemStrings;
-		public Scene _leaderboardUiScene;
+		public Scene _creditsUiScene;
 		private readonly ListSectionCollection section;
 		
 		/// <summary>
@@ -51,10 +51,10 @@ namespace VelbeNix
 			base.OnEnter();
 			// The UI scene must exist before Initialize, which adds the title and list panel to
 			// its root widget.
-			_leaderboardUiScene = new Scene();
+			_creditsUiScene = new Scene();
 			
-			_leaderboardUiScene.ScreenOrientation = ScreenOrientation.Portrait;
-			UISystem.SetScene(_leaderboardUiScene);
+			_creditsUiScene.ScreenOrientation = ScreenOrientation.Portrait;
+			UISystem.SetScene(_creditsUiScene);
 			Initialize();
 			// Updater and creator are set before Sections and UpdateItems so each created row is
 			// filled at once.
@@ -77,8 +77,8 @@ namespace VelbeNix
 
 			lblTitle = new Label();
 			lblTitle.Font = new UIFont("/Application/Resources/Fonts/font-Crystal.ttf", 75, FontStyle.Regular) ; 
-			_leaderboardUiScene.RootWidget.AddChildLast(lblTitle);
-			_leaderboardUiScene.RootWidget.AddChildLast(creditsListPanel);
+			_creditsUiScene.RootWidget.AddChildLast(lblTitle);
+			_creditsUiScene.RootWidget.AddChildLast(creditsListPanel);
 			
 			SetLayout();
 		}
@@ -151,7 +151,7 @@ namespace VelbeNix
 			// later OnEnter would assign.
 			creditsListPanel.Sections.Clear();
 			lblTitle.Dispose();
-			_leaderboardUiScene.RootWidget.Dispose();
+			_creditsUiScene.RootWidget.Dispose();
 		}
 	}
 }

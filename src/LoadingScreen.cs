@@ -66,7 +66,7 @@ namespace VelbeNix
 			label_Loading = new Label();
 			label_Loading.FontMap = font_LoadingOne;
 			label_Loading.Scale = new Vector2(0.48f);
-			label_Loading.Text = String.Format("Loading");
+			label_Loading.Text = "Loading";
 			// Turns the label 90 degrees, so its width runs along Y.
 			label_Loading.Rotate(new Vector2(0, 1));
 			this.AddChild(label_Loading);
@@ -80,10 +80,10 @@ namespace VelbeNix
 			// Alpha starts at 0 so the FadeIn after 0.5 s reveals the label.
 			label_Loading.Color.A = 0.0f;
 			
-			Sequence noww = new Sequence ();
-			noww.Add (new DelayTime (0.5f));
-			noww.Add (new FadeIn (1.0f));
-			label_Loading.RunAction (noww);
+			Sequence fadeInSeq = new Sequence ();
+			fadeInSeq.Add (new DelayTime (0.5f));
+			fadeInSeq.Add (new FadeIn (1.0f));
+			label_Loading.RunAction (fadeInSeq);
 			
 			RegisterDisposeOnExitRecursive ();
 		}
@@ -91,16 +91,16 @@ namespace VelbeNix
 		public override void OnSceneLoaded ()
 		{
 			// FIRST PART UNLOADS EVERYTHING AND LOADS NEW ASSETS
-			Sequence offendo = new Sequence ();
+			Sequence loadSeq = new Sequence ();
 			// Caches are emptied before the next scene caches its assets, and the two steps run
 			// 0.5 s apart.
-			offendo.Add (new DelayTime (0.5f));
-			offendo.Add (new CallFunc (EmptyTextureCache));
+			loadSeq.Add (new DelayTime (0.5f));
+			loadSeq.Add (new CallFunc (EmptyTextureCache));
 			
 			// THEN CALLS LOADER AND PREPARES NEW SCENE
-			offendo.Add (new DelayTime (0.5f));
-			offendo.Add (new CallFunc (LoadNextScene));
-			this.RunAction(offendo);
+			loadSeq.Add (new DelayTime (0.5f));
+			loadSeq.Add (new CallFunc (LoadNextScene));
+			this.RunAction(loadSeq);
 		}
 		
 		public override void OnExit()

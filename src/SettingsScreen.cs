@@ -76,7 +76,7 @@ namespace VelbeNix
 
             //set baseLine
             TextureInfo settingsScreenTextureInfo = TextureCache.cachedInfos["spritesheet_menu"];
-            SpriteList settingsScreenSebScreenSpriteList = new SpriteList(settingsScreenTextureInfo);
+            SpriteList speakerIconSpriteList = new SpriteList(settingsScreenTextureInfo);
 
             //Settings
             var settingsText = TextureCache.createWithSpriteFrameName("Settings-Text.png");
@@ -87,17 +87,17 @@ namespace VelbeNix
             SpriteUV speaker1 = TextureCache.createWithSpriteFrameName("music_mute-menu.png");
             speaker1.CenterSprite(TRS.Local.Center);
             speaker1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10 * 4 - xOffsetLoc, CIConfig.DESIGN_RESOLUTION.Y / 10 * 1.6f);
-            settingsScreenSebScreenSpriteList.AddChild(speaker1);
+            speakerIconSpriteList.AddChild(speaker1);
 
             SpriteUV speaker2 = TextureCache.createWithSpriteFrameName("music_on-menu.png");
             speaker2.CenterSprite(TRS.Local.Center);
             speaker2.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10 * 4 - xOffsetLoc, CIConfig.DESIGN_RESOLUTION.Y / 10 * 8.4f);
-            settingsScreenSebScreenSpriteList.AddChild(speaker2);
+            speakerIconSpriteList.AddChild(speaker2);
 
             SpriteUV sfxSpeakerMute = TextureCache.createWithSpriteFrameName("sfx_mute-menu.png");
             sfxSpeakerMute.CenterSprite(TRS.Local.Center);
             sfxSpeakerMute.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10 * 5f - xOffsetLoc, CIConfig.DESIGN_RESOLUTION.Y / 10 * 1.6f);
-            settingsScreenSebScreenSpriteList.AddChild(sfxSpeakerMute);
+            speakerIconSpriteList.AddChild(sfxSpeakerMute);
 
             this.sprite_SFX_Level1 = TextureCache.createWithSpriteFrameName("sfx_1-menu.png");
             this.sprite_SFX_Level1.CenterSprite(TRS.Local.Center);
@@ -119,7 +119,7 @@ namespace VelbeNix
 
             // The sprite list holds the static speaker icons. The SFX level sprites are added
             // outside it so their visibility can be toggled one at a time.
-            this.AddChild(settingsScreenSebScreenSpriteList, -1);
+            this.AddChild(speakerIconSpriteList, -1);
 
             this.sprite_BgmBar = TextureCache.createWithSpriteFrameName("settings_slider_white.png");
             sprite_BgmBar.CenterSprite(TRS.Local.Center);

@@ -46,16 +46,14 @@ namespace VelbeNix
 		{
 			inTransition = true;
 			
-			var director = Director.Instance;
 			var fade = new TransitionSolidFade(new SplashScreen2());
 			fade.Duration = 3.0f;
-			director.ReplaceScene(fade);
+			Director.Instance.ReplaceScene(fade);
 		}
 		
 		public void NextSceneFast()
 		{
-			var director = Director.Instance;
-			director.ReplaceScene(new SplashScreen2());
+			Director.Instance.ReplaceScene(new SplashScreen2());
 		}
 		
 		public override void OnExit()

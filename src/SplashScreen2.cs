@@ -19,8 +19,8 @@ namespace VelbeNix
         /// </summary>
         public SplashScreen2 () {
              // ローカルデータ保存の初期化
-            var fisrtPlay = UserDefault.GetBoolForKey(UserDefault.FIRST_PLAY);
-            if(!fisrtPlay){
+            var hasPlayedBefore = UserDefault.GetBoolForKey(UserDefault.FIRST_PLAY);
+            if(!hasPlayedBefore){
                 AudioCache.SetBackGroundVolume(1);
                 AudioCache.SetEffectVolume(1);
                 

@@ -29,7 +29,7 @@ namespace VelbeNix
 		float xOffset;
 		bool tutorialVisible;
 		Label label_Title;
-		Label label_Title2;
+		Label label_TitleShadow;
 		
 		public Tutorial()
 		{
@@ -74,24 +74,24 @@ namespace VelbeNix
 			AddChild(sprite_RightArrow, -1);
 			
 			FontMap fontMap = TextureCache.GetFontMap("font-Crystal.ttf");
-			label_Title2 = new Label();
-			label_Title2.FontMap = fontMap;
-			label_Title2.Color = new Vector4(0f, 0f, 0f, 255f);
-			label_Title2.HeightScale = 0.8f;
-			label_Title2.Text = "Tutorial";
-			label_Title2.Position = new Vector2(-265, -label_Title2.GetlContentLocalBounds().Size.X/2);
-			label_Title2.Rotate(new Vector2(x:0, y:1));
-			label_Title2.Visible = false;
-			AddChild(label_Title2, -1);
+			label_TitleShadow = new Label();
+			label_TitleShadow.FontMap = fontMap;
+			label_TitleShadow.Color = new Vector4(0f, 0f, 0f, 255f);
+			label_TitleShadow.HeightScale = 0.8f;
+			label_TitleShadow.Text = "Tutorial";
+			label_TitleShadow.Position = new Vector2(-265, -label_TitleShadow.GetlContentLocalBounds().Size.X/2);
+			label_TitleShadow.Rotate(new Vector2(x:0, y:1));
+			label_TitleShadow.Visible = false;
+			AddChild(label_TitleShadow, -1);
 			
 			label_Title = new Label();
 			label_Title.FontMap = fontMap;
 			label_Title.HeightScale = 0.8f;
 			label_Title.Text = "Tutorial";
-			// Centred using label_Title2's width; both labels hold the same text and scale, so the
-			// widths match. The 5 unit offset from label_Title2 makes that one appear as a shadow
+			// Centred using label_TitleShadow's width; both labels hold the same text and scale, so the
+			// widths match. The 5 unit offset from label_TitleShadow makes that one appear as a shadow
 			// behind this one.
-			label_Title.Position = new Vector2(-270, -label_Title2.GetlContentLocalBounds().Size.X / 2);
+			label_Title.Position = new Vector2(-270, -label_TitleShadow.GetlContentLocalBounds().Size.X / 2);
 			label_Title.Rotate(new Vector2(x: 0, y: 1));
 			label_Title.Visible = false;
 			AddChild(label_Title, -1);
@@ -160,7 +160,7 @@ namespace VelbeNix
 			// The design resolution's Y is used for the UI X position and X for Y, to match the
 			// portrait UI scene set above.
 			pagePanel.SetPosition((CIConfig.DESIGN_RESOLUTION.Y/2 - 90) * CIConfig.VIEW_SCALE, (CIConfig.DESIGN_RESOLUTION.X/2 + 40) * CIConfig.VIEW_SCALE);
-			pagePanel.SetSize(620 * CIConfig.VIEW_SCALE, 630 * CIConfig.VIEW_SCALE);
+			pagePanel.SetSize(dialogSize.X, dialogSize.Y);
 			_uiScene.RootWidget.AddChildLast(pagePanel);
 			
 			pagePanel.AddPage();
@@ -213,7 +213,7 @@ namespace VelbeNix
 			
 			// Touch position is taken from the current scene's camera so it is in the same world
 			// space as the sprites tested below.
-			var touch = ((Node)Director.Instance.CurrentScene).Camera.GetTouchPos(0, false);
+			var touch = Director.Instance.CurrentScene.Camera.GetTouchPos(0, false);
 			
 			// The close button grows to 1.2 on press as feedback. The close itself waits for the
 			// release so it matches what the finger lifts off.
@@ -264,7 +264,7 @@ namespace VelbeNix
 				sprite_Background.Visible = false;
 				sprite_CloseButton.Visible = false;
 				label_Title.Visible = false;
-				label_Title2.Visible = false;
+				label_TitleShadow.Visible = false;
 				sprite_LeftArrow.Visible = false;
 				sprite_RightArrow.Visible = false;
 			}
@@ -277,7 +277,7 @@ namespace VelbeNix
 				sprite_Background.Visible = true;
 				sprite_CloseButton.Visible = true;
 				label_Title.Visible = true;
-				label_Title2.Visible = true;
+				label_TitleShadow.Visible = true;
 			}
 			
 			tutorialVisible = show;
