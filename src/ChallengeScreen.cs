@@ -53,7 +53,7 @@ namespace VelbeNix {
 		private GameEngine2D.Label label_Target;
 		private GameEngine2D.Label label_Time;
 
-		private FontMap map_Desciption;
+		private FontMap map_Description;
 		private FontMap myFontMap;
 
 		//==========================================
@@ -254,9 +254,9 @@ namespace VelbeNix {
 			label_ChallengeTitle.Scale = new Vector2(font_TitleScale);
 			sprite_DialogueBG.AddChild(label_ChallengeTitle);
 
-			map_Desciption = new FontMap(new Sce.PlayStation.Core.Imaging.Font(FontAlias.System, 22, FontStyle.Bold), 512);
+			map_Description = new FontMap(new Sce.PlayStation.Core.Imaging.Font(FontAlias.System, 22, FontStyle.Bold), 512);
 			label_ChallengeDesc = new GameEngine2D.Label();
-			label_ChallengeDesc.FontMap = map_Desciption;
+			label_ChallengeDesc.FontMap = map_Description;
 			label_ChallengeDesc.BlendMode = bm;
 			label_ChallengeDesc.Rotate(new Vector2(0.0f, 1.0f));
 			sprite_DialogueBG.AddChild(label_ChallengeDesc);
@@ -266,7 +266,7 @@ namespace VelbeNix {
 			// DFFICULTY BAR
 			SpriteUV sprite_Easy = TextureCache.createWithSpriteFrameName("easy.png");
 			sprite_Easy.CenterSprite();
-			float negativeSizeOne = sprite_Easy.GetlContentLocalBounds().Size.Y / 2;	// To set length of bar
+			float halfEasyHeight = sprite_Easy.GetlContentLocalBounds().Size.Y / 2;	// To set length of bar
 			// Easy and Hard are placed 210 either side of Medium and pushed out by half their own
 			// height. Their outer edges then set the ends of the difficulty bar.
 			sprite_Easy.Position = new Vector2(-60.0f, -210.0f - sprite_Easy.GetlContentLocalBounds().Size.Y / 2.0f );
@@ -280,19 +280,19 @@ namespace VelbeNix {
 
 			SpriteUV sprite_Hard = TextureCache.createWithSpriteFrameName("hard.png");
 			sprite_Hard.CenterSprite();
-			float negativeSizeTwo = sprite_Hard.GetlContentLocalBounds().Size.Y / 2;	// To set length of bar
+			float halfHardHeight = sprite_Hard.GetlContentLocalBounds().Size.Y / 2;	// To set length of bar
 			sprite_Hard.Position = new Vector2(-60.0f, 210.0f + sprite_Hard.GetlContentLocalBounds().Size.Y / 2.0f);
 			dialog.AddChild(sprite_Hard);
 
 			// This is the span from the outer edge of Easy to the outer edge of Hard. It is used
 			// as the full length of the bar.
-			difficultyRange = sprite_Hard.Position.Y + negativeSizeTwo + -(sprite_Easy.Position.Y - negativeSizeOne);
-			float start_Line = sprite_Easy.Position.Y - negativeSizeOne;
-			float end_Line = sprite_Hard.Position.Y + negativeSizeTwo;
+			difficultyRange = sprite_Hard.Position.Y + halfHardHeight + -(sprite_Easy.Position.Y - halfEasyHeight);
+			float start_Line = sprite_Easy.Position.Y - halfEasyHeight;
+			float end_Line = sprite_Hard.Position.Y + halfHardHeight;
 			
 			SpriteUV sprite_difficultyBlack = TextureCache.createWithSpriteFrameName("difficulty_bar_black.png");
 			sprite_difficultyBlack.CenterSprite(TRS.Local.BottomCenter);
-			sprite_difficultyBlack.Position = new Vector2(-35.0f, lineStart - negativeSizeOne);
+			sprite_difficultyBlack.Position = new Vector2(-35.0f, lineStart - halfEasyHeight);
 			sprite_difficultyBlack.Scale = new Vector2(1.0f, difficultyRange);
 			dialog.AddChild(sprite_difficultyBlack);
 
@@ -300,7 +300,7 @@ namespace VelbeNix {
 			// Both bars are anchored at their bottom at the same point and grow along Y by Scale.
 			// The white bar is added after the list, so it draws over the black one.
 			sprite_difficultyBar.CenterSprite(TRS.Local.BottomCenter);
-			sprite_difficultyBar.Position = new Vector2(-35.0f, lineStart - negativeSizeOne);
+			sprite_difficultyBar.Position = new Vector2(-35.0f, lineStart - halfEasyHeight);
 			sprite_difficultyBar.Color = new Vector4(255.0f, 255.0f, 255.0f, 255.0f);
 			sprite_difficultyBar.Scale = new Vector2(1.0f, 200);
 
@@ -359,7 +359,7 @@ namespace VelbeNix {
 
 			// Stars are stacked by half a star's height, which gives 1, 2 and 3 stars over the
 			// three score targets.
-			float thirdOfStar = sprite_Star1.GetlContentLocalBounds().Size.Y / 2;
+			float halfStarHeight = sprite_Star1.GetlContentLocalBounds().Size.Y / 2;
 
 			SpriteUV sprite_Star2 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star2.CenterSprite(TRS.Local.BottomCenter);
@@ -368,7 +368,7 @@ namespace VelbeNix {
 
 			SpriteUV sprite_Star3 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star3.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star3.Position = new Vector2(110.0f, end_Line2 + thirdOfStar);
+			sprite_Star3.Position = new Vector2(110.0f, end_Line2 + halfStarHeight);
 			dialog.AddChild(sprite_Star3);
 
 			SpriteUV sprite_Star4 = TextureCache.createWithSpriteFrameName("star.png");
@@ -378,12 +378,12 @@ namespace VelbeNix {
 
 			SpriteUV sprite_Star5 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star5.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star5.Position = new Vector2(200.0f, end_Line2 + thirdOfStar);
+			sprite_Star5.Position = new Vector2(200.0f, end_Line2 + halfStarHeight);
 			dialog.AddChild(sprite_Star5);
 
 			SpriteUV sprite_Star6 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star6.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star6.Position = new Vector2(200.0f, end_Line2 + thirdOfStar + thirdOfStar);
+			sprite_Star6.Position = new Vector2(200.0f, end_Line2 + halfStarHeight + halfStarHeight);
 			dialog.AddChild(sprite_Star6);
 
 			sprite_DialogueBG.AddChild(dialog);
@@ -610,7 +610,7 @@ namespace VelbeNix {
 
 			pagePanel.Dispose();
 			contentPanel.Dispose();
-			map_Desciption.Dispose();
+			map_Description.Dispose();
 			_uiScene.RootWidget.Dispose();
 
 			// Base exit runs before the children are removed and cleaned up.
@@ -675,13 +675,11 @@ namespace VelbeNix {
 
 		//==========================================
 		public void StartLevel(int level){
-			Director dirInstance = Director.Instance;
-			
 			// The game scene is created now but reached through a loading screen after a 1 second
 			// fade.
 			TransitionSolidFade fadeTransition = new TransitionSolidFade(new LoadingScreen(new GameScene(GameType.Challenge, level), 1.0f));
 			fadeTransition.Duration = 1.0f;
-			dirInstance.ReplaceScene(fadeTransition);
+			Director.Instance.ReplaceScene(fadeTransition);
 		}
 
 		//==========================================

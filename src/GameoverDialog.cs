@@ -622,8 +622,6 @@ namespace VelbeNix
 			UserDefault.UpdatePuzzleStats(pLevel,pMoves,pBlocks,pTime);
 			
 			//Retrieve stats from UserDefault for the level and update screen labels
-			UserDefault.GetPuzzleMoves(pLevel);
-			UserDefault.GetBlocksRemaining(pLevel);
 			float pTime2 = UserDefault.GetPuzzleTime(pLevel);
 			int pAttempts = UserDefault.GetPuzzleAttempts(pLevel);
 			int pTarget = PuzzleCache.GetPuzzleLevelTarget(pLevel);
@@ -861,9 +859,9 @@ namespace VelbeNix
 		{
 			if (Game.gameType == GameType.Marathon)
 			{
-				// This local shadows the field of the same name. The field that ToggleScoreDisplay
-				// shows as the all-time best is set in ShowScore, not here.
-				int marathon_highestScore = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_SCORES+36);
+				// The tenth local score is the lowest that still makes the local top ten. The
+				// all-time best that ToggleScoreDisplay shows is set in ShowScore, not here.
+				int tenthLocalScore = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_SCORES+36);
 				int mScore = Game.ScoreHandler.Score;
 				
 				int local_score = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_SCORES);
@@ -874,14 +872,12 @@ namespace VelbeNix
 				{
 					UserDefault.SetIntegerForKey(UserDefault.MARATHON_HIGH_SCORE, local_score);
 					mScore = local_score;
-					
-					UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_LEVELS);
 				}
 				
 
 				// Uses >=, so equalling the stored best also counts as a record and posts the
 				// score. Posting sends this run's score and level, not mScore.
-				if (mScore >= marathon_highestScore)
+				if (mScore >= tenthLocalScore)
 				{
 					// Clears the flag directly instead of calling EnableButtons(false), so the
 					// alpha stays as it was. Update shows the buttons as enabled again once the
@@ -897,15 +893,10 @@ namespace VelbeNix
 			}
 			else if (Game.gameType == GameType.Puzzle)
 			{
-				UserDefault.GetPuzzlesCompleted();
-				UserDefault.GetPuzzlesTime();
-				
 				EnableButtons(true);
 			}
 			else if (Game.gameType == GameType.Challenge)
 			{
-				UserDefault.GetChallengeStarTotal();
-				
 				EnableButtons(true);
 			}
 		}
@@ -1240,26 +1231,26 @@ namespace VelbeNix
 				
 			}
 			
-			// This local hides the topOfDialog field and holds the same value SetScores calls
-			// bottomOfDialog, so labels land where they did after the first reveal.
-			var topOfDialog = DIALOG_SIZE.Y/2 - labelBorderPadding;
+			// The same value SetScores calls bottomOfDialog, so labels land where they did after
+			// the first reveal.
+			var bottomOfDialog = DIALOG_SIZE.Y/2 - labelBorderPadding;
 			
 			//Adjust dynamic score labels
 			Bounds2 bounds = label_score1.GetlContentLocalBounds();
 			float nudge = bounds.Point11.X; //Nudge
-			label_score1.Position = new Vector2(score1Pos,topOfDialog - nudge);
+			label_score1.Position = new Vector2(score1Pos,bottomOfDialog - nudge);
 			
 			bounds = label_score2.GetlContentLocalBounds();
 			nudge = bounds.Point11.X; //Nudge
-			label_score2.Position = new Vector2(score2Pos,topOfDialog - nudge);
+			label_score2.Position = new Vector2(score2Pos,bottomOfDialog - nudge);
 			
 			bounds = label_score3.GetlContentLocalBounds();
 			nudge = bounds.Point11.X; //Nudge
-			label_score3.Position = new Vector2(score3Pos,topOfDialog - nudge);
+			label_score3.Position = new Vector2(score3Pos,bottomOfDialog - nudge);
 			
 			bounds = label_score4.GetlContentLocalBounds();
 			nudge = bounds.Point11.X; //Nudge
-			label_score4.Position = new Vector2(score4Pos,topOfDialog - nudge);
+			label_score4.Position = new Vector2(score4Pos,bottomOfDialog - nudge);
 			
 			
 			CreateExplosion(label_score1.Position,CrystalType.Red,1f);
@@ -1298,21 +1289,21 @@ namespace VelbeNix
 			float rotation = Math.Deg2Rad(CIConfig.RANDOM.Next(0,360));
 			
 			explosionBot = TextureCache.SpriteFromFile("game_atlas_explosion.png");
-			explosionBot.Quad.S = new Vector2(320f);
+			explosionBot.Quad.S = EffectsPlayer.SIZE_EXPLOSION;
 			explosionBot.Scale = new Vector2(explodeScale);
 			explosionBot.CenterSprite();
 			explosionBot.Position = blockPos;
 			explosionBot.Rotate(rotation);
 			
 			explosionMid = TextureCache.SpriteFromFile("game_atlas_explosion.png");
-			explosionMid.Quad.S = new Vector2(320f);
+			explosionMid.Quad.S = EffectsPlayer.SIZE_EXPLOSION;
 			explosionMid.Scale = new Vector2(explodeScale);
 			explosionMid.CenterSprite();
 			explosionMid.Position = blockPos;
 			explosionMid.Rotate(rotation);
 			
 			explosionTop = TextureCache.SpriteFromFile("game_atlas_explosion.png");
-			explosionTop.Quad.S = new Vector2(320f);
+			explosionTop.Quad.S = EffectsPlayer.SIZE_EXPLOSION;
 			explosionTop.Scale = new Vector2(explodeScale);
 			explosionTop.CenterSprite();
 			explosionTop.BlendMode = blend_Explosion;

@@ -87,11 +87,11 @@ namespace VelbeNix
 		/// </summary>
 		private 		float ViewWidth 		= CIConfig.GetViewPortHeight(); 
 		private 		float ViewHeight 		= CIConfig.GetViewPortWidth();
-		private 		ScoreItem dataList;
+		private 		ScoreItem localScoreItem;
 		private 		PopulateListItems popList;
 		
 		private 	bool		showRank;
-		private 	bool 		recievingData;
+		private 	bool 		receivingData;
 		private	 	DateTime 	m_timer 		= DateTime.MinValue;
 		private 	bool		stateChanged;
 		private 	bool		online;
@@ -177,10 +177,10 @@ namespace VelbeNix
 			pagePanel = new SystemUI.PagePanel();
 			pagePanel.Name="pagePanel";
 			pagePanel.SetPosition(0.0f,0.0f);
-			pagePanel.Width=(float)CIConfig.GetViewPortHeight();
+			pagePanel.Width=CIConfig.GetViewPortHeight();
 			// The pages take 7.5/10 of the viewport's long side, leaving room for the headers and
 			// arrows.
-			pagePanel.Height=(float)CIConfig.GetViewPortWidth()/10.0f*7.5f;
+			pagePanel.Height=CIConfig.GetViewPortWidth()/10.0f*7.5f;
 			pagePanel.Anchors = SystemUI.Anchors.All;
 			pagePanel.Visible = true;
 			// add the pages to the panel
@@ -450,7 +450,7 @@ namespace VelbeNix
 					new SystemUI.ListSection("", 				list_ChallengeFriends.Count),
 				};
 			}
-			recievingData = false;
+			receivingData = false;
 		}
 		
 		// every frame update
@@ -498,7 +498,7 @@ namespace VelbeNix
 			}
 		
 			// this the the graphic and state change for when theh NWS serives are loading
-			if (recievingData)
+			if (receivingData)
 			{
 		
 				delayFrame++;
@@ -524,7 +524,7 @@ namespace VelbeNix
 			}
 		
 			// if we have the data recieved, we want to change back the UI
-			if (!recievingData && stateChanged)
+			if (!receivingData && stateChanged)
 			{
 				// if we dont do this, the back button toggles, forcing us backwards to the main menu
 				pagePanel.SetFocus(true);
@@ -632,7 +632,7 @@ namespace VelbeNix
 							errorboxState = ErrorBoxState.None;
 							timer.Interval = 90000;
 							timer.Start();
-							recievingData = true;
+							receivingData = true;
 							HideErrorMessageBox();
 							GetScores();
 						}
@@ -728,8 +728,7 @@ namespace VelbeNix
 		
 		public void scoreBoardPosReset(int scoreboardType)
 		{
-			int type = scoreboardType;
-				switch (type)
+			switch (scoreboardType)
 				{
 					case 1:
                     {
@@ -830,7 +829,7 @@ namespace VelbeNix
 			pagePanel.RemovePageAt(0);
 			pagePanel.RemovePageAt(0);
 			pagePanel.ScrollTo(0, true);
-			recievingData = false;
+			receivingData = false;
 			label_ConnectingState.Visible = false;
 			sprite_Loading.Visible = false;
 			CenterLabel(label_LeaderboardTitle, "Marathon Mode",40.0f);
@@ -848,7 +847,7 @@ namespace VelbeNix
 					HideAllLeaderboards();
 					Scheduler.Instance.Unschedule(this, this.CheckPSNLogin);
 					errorboxState = ErrorBoxState.FailedLogin;
-					recievingData = false;
+					receivingData = false;
 					SetMessageBoxLabels("PSN Login Failed. You must Restart", "the game to use Online Features");
 					ShowErrorMessageBox(true);
 					return;
@@ -879,7 +878,7 @@ namespace VelbeNix
 				HideAllLeaderboards();
 				Scheduler.Instance.Unschedule(this, this.CheckPSNLogin);
 				errorboxState = ErrorBoxState.FailedLogin;
-				recievingData = false;
+				receivingData = false;
 				SetMessageBoxLabels("PSN Login Failed. You must Restart", "the game to use Online Features");
 				ShowErrorMessageBox(true);
 				timer.Stop();
@@ -928,7 +927,7 @@ namespace VelbeNix
 						Scheduler.Instance.Unschedule(this, this.CheckPSNLogin);
 						errorboxState = ErrorBoxState.Timeout;
 						SetMessageBoxLabels("Error", "Network Timeout...");
-						recievingData = false;
+						receivingData = false;
 						timer.Stop();
 						ShowErrorMessageBox(false);
 						
@@ -938,7 +937,7 @@ namespace VelbeNix
 					Scheduler.Instance.Unschedule(this, this.CheckPSNLogin);
 					errorboxState = ErrorBoxState.FailedLogin;
 					HideAllLeaderboards();
-					recievingData = false;
+					receivingData = false;
 					SetMessageBoxLabels("PSN Login Failed. You must Restart", "the game to use Online Features");
 					ShowErrorMessageBox(true);
 					timer.Stop();
@@ -976,7 +975,7 @@ namespace VelbeNix
 			{
 				// Set before the request so the loading UI shows and input is blocked until
 				// PopulateListPanels clears it.
-				recievingData = true;
+				receivingData = true;
 				m_request = JsonHelper.CreateRequest (new NetworkGetRequestData ()
 				                                      {
 					serviceType = NetworkServiceType.Scoreboard,
@@ -1050,8 +1049,8 @@ namespace VelbeNix
 		public void OnGetFriendsScoreboard (IAsyncResult rs)
 		{
 			var request = rs.AsyncState as NetworkRequest;
-			var respone = request.EndGetResponse (rs);
-			var sr = respone.GetStreamReader ();
+			var response = request.EndGetResponse (rs);
+			var sr = response.GetStreamReader ();
 			var data = sr.ReadToEnd ();
 
 			
@@ -1065,7 +1064,7 @@ namespace VelbeNix
 
 			sr.Close ();
 			sr.Dispose ();
-			respone.Dispose ();
+			response.Dispose ();
 			request.Dispose ();
 
 			// Releasing the request here leaves no request in flight between modes.
@@ -1514,9 +1513,8 @@ namespace VelbeNix
 			if (userRank > 11)
 			{
 				// changes by scoreboard type
-				float difRank = (float) ((-49.5f * userRank)*CIConfig.VIEW_SCALE);
-				int type = scoreboardType;
-				switch (type)
+				float difRank = (-49.5f * userRank)*CIConfig.VIEW_SCALE;
+				switch (scoreboardType)
 				{
 					case 1:
                     {
@@ -2116,9 +2114,9 @@ namespace VelbeNix
 			
 			// The index is within range because the section was sized from
 			// MarathonLocalScores.Count.
-			dataList = UserDefault.MarathonLocalScores[item.Index];
+			localScoreItem = UserDefault.MarathonLocalScores[item.Index];
 			// theres no scores and the list is empty
-			if (dataList.UserName.ToString() == "" && dataList.Score.ToString() == "0")
+			if (localScoreItem.UserName.ToString() == "" && localScoreItem.Score.ToString() == "0")
 			{
 				if( item.Index == 0)
 				{
@@ -2127,7 +2125,7 @@ namespace VelbeNix
 			}
 			else
 			{
-				scoreItem.onUpdate((index+1).ToString(), dataList.UserName.ToString(), dataList.Score.ToString(), dataList.Level.ToString(), false, false);
+				scoreItem.onUpdate((index+1).ToString(), localScoreItem.UserName.ToString(), localScoreItem.Score.ToString(), localScoreItem.Level.ToString(), false, false);
 			}
 		}
 		

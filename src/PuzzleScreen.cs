@@ -18,7 +18,7 @@ namespace VelbeNix
 		int LEVEL_COLS = 3;
 		int PAGE_COUNT = 3;
 		int fontSize = 62;
-		int level_Count = 20;
+		int level_Count = PuzzleCache.GetNumberOfLevels();
 		int level_Selected = 0;
 		float scale = 1f;
 		float fontScale = 1.2f;
@@ -521,7 +521,7 @@ namespace VelbeNix
 			if (!sprite_DialogueBG.Visible) {
 				UISystem.Update (Sce.PlayStation.Core.Input.Touch.GetData (0));
 			}
-			Vector2 touchLocalPos = Director.Instance.CurrentScene.Camera.GetTouchPos(0, false);
+			Vector2 touchPos = Director.Instance.CurrentScene.Camera.GetTouchPos(0, false);
 
 
 			if (Input2.Touch00.Down)
@@ -530,11 +530,11 @@ namespace VelbeNix
 				// feedback. It is reset to 0.6 on release.
 				if(Input2.Touch00.Press)
 				{
-					if(sprite_BackButton.IsWorldPointInsideContentLocalBounds(touchLocalPos) == true)
+					if(sprite_BackButton.IsWorldPointInsideContentLocalBounds(touchPos) == true)
 					{
 						sprite_BackButton.Scale = new Vector2(0.7f);
 					}
-					else if(sprite_Play.IsWorldPointInsideContentLocalBounds(touchLocalPos) == true)
+					else if(sprite_Play.IsWorldPointInsideContentLocalBounds(touchPos) == true)
 					{
 						sprite_Play.Scale = new Vector2(0.7f);
 					}
@@ -549,7 +549,7 @@ namespace VelbeNix
 				{
 					// While the dialog is open, a release outside it closes it. Inside it, only
 					// the back and play buttons react.
-					if(sprite_DialogueBG.IsWorldPointInsideContentLocalBounds(touchLocalPos) == true)
+					if(sprite_DialogueBG.IsWorldPointInsideContentLocalBounds(touchPos) == true)
 					{
 						if(sprite_BackButton.IsWorldPointInsideContentLocalBounds(this.GetTouchPos(0, false)) == true)
 						{
@@ -585,12 +585,11 @@ namespace VelbeNix
 		}
 		public void StartLevel(int level)
 		{
-			Director	director 	= Director.Instance;
 			// There is a one-second fade into a loading screen that builds the puzzle game for the
 			// chosen level.
 			TransitionSolidFade transition = new TransitionSolidFade(new LoadingScreen (new GameScene (GameType.Puzzle,level),1));
 			transition.Duration = 1;
-			director.ReplaceScene (transition);
+			Director.Instance.ReplaceScene (transition);
 		}
 	
 	}

@@ -24,7 +24,7 @@ namespace VelbeNix
 						public float ViewWidth = CIConfig.GetViewPortHeight();
 						public float ViewHeight = CIConfig.GetViewPortWidth();
 
-						void InitializeWidget(float midPoint)
+						void InitializeWidget(float rowHeight)
 						{
 								mainFont = new UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(30.0f * CIConfig.VIEW_SCALE), FontStyle.Regular);
 							
@@ -50,7 +50,7 @@ namespace VelbeNix
 								
 								label_Rank.SetPosition (0.0f, 0.0f);
 								label_Rank.Visible = true;
-								label_Rank.Height = midPoint * CIConfig.VIEW_SCALE;
+								label_Rank.Height = rowHeight * CIConfig.VIEW_SCALE;
 								label_Rank.Width = ViewWidth;
 								label_Rank.HorizontalAlignment = HorizontalAlignment.Left;
 								label_Rank.VerticalAlignment = VerticalAlignment.Center;
@@ -58,14 +58,14 @@ namespace VelbeNix
 								label_Username.SetPosition (130.0f * CIConfig.VIEW_SCALE, 0.0f);
 								label_Username.Visible = true;
 								label_Username.SetSize (ViewWidth, 30.0f * CIConfig.VIEW_SCALE);
-								label_Username.Height = midPoint * CIConfig.VIEW_SCALE;
+								label_Username.Height = rowHeight * CIConfig.VIEW_SCALE;
 								label_Username.Width = ViewWidth;
 								label_Username.HorizontalAlignment = HorizontalAlignment.Left;
 								label_Username.VerticalAlignment = VerticalAlignment.Center;
 
 								label_Score.SetPosition (0.0f, 0.0f);
 								label_Score.Visible = true;
-								label_Score.Height = midPoint * CIConfig.VIEW_SCALE;
+								label_Score.Height = rowHeight * CIConfig.VIEW_SCALE;
 								// Score and meta labels both start at x = 0 and are right-aligned,
 								// so their right edges differ. With ViewWidth 960, the score ends
 								// at 758.4 and the meta score at 950.
@@ -75,7 +75,7 @@ namespace VelbeNix
 								
 								label_MetaScore.SetPosition (0.0f, 0.0f);
 								label_MetaScore.Visible = true;
-								label_MetaScore.Height = midPoint * CIConfig.VIEW_SCALE;
+								label_MetaScore.Height = rowHeight * CIConfig.VIEW_SCALE;
 								label_MetaScore.Width = ViewWidth - 10.0f;
 								label_MetaScore.HorizontalAlignment = HorizontalAlignment.Right;
 								label_MetaScore.VerticalAlignment = VerticalAlignment.Center;
@@ -85,7 +85,7 @@ namespace VelbeNix
 								this.AddChildLast (label_Username);
 								this.AddChildLast (label_MetaScore);
 
-								this.Height = midPoint * CIConfig.VIEW_SCALE;
+								this.Height = rowHeight * CIConfig.VIEW_SCALE;
 						}
 						
 						/// <summary>
@@ -98,12 +98,12 @@ namespace VelbeNix
 
 						public ScoreListItem () : base()
 						{
-								// The item's current Height is passed as midPoint, then scaled by
+								// The item's current Height is passed as rowHeight, then scaled by
 								// VIEW_SCALE to give the new row height.
 								InitializeWidget (this.Height);
 						}
 						
-						public void onUpdate(string rank, string name, string score, string meta, bool userName, bool noEntry)
+						public void onUpdate(string rank, string name, string score, string meta, bool isUserRow, bool noEntry)
 						{
 								if(noEntry)
 								{
@@ -145,10 +145,10 @@ namespace VelbeNix
 							
 								// This runs after the even/odd shading, so the player's own row
 								// always gets this color whatever its rank.
-								if(userName)
+								if(isUserRow)
 								{
 										label_Rank.BackgroundColor = new UIColor(16.0f / 255.0f, 130.0f / 255.0f, 255.0f / 255.0f, 0.5f);
-										userName = false;
+										isUserRow = false;
 								}
 								
 								// Visibility is reset to true on every non-empty update, so a zero
