@@ -304,7 +304,7 @@ namespace VelbeNix
             reward_mistNode1.Position = new Vector2(-CIConfig.DESIGN_RESOLUTION.X/2,0);
 
             // Additive blending lets overlapping faint copies brighten into a glowing word.
-            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.ADD, BlendFuncFactor.SRC_ALPHA, BlendFuncFactor.ONE));
+            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One));
             reward_mist1.BlendMode = additive;
 
             float scale = 600f;
@@ -350,7 +350,7 @@ namespace VelbeNix
             reward_mist2.TextureInfo = new TextureInfo(new Texture2D(rewardAsset, false));
             reward_mistNode2.Position = new Vector2(-CIConfig.DESIGN_RESOLUTION.X/2,0);
 
-            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.ADD, BlendFuncFactor.SRC_ALPHA, BlendFuncFactor.ONE));
+            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One));
             reward_mist2.BlendMode = additive;
 
             float scale = 600f;
@@ -388,7 +388,7 @@ namespace VelbeNix
             reward_mist3.TextureInfo = new TextureInfo(new Texture2D(rewardAsset, false));
             reward_mistNode3.Position = new Vector2(-CIConfig.DESIGN_RESOLUTION.X/2,0);
 
-            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.ADD, BlendFuncFactor.SRC_ALPHA, BlendFuncFactor.ONE));
+            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One));
             reward_mist3.BlendMode = additive;
 
             float scale = 600f;
@@ -429,7 +429,7 @@ namespace VelbeNix
             // Raised 10 units to thicken the band vertically.
             reward_mistNode4.Position = new Vector2(-CIConfig.DESIGN_RESOLUTION.X/2,10);
 
-            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.ADD, BlendFuncFactor.SRC_ALPHA, BlendFuncFactor.ONE));
+            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One));
             reward_mist4.BlendMode = additive;
 
             float scale = 600f;
@@ -467,7 +467,7 @@ namespace VelbeNix
             reward_mist5.TextureInfo = new TextureInfo(new Texture2D(rewardAsset, false));
             reward_mistNode5.Position = new Vector2(-CIConfig.DESIGN_RESOLUTION.X/2,0);
 
-            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.ADD, BlendFuncFactor.SRC_ALPHA, BlendFuncFactor.ONE));
+            BlendMode additive = new BlendMode(true, new BlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One));
             reward_mist5.BlendMode = additive;
 
             float scale = 600f;

@@ -31,7 +31,7 @@ namespace VelbeNix
 
             twinkleTop = TextureCache.createWithSpriteFrameName("twinkles-0.png");
             twinkleTop.Rotation = new Vector2(0f, 1f);
-            twinkleTop.BlendMode = new BlendMode(true, new BlendFunc(BlendFuncMode.ADD, BlendFuncFactor.SRC_ALPHA, BlendFuncFactor.ONE));
+            twinkleTop.BlendMode = new BlendMode(true, new BlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One));
             twinkleTop.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.Center);
 
             // Order sets draw order: the tinted base first, the additive highlight over it.

@@ -20,16 +20,13 @@ namespace Sce.PlayStation.Core.Graphics
 	public enum BlendFuncMode
 	{
 		Add,
-		ADD = Add,
 	}
 
 	public enum BlendFuncFactor
 	{
 		Zero,
 		One,
-		ONE = One,
 		SrcAlpha,
-		SRC_ALPHA = SrcAlpha,
 		OneMinusSrcAlpha,
 		DstColor,
 	}
