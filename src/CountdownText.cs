@@ -22,14 +22,13 @@ namespace VelbeNix
 			// column.
 			this.colNum = colNum + 1;
 			
-			FontMap courierTrueTypeFont = TextureCache.GetFontMap ("font-Crystal.ttf");
+			FontMap crystalFont = TextureCache.GetFontMap ("font-Crystal.ttf");
 			label_Countdown = new Label ();
-			label_Countdown.FontMap = courierTrueTypeFont;
+			label_Countdown.FontMap = crystalFont;
 			label_Countdown.Color = Colors.Red;
 			label_Countdown.Text = "10";
 			label_Countdown.Scale = new Vector2(labelScale);
 			
-			float minY = label_Countdown.GetlContentLocalBounds ().Point11.X;
 			label_Countdown.Rotate(new Vector2(0f,1f));
 			
 			AddChild (label_Countdown);
@@ -91,8 +90,7 @@ namespace VelbeNix
 
 		int GetIntegerLength (int number)
 		{
-			string s = number.ToString ();
-			return s.Length;
+			return number.ToString ().Length;
 		}
 
 		public void UpdatePosition ()

@@ -197,7 +197,7 @@ namespace VelbeNix
 		{
 			// This gives a random whole-degree rotation from 0 to 359, so repeated puffs don't
 			// look identical.
-			float rotation = (float)(CIConfig.RANDOM.Next() % 360.0f);
+			float rotation = CIConfig.RANDOM.Next() % 360.0f;
 
 			// All three layers share one position and rotation so they stack into a single puff.
 			// The base goes into a crystal-coloured list, and mid and top go into the additive

@@ -31,29 +31,29 @@ namespace VelbeNix
                 ranAngle = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(ranAngle);
 
                 // bottom layer tween Y
-                SpriteTile testAsplode1 = TextureCache.SpriteFromFile("game_atlas_explosion.png");
-                testAsplode1.Quad.S = new Vector2(320.0f);
-                testAsplode1.CenterSprite();
-                testAsplode1.Position = blockPos[i];
-                testAsplode1.Rotate(ranAngle);
-                bottomLayer.AddChild(testAsplode1);
+                SpriteTile explosionTweenY = TextureCache.SpriteFromFile("game_atlas_explosion.png");
+                explosionTweenY.Quad.S = EffectsPlayer.SIZE_EXPLOSION;
+                explosionTweenY.CenterSprite();
+                explosionTweenY.Position = blockPos[i];
+                explosionTweenY.Rotate(ranAngle);
+                bottomLayer.AddChild(explosionTweenY);
                 
                 // bottom layer tween X
-                SpriteTile testAsplode2 = TextureCache.SpriteFromFile("game_atlas_explosion.png");
-                testAsplode2.Quad.S = new Vector2(320.0f);
-                testAsplode2.CenterSprite();
-                testAsplode2.Position = blockPos[i];
-                testAsplode2.Rotate(ranAngle);
-                topLayer.AddChild(testAsplode2);
+                SpriteTile explosionTweenX = TextureCache.SpriteFromFile("game_atlas_explosion.png");
+                explosionTweenX.Quad.S = EffectsPlayer.SIZE_EXPLOSION;
+                explosionTweenX.CenterSprite();
+                explosionTweenX.Position = blockPos[i];
+                explosionTweenX.Rotate(ranAngle);
+                topLayer.AddChild(explosionTweenX);
 
                 // middle layer pattern
-                SpriteTile testAsplode3 = TextureCache.SpriteFromFile("game_atlas_explosion.png");
-                testAsplode3.Quad.S = new Vector2(320.0f);
-                testAsplode3.CenterSprite();
-                testAsplode3.Position = blockPos[i];
-                testAsplode3.BlendMode = blend;
-                testAsplode3.Rotate(ranAngle);
-                topLayer.AddChild(testAsplode3);
+                SpriteTile explosionPattern = TextureCache.SpriteFromFile("game_atlas_explosion.png");
+                explosionPattern.Quad.S = EffectsPlayer.SIZE_EXPLOSION;
+                explosionPattern.CenterSprite();
+                explosionPattern.Position = blockPos[i];
+                explosionPattern.BlendMode = blend;
+                explosionPattern.Rotate(ranAngle);
+                topLayer.AddChild(explosionPattern);
 
                 // Only the last position's animation triggers CleanUp. That sequence has 15 frames
                 // against 16 for the others, so cleanup happens one frame early. The layers are
@@ -67,18 +67,18 @@ namespace VelbeNix
                     
                     // Animation that destorys itself
                     Sequence action = new Sequence();
-                    action.Add(new TileAnimation(testAsplode3, 0, 15, 0.5f, false));
+                    action.Add(new TileAnimation(explosionPattern, 0, 15, 0.5f, false));
                     action.Add(new CallFunc(() =>
                     {
                         CleanUp();
                     }));
-                    testAsplode3.RunAction(action);
+                    explosionPattern.RunAction(action);
                 }
                 else
-                    testAsplode3.RunAction(new TileAnimation(testAsplode3, 0, 16, 0.5f, false));
+                    explosionPattern.RunAction(new TileAnimation(explosionPattern, 0, 16, 0.5f, false));
                 
-                testAsplode1.RunAction(new TileAnimation(testAsplode1, 0, 16, 0.5f, false));
-                testAsplode2.RunAction(new TileAnimation(testAsplode2, 0, 16, 0.5f, false));
+                explosionTweenY.RunAction(new TileAnimation(explosionTweenY, 0, 16, 0.5f, false));
+                explosionTweenX.RunAction(new TileAnimation(explosionTweenX, 0, 16, 0.5f, false));
                 
             }
             

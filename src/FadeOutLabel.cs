@@ -11,7 +11,7 @@ namespace VelbeNix
 	/// </summary>
 	public class FadeOutLabel : ActionBase
 	{
-		Label sprite;
+		Label label;
 		
 		float timer;
 
@@ -39,15 +39,15 @@ namespace VelbeNix
 			
 			timer += dt;
 
-			if (sprite != null)
+			if (label != null)
 			{
 				if (!reverse)
 				{
-					if (sprite.Color.A > 0.0f)
+					if (label.Color.A > 0.0f)
 					{
 						while (timer >= speed)
 						{
-							sprite.Color.A -= 0.01f;
+							label.Color.A -= 0.01f;
 							timer -= speed;
 						}
 					}
@@ -60,7 +60,7 @@ namespace VelbeNix
 				{
 					// The target is cast on the first update, so it must be a Label; no fading
 					// happens on that first frame.
-					sprite = (Label)Target;
+					label = (Label)Target;
 				}
 			}
 		}

@@ -119,9 +119,9 @@ namespace VelbeNix
 			label_Left.Text = newText;
 			
 			float textWidth = label_Left.GetlContentLocalBounds().Size.X * fontScale;
-			float newX = 540.00f - textWidth;
+			float newY = 540.00f - textWidth;
 			
-			label_Left.Position = new Vector2(80, newX);
+			label_Left.Position = new Vector2(80, newY);
 		}
 		
 		/// <summary>
@@ -132,9 +132,9 @@ namespace VelbeNix
 			label_Right.Text = newText;
 			
 			float textWidth = label_Right.GetlContentLocalBounds().Size.X * fontScale;
-			float newX = 670.00f - textWidth;
+			float newY = 670.00f - textWidth;
 			
-			label_Right.Position = new Vector2(80, newX);
+			label_Right.Position = new Vector2(80, newY);
 		}
 		
 		private void AddShadowLabels(string score, string level)
@@ -143,8 +143,8 @@ namespace VelbeNix
 			label_ShadowLeft.FontMap = myFontMap;
 			// Estimates 27 units per character instead of measuring the text. For example,
 			// "999999" gives 530 - 162 = 368.
-			int startPosLeft = 530 - (score.Length * 27);
-			label_ShadowLeft.Position = new Vector2(80, startPosLeft);
+			int startY = 530 - (score.Length * 27);
+			label_ShadowLeft.Position = new Vector2(80, startY);
 			label_ShadowLeft.Rotate(new Vector2(0,1));
 			label_ShadowLeft.Scale = new Vector2(0.48f);
 			label_ShadowLeft.Text = score;
@@ -152,14 +152,11 @@ namespace VelbeNix
 			
 			label_ShadowRight = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
 			label_ShadowRight.FontMap = myFontMap;
-			startPosLeft = 670 - (level.Length * 27);
-			label_ShadowRight.Position = new Vector2(80, startPosLeft);
+			startY = 670 - (level.Length * 27);
+			label_ShadowRight.Position = new Vector2(80, startY);
 			label_ShadowRight.Rotate(new Vector2(0,1));
 			label_ShadowRight.Scale = new Vector2(0.48f);
 			label_ShadowRight.Text = level;
-			
-			Sce.PlayStation.HighLevel.GameEngine2D.Base.Bounds2 tempBounds = new Sce.PlayStation.HighLevel.GameEngine2D.Base.Bounds2();
-			label_ShadowRight.GetContentWorldBounds(ref tempBounds);
 			
 			label_ShadowRight.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 0.1f);
 			

@@ -30,8 +30,8 @@ namespace VelbeNix
 	    Falling, Rising, Stopped  
         };  
   
-        private bool	sequenceConditional1;  
-        private bool	sequenceConditional2;  
+        private bool	textReturned;  
+        private bool	digitsReturned;  
         private bool	startReverseSeq;  
         private bool	runOnce;  
         private bool	twoDigits;  
@@ -109,8 +109,8 @@ namespace VelbeNix
   
             runOnce = false;  
             twoDigits = false;  
-            sequenceConditional1 = false;  
-            sequenceConditional2 = false;  
+            textReturned = false;  
+            digitsReturned = false;  
             startReverseSeq = false;  
   
             velocityState = VelocityState.Falling;  
@@ -138,22 +138,22 @@ namespace VelbeNix
             sprite_LevelUp1.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.BottomLeft);  
             sprite_LevelUp2.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.TopLeft);  
   
-            float base1;  
+            float digitsHeight;  
             Bounds2 tempBound1 = sprite_LevelUp1.GetlContentLocalBounds();  
             Bounds2 tempBound2 = sprite_LevelUp2.GetlContentLocalBounds();  
             // Two digits are stacked vertically. Their combined height centres the pair on the
             // middle of the screen.
-            base1 = tempBound1.Size.Y + tempBound2.Size.Y;  
+            digitsHeight = tempBound1.Size.Y + tempBound2.Size.Y;  
   
             // Starts where the one-digit case does, which is also where the return ends.
             sprite_LevelUp.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
-            sprite_LevelUp1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 - base1 / 2);  
-            sprite_LevelUp2.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 + base1 / 2);  
+            sprite_LevelUp1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 - digitsHeight / 2);  
+            sprite_LevelUp2.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2 + digitsHeight / 2);  
   
             runOnce = false;  
             twoDigits = true;  
-            sequenceConditional1 = false;  
-            sequenceConditional2 = false;  
+            textReturned = false;  
+            digitsReturned = false;  
             startReverseSeq = false;  
   
             antiGravityState = VelocityState.Rising;  
@@ -215,7 +215,7 @@ namespace VelbeNix
                 }  
                 else  
                 {  
-                    sequenceConditional1 = true;  
+                    textReturned = true;  
                 }  
                 if(sprite_LevelUp1.Position.X < CIConfig.DESIGN_RESOLUTION.X / 2 + 2000)  
                 {  
@@ -228,9 +228,9 @@ namespace VelbeNix
                 }  
                 else  
                 {  
-                    sequenceConditional2 = true;  
+                    digitsReturned = true;  
                 }  
-                if(sequenceConditional1 && sequenceConditional2)  
+                if(textReturned && digitsReturned)  
                 {  
                     emittedShards = false;  
                     this.UnscheduleAll();  

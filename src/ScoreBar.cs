@@ -30,10 +30,10 @@ namespace VelbeNix
         private SpriteUV sprite_BarOverlay, sprite_ScoreBar, sprite_ScoreBar2, sprite_StarOne, sprite_StarTwo, sprite_StarThree, sprite_StarOne_Hit, sprite_StarTwo_Hit, sprite_StarThree_Hit;
         
         /// <summary>
-        /// Despite the name, this holds the overlay's height in local units. The fill sprites scale
-        /// their Y by up to this value, so a scale of barWidth means a full bar.
+        /// The overlay's height in local units. The fill sprites scale their Y by up to this
+        /// value, so a scale of barHeight means a full bar.
         /// </summary>
-        private float barWidth;
+        private float barHeight;
         /// <summary>
         /// Bottom edge of the overlay, which is centred vertically on the screen. Fills and markers
         /// grow upward from here.
@@ -96,8 +96,8 @@ namespace VelbeNix
             AddChild(sprite_BarOverlay);
             // The overlay must be added and measured before the markers and fills can be placed,
             // so this order matters.
-            barWidth = sprite_BarOverlay.GetlContentLocalBounds().Size.Y;
-            barStart = CIConfig.DESIGN_RESOLUTION.Y/2-barWidth/2;
+            barHeight = sprite_BarOverlay.GetlContentLocalBounds().Size.Y;
+            barStart = CIConfig.DESIGN_RESOLUTION.Y/2-barHeight/2;
             
             sprite_StarOne.Position = new Vector2(SCOREBAR_XPOS, 0);
             sprite_StarTwo.Position = new Vector2(SCOREBAR_XPOS, 0);
@@ -111,16 +111,16 @@ namespace VelbeNix
         {
             if(blocksDestroyed < blocksNeeded)
             {
-                // Fill height is proportional to progress. For example, with barWidth 300,
+                // Fill height is proportional to progress. For example, with barHeight 300,
                 // blocksNeeded 50 and blocksDestroyed 10, the scale is 60. blocksNeeded of 0 gives
                 // a float division by zero.
-                sprite_ScoreBar.Scale =  new Vector2(1.0f, (barWidth/blocksNeeded)*blocksDestroyed);
+                sprite_ScoreBar.Scale =  new Vector2(1.0f, (barHeight/blocksNeeded)*blocksDestroyed);
                 sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
             }
             else
             {
                 // Both fills are clamped to full here.
-                sprite_ScoreBar.Scale =  new Vector2(1.0f, barWidth);
+                sprite_ScoreBar.Scale =  new Vector2(1.0f, barHeight);
                 sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
             }
             
@@ -128,15 +128,15 @@ namespace VelbeNix
         
         /// <summary>
         /// The scale maps starThree to two thirds of the bar, leaving headroom above it. For
-        /// example, with barWidth 300 and starThree 100, each point is 2 units and star three sits
+        /// example, with barHeight 300 and starThree 100, each point is 2 units and star three sits
         /// at 200 above barStart.
         /// </summary>
         public void SetChallengeModeLevelCriteria(Int32 starOne, Int32 starTwo, Int32 starThree)
         {
             
-            sprite_StarOne.Position = new Vector2(SCOREBAR_XPOS, (barWidth/(starThree*1.5f))* starOne + barStart);
-            sprite_StarTwo.Position = new Vector2(SCOREBAR_XPOS, (barWidth/(starThree*1.5f))* starTwo + barStart);
-            sprite_StarThree.Position = new Vector2(SCOREBAR_XPOS, (barWidth/(starThree*1.5f))* starThree + barStart);
+            sprite_StarOne.Position = new Vector2(SCOREBAR_XPOS, (barHeight/(starThree*1.5f))* starOne + barStart);
+            sprite_StarTwo.Position = new Vector2(SCOREBAR_XPOS, (barHeight/(starThree*1.5f))* starTwo + barStart);
+            sprite_StarThree.Position = new Vector2(SCOREBAR_XPOS, (barHeight/(starThree*1.5f))* starThree + barStart);
             
             sprite_StarOne_Hit.Position = sprite_StarOne.Position;
             sprite_StarTwo_Hit.Position = sprite_StarTwo.Position;
@@ -155,12 +155,12 @@ namespace VelbeNix
         {
             // Uses the same two-thirds mapping as the marker placement, so a lit marker lines up
             // with the fill.
-            var percent = ( barWidth / (starThree*1.5f) )* currentScore ;
+            var percent = ( barHeight / (starThree*1.5f) )* currentScore ;
             // The fill only grows. A lower score than the one already shown leaves both the bar
             // and the stars unchanged.
             if(sprite_ScoreBar.Scale.Y <= percent)
             {
-                sprite_ScoreBar.Scale =  new Vector2(1.0f, (barWidth/(starThree*1.5f))*currentScore);
+                sprite_ScoreBar.Scale =  new Vector2(1.0f, (barHeight/(starThree*1.5f))*currentScore);
                 sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
                 
                 // Stars are only ever turned on here. A star lights once the score reaches its
@@ -178,15 +178,15 @@ namespace VelbeNix
         }
         
         /// <summary>
-        /// Time-based challenge. The bar starts full, at levelDuration mapped to barWidth, drains
+        /// Time-based challenge. The bar starts full, at levelDuration mapped to barHeight, drains
         /// once per scheduled second, and stars go dark as the remaining time falls below their
         /// thresholds.
         /// </summary>
         public void StartScoreBarChallengeSix(Int32 starOne, Int32 starTwo, Int32 starThree, Int32 levelDuration)
         {
-            sprite_StarOne.Position = new Vector2(SCOREBAR_XPOS, (barWidth/(levelDuration))* starOne + barStart);
-            sprite_StarTwo.Position = new Vector2(SCOREBAR_XPOS, (barWidth/(levelDuration))* starTwo + barStart);
-            sprite_StarThree.Position = new Vector2(SCOREBAR_XPOS, (barWidth/(levelDuration))* starThree + barStart);
+            sprite_StarOne.Position = new Vector2(SCOREBAR_XPOS, (barHeight/(levelDuration))* starOne + barStart);
+            sprite_StarTwo.Position = new Vector2(SCOREBAR_XPOS, (barHeight/(levelDuration))* starTwo + barStart);
+            sprite_StarThree.Position = new Vector2(SCOREBAR_XPOS, (barHeight/(levelDuration))* starThree + barStart);
             
             sprite_StarOne_Hit.Position = sprite_StarOne.Position;
             sprite_StarTwo_Hit.Position = sprite_StarTwo.Position;
@@ -210,8 +210,8 @@ namespace VelbeNix
             sprite_StarOne_Hit.Visible = true;
             sprite_StarTwo_Hit.Visible = true;
             sprite_StarThree_Hit.Visible = true;
-            // Equals barWidth, a full bar, for both fills.
-            sprite_ScoreBar.Scale =  new Vector2(1.0f, (barWidth/(levelDuration))* levelDuration);
+            // Equals barHeight, a full bar, for both fills.
+            sprite_ScoreBar.Scale =  new Vector2(1.0f, (barHeight/(levelDuration))* levelDuration);
             sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
             // Ticks every 1 second. Unscheduling happens when the timer reaches zero.
             Scheduler.Instance.Schedule(this, this.UpdateScoreBarChallengeSix, 1.0f, false, 0);
@@ -237,7 +237,7 @@ namespace VelbeNix
                 challenge6_TimeBonus = 0;
             }
             // The timer can exceed the level time after a bonus, which pushes the fill past full.
-            sprite_ScoreBar.Scale =  new Vector2(1.0f, (barWidth/(challenge6_levelTime))*challenge6_Timer);
+            sprite_ScoreBar.Scale =  new Vector2(1.0f, (barHeight/(challenge6_levelTime))*challenge6_Timer);
             sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
             
             // Unlike score mode, stars here can turn back off again, once the remaining time drops
@@ -273,9 +273,9 @@ namespace VelbeNix
         public void SetScoreBarPuzzleMode(Int32 targetMoves)
         {
             puzzle_TargetMoves = targetMoves;
-            // Reduces to barWidth/1.5, so the single marker always sits at two thirds of the bar
+            // Reduces to barHeight/1.5, so the single marker always sits at two thirds of the bar
             // whatever the target is.
-            sprite_StarOne.Position = new Vector2(SCOREBAR_XPOS, (barWidth/(targetMoves*1.5f))* targetMoves + barStart);
+            sprite_StarOne.Position = new Vector2(SCOREBAR_XPOS, (barHeight/(targetMoves*1.5f))* targetMoves + barStart);
             
             sprite_StarOne_Hit.Position = sprite_StarOne.Position;
             
@@ -286,7 +286,7 @@ namespace VelbeNix
         
         public void UpdateScoreBarPuzzleMode(Int32 currentMoves)
         {
-            sprite_ScoreBar.Scale =  new Vector2(1.0f, (barWidth/(puzzle_TargetMoves*1.5f))*currentMoves);
+            sprite_ScoreBar.Scale =  new Vector2(1.0f, (barHeight/(puzzle_TargetMoves*1.5f))*currentMoves);
             sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;
             
             // Once hidden, the star never re-lights here, even if the move count goes back down.

@@ -57,8 +57,7 @@ namespace VelbeNix
 			// frame.
 			currentColour -= diff/(duration/dt);
 			// The target node must be a SpriteList.
-			SpriteList sa = (SpriteList)base.Target;
-			sa.Color = currentColour;
+			((SpriteList)base.Target).Color = currentColour;
 			
 			if(currentColour.X <= targetColour.X &&
 				currentColour.Y <= targetColour.Y &&

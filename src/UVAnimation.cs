@@ -22,8 +22,8 @@ namespace VelbeNix
         bool spriteFound;
         
         int frame;
-        int animationInterval1;
-        int animationInterval2;
+        int loopDelay;
+        int loopDelayLeft;
         
         int runCount;
         int setLoopCount;
@@ -71,9 +71,9 @@ namespace VelbeNix
 
             // While the delay counter runs, the animation is frozen. The sprite is shown again
             // once fewer than 2 ticks remain.
-            if (animationInterval2 > 0) {
-                animationInterval2 --;
-                if(animationInterval2 < 2 && spriteFound)
+            if (loopDelayLeft > 0) {
+                loopDelayLeft --;
+                if(loopDelayLeft < 2 && spriteFound)
                     attached_sprite.Visible = true;
                 return;
             }
@@ -101,9 +101,9 @@ namespace VelbeNix
                     }else{
                         // Starting the next loop restarts the delay and hides the sprite for the
                         // delay's duration.
-                        animationInterval2 = animationInterval1;
+                        loopDelayLeft = loopDelay;
                         if (spriteFound)
-                            if(animationInterval2 > 0)
+                            if(loopDelayLeft > 0)
                                 attached_sprite.Visible = false;
                         frame = 1;
                     }
@@ -129,8 +129,8 @@ namespace VelbeNix
         /// </summary>
         /// <param name="delayTime">Delay time.</param>
 		public void SetLoopDelay(int delayTime){
-			animationInterval1 = delayTime;
-			animationInterval2 = delayTime;
+			loopDelay = delayTime;
+			loopDelayLeft = delayTime;
 		}
 
         /// <summary>
