@@ -391,13 +391,11 @@ namespace VelbeNix
 		/// Gets the countdown block.
 		/// </summary>
 		/// <returns>The countdown block.</returns>
+		/// <param name="column">Column.</param>
 		/// <param name="row">Row.</param>
-		/// <param name="col">Col.</param>
-		private CountdownText GetCountdownBlock (int row, int col)
+		private CountdownText GetCountdownBlock (int column, int row)
 		{
-			// Callers pass GridLocation.X as row and GridLocation.Y as col, so this matches the
-			// constructor's c * gridRows + r layout.
-			return countdown [row * gridRows + col];
+			return countdown [column * gridRows + row];
 		}
 
 		/// <summary>
@@ -1134,7 +1132,7 @@ namespace VelbeNix
 			case CrystalType.Lightning: {
 					// Lightning clears the touched block's column (its GridLocation.X), not a row
 					// of cells.
-					GetAllBlocksInRow (clusterList, touchedBlock.GridLocation.X);
+					GetAllBlocksInColumn (clusterList, touchedBlock.GridLocation.X);
 				}
 				break;
 			case CrystalType.Diamond:
@@ -1221,7 +1219,7 @@ namespace VelbeNix
 		/// </summary>
 		/// <param name="clusterList">Cluster list.</param>
 		/// <param name="col">Col.</param>
-		private void GetAllBlocksInRow(List<IceBlock> clusterList, int col)
+		private void GetAllBlocksInColumn(List<IceBlock> clusterList, int col)
 		{
 			for (int j = 0; j < gridRows; j++) {
 				IceBlock block = iceBlocks [col, j];
@@ -1496,14 +1494,14 @@ namespace VelbeNix
 		}
 
 		public void DebugPrintGrid() {
-			System.Console.WriteLine("Grid Print -------------------------------------------");
+			Console.WriteLine("Grid Print -------------------------------------------");
 			for (int c = 0; c < gridColumns; ++c){
 				for (int r = 0; r < gridRows; ++r) {
 					IceBlock block = iceBlocks[c,r];
-					System.Console.WriteLine("Block[" + c + ", " + r + "], Grid X: " + block.GridLocation.X + ", Grid Y: " + block.GridLocation.Y + ", State: " + block.State + ", Crystal: " + block.crystalType);
+					Console.WriteLine("Block[" + c + ", " + r + "], Grid X: " + block.GridLocation.X + ", Grid Y: " + block.GridLocation.Y + ", State: " + block.State + ", Crystal: " + block.crystalType);
 				}
 			}
-			System.Console.WriteLine("Print End --------------------------------------------");
+			Console.WriteLine("Print End --------------------------------------------");
 		}
 	}
 }

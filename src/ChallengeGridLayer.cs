@@ -21,7 +21,7 @@ namespace VelbeNix
 		
 		private float survivalTick = 0.0f;
 		private float timeRemaining = 0.0f;
-		private int diamondBlockRow = 0;
+		private int diamondBlockColumn = 0;
 		private int curDropCol = 0;
 		private bool scoreLow = false;
 		
@@ -126,7 +126,7 @@ namespace VelbeNix
 			timeRemaining = GameConfig.TimeLimit;
 			
 			survivalTick = 0.0f;
-			diamondBlockRow = 0;
+			diamondBlockColumn = 0;
 			curDropCol = 0;
 			
 			if (GameConfig.DiamondBlocks)
@@ -327,15 +327,15 @@ namespace VelbeNix
 			{
 				AudioCache.PlayEffect("freeze.wav");
 				
-				// Each freeze turns one index of iceBlocks into diamonds, and diamondBlockRow goes
+				// Each freeze turns one index of iceBlocks into diamonds, and diamondBlockColumn goes
 				// up with no upper bound check.
-				for (int col = 0; col < gridRows; col++)
+				for (int row = 0; row < gridRows; row++)
 				{
-					iceBlocks[diamondBlockRow, col].SetCrystalType(CrystalType.Diamond);
+					iceBlocks[diamondBlockColumn, row].SetCrystalType(CrystalType.Diamond);
 				}
 				
 				timeRemaining = GameConfig.TimeLimit;
-				diamondBlockRow++;
+				diamondBlockColumn++;
 			}
 		}
 		

@@ -477,7 +477,7 @@ namespace VelbeNix
 					currentSlide = null;
 				}
 				
-				sprite.Position = new Vector2 (Position.X, Position.Y);
+				sprite.Position = Position;
 				currentVelocity = 0;
 				break;
 			}

@@ -35,15 +35,15 @@ namespace VelbeNix
                 new  
                 {  
                     num = (int)puzzle.Attribute("n"),  
-                    col_1 = (int)puzzle.Attribute("row1"),  
-                    col_2 = (int)puzzle.Attribute("row2"),  
-                    col_3 = (int)puzzle.Attribute("row3"),  
-                    col_4 = (int)puzzle.Attribute("row4"),  
-                    col_5 = (int)puzzle.Attribute("row5"),  
-                    col_6 = (int)puzzle.Attribute("row6"),  
-                    col_7 = (int)puzzle.Attribute("row7"),  
-                    col_8 = (int)puzzle.Attribute("row8"),  
-                    col_9 = (int)puzzle.Attribute("row9")  
+                    row1 = (int)puzzle.Attribute("row1"),  
+                    row2 = (int)puzzle.Attribute("row2"),  
+                    row3 = (int)puzzle.Attribute("row3"),  
+                    row4 = (int)puzzle.Attribute("row4"),  
+                    row5 = (int)puzzle.Attribute("row5"),  
+                    row6 = (int)puzzle.Attribute("row6"),  
+                    row7 = (int)puzzle.Attribute("row7"),  
+                    row8 = (int)puzzle.Attribute("row8"),  
+                    row9 = (int)puzzle.Attribute("row9")  
                 });  
             foreach (var puzzle in puzzles)  
             {  
@@ -58,15 +58,15 @@ namespace VelbeNix
                         {  
                             // Each row value is a decimal number whose digits are the six cells of
                             // that row, left to right.
-                            case 1: digitsArray = ToDigitArray(puzzle.col_1); break;  
-                            case 2: digitsArray = ToDigitArray(puzzle.col_2); break;  
-                            case 3: digitsArray = ToDigitArray(puzzle.col_3); break;  
-                            case 4: digitsArray = ToDigitArray(puzzle.col_4); break;  
-                            case 5: digitsArray = ToDigitArray(puzzle.col_5); break;  
-                            case 6: digitsArray = ToDigitArray(puzzle.col_6); break;  
-                            case 7: digitsArray = ToDigitArray(puzzle.col_7); break;  
-                            case 8: digitsArray = ToDigitArray(puzzle.col_8); break;  
-                            case 9: digitsArray = ToDigitArray(puzzle.col_9); break;  
+                            case 1: digitsArray = ToDigitArray(puzzle.row1); break;  
+                            case 2: digitsArray = ToDigitArray(puzzle.row2); break;  
+                            case 3: digitsArray = ToDigitArray(puzzle.row3); break;  
+                            case 4: digitsArray = ToDigitArray(puzzle.row4); break;  
+                            case 5: digitsArray = ToDigitArray(puzzle.row5); break;  
+                            case 6: digitsArray = ToDigitArray(puzzle.row6); break;  
+                            case 7: digitsArray = ToDigitArray(puzzle.row7); break;  
+                            case 8: digitsArray = ToDigitArray(puzzle.row8); break;  
+                            case 9: digitsArray = ToDigitArray(puzzle.row9); break;  
                         }  
   
                         // Now map the digits to CrystalTypes  

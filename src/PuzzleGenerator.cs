@@ -62,7 +62,7 @@ namespace VelbeNix
 
 			int[,] graphClone = new int[6,9];
 
-			int maxConnections;
+			int maxColour;
 			bool work;
 			List<GraphNode> node_list;
 
@@ -166,8 +166,8 @@ namespace VelbeNix
 					if(randSum > 9 - columnHeight[i])
 						randSum = 9 - columnHeight[i];
 
-					// An unstarted cluster may take zero cells in this column; a started one may
-					// also take zero, so it can end here.
+					// An unstarted cluster takes at least one cell in this column; a started one may
+					// take zero, so it can end here.
 					randTop = clusterTotal[j] == 0 ? 1 : 0;
 
 					if(randSum > 0)
@@ -339,8 +339,8 @@ namespace VelbeNix
 				nodes[i] = new GraphNode(i);
 
 			for(j = 0; j < 6; j++)
-				for(clusterID = 0; clusterID < 9; clusterID++)
-					graphClone[j,clusterID] = clusterData[j,clusterID];
+				for(nodeRow = 0; nodeRow < 9; nodeRow++)
+					graphClone[j,nodeRow] = clusterData[j,nodeRow];
 		
 
 
@@ -447,16 +447,16 @@ namespace VelbeNix
 				OuterloopNode.val = i;
 			}
 		
-			maxConnections = 0;
+			maxColour = 0;
 			
 			for(c = 8; c >= 0; c--)
 				for(r = 0; r < 6; r++)
-				if(nodes[clusterData[r,c]].val > maxConnections)
-					maxConnections = nodes[clusterData[r,c]].val;
+				if(nodes[clusterData[r,c]].val > maxColour)
+					maxColour = nodes[clusterData[r,c]].val;
 
 			// Colours above 5 would map past the five plain crystal types, so the caller retries
 			// with another seed.
-			if(maxConnections > 5)
+			if(maxColour > 5)
 				return null;
 
 
