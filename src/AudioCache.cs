@@ -344,11 +344,11 @@ namespace VelbeNix
 			StopAllEffects ();
 			// Keys are copied first because RemoveEffect changes _soundEffects, which cannot be
 			// changed while it is being enumerated.
-			List<string> temp = new List<string> ();
+			List<string> keys = new List<string> ();
 			foreach (KeyValuePair<string,SoundPlayer> sound in _soundEffects) {
-				temp.Add (sound.Key);
+				keys.Add (sound.Key);
 			}
-			foreach (string sound in temp) {
+			foreach (string sound in keys) {
 				RemoveEffect (sound);
 			}
 		}
@@ -493,19 +493,19 @@ namespace VelbeNix
 
 		public static void PlayRandomHit(){
 			// Next(0, 4) returns 0 to 3, so the fifth file in each array is never picked here.
-			int soundTrack = CIConfig.RANDOM.Next(0,4);
-			PlayEffect (HitFiles [soundTrack]);
+			int index = CIConfig.RANDOM.Next(0,4);
+			PlayEffect (HitFiles [index]);
 		}
 		
 		public static void PlayRandomMelt(){
-			int soundTrack = CIConfig.RANDOM.Next(0,4);
-			PlayEffect (MeltFiles [soundTrack]);
+			int index = CIConfig.RANDOM.Next(0,4);
+			PlayEffect (MeltFiles [index]);
 		}
 		
 		public static string PlayRandomSlide(){
-			int soundTrack = CIConfig.RANDOM.Next(0,4);
-			PlayEffect (SlideFiles [soundTrack]);
-			return SlideFiles[soundTrack];
+			int index = CIConfig.RANDOM.Next(0,4);
+			PlayEffect (SlideFiles [index]);
+			return SlideFiles[index];
 		}
 		
 		public static void PlayRandomVoiceOver()
@@ -514,17 +514,17 @@ namespace VelbeNix
 				if(maleVoiceOver)
 				{
 					// Next(0, 3) returns 0 to 2, so only the first three voice files are used.
-					int soundTrack = CIConfig.RANDOM.Next(0,3);
+					int index = CIConfig.RANDOM.Next(0,3);
 					// Voice lines are set to full volume each time, apart from sfxVolume.
-					AudioCache.LoadEffect(MVOFiles[soundTrack]);
-					AudioCache.SetEffectVolume(MVOFiles[soundTrack], 1f);
-					PlayEffect (MVOFiles [soundTrack]);
+					AudioCache.LoadEffect(MVOFiles[index]);
+					AudioCache.SetEffectVolume(MVOFiles[index], 1f);
+					PlayEffect (MVOFiles [index]);
 				} 
 				else if (femaleVoiceOver) {
-					int soundTrack = CIConfig.RANDOM.Next(0,3);
-					AudioCache.LoadEffect(FVOFiles[soundTrack]);
-					AudioCache.SetEffectVolume(FVOFiles[soundTrack], 1f);
-					PlayEffect (FVOFiles [soundTrack]);
+					int index = CIConfig.RANDOM.Next(0,3);
+					AudioCache.LoadEffect(FVOFiles[index]);
+					AudioCache.SetEffectVolume(FVOFiles[index], 1f);
+					PlayEffect (FVOFiles [index]);
 				}
 			}
 		}

@@ -181,8 +181,7 @@ namespace VelbeNix
 
         public static string GetTrackName()
         {
-            string title ="";
-            return title;
+            return "";
         }
 
         public static void SetSingleEffectVolume(string filename, float volume)

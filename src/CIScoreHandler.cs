@@ -63,7 +63,9 @@ namespace VelbeNix
 			
 			ChallengeScores levelScore;
 			int value;
-			int highScore;
+			int topLocalLevel;
+			int starsKey;
+			int storedStars;
 
 			switch(Game.gameType)
 			{
@@ -72,13 +74,13 @@ namespace VelbeNix
 				maxScore = UserDefault.GetIntegerForKey(UserDefault.MARATHON_HIGH_SCORE);
 				maxLevel = UserDefault.GetIntegerForKey(UserDefault.MARATHON_HIGH_LEVEL);
 				maxTime = UserDefault.GetFloatForKey(UserDefault.MARATHON_HIGH_TIME);
-				highScore = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_LEVELS);
+				topLocalLevel = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_LEVELS);
 			
-				if(highScore > maxLevel)
+				if(topLocalLevel > maxLevel)
 				{
-					UserDefault.SetIntegerForKey(UserDefault.MARATHON_HIGH_LEVEL, highScore);
+					UserDefault.SetIntegerForKey(UserDefault.MARATHON_HIGH_LEVEL, topLocalLevel);
 					UserDefault.Flush();
-					maxLevel = highScore;
+					maxLevel = topLocalLevel;
 				}
 
 				if (Game.ScoreHandler.LargestCluster > maxCluster)
@@ -108,17 +110,17 @@ namespace VelbeNix
 
 				// Each challenge level owns four consecutive keys from CHALLENGE_STARS; level 1
 				// uses the first.
-				maxLevel = UserDefault.CHALLENGE_STARS + (Game.level * 4) - 4;
-				highScore = UserDefault.GetIntegerForKey(maxLevel);
+				starsKey = UserDefault.CHALLENGE_STARS + (Game.level * 4) - 4;
+				storedStars = UserDefault.GetIntegerForKey(starsKey);
 
 				// Stars only ever rise: a lower star count is written only when the stored value
 				// is below it.
 				if(value >= levelScore.ThreeStar)
-					UserDefault.SetIntegerForKey(maxLevel, 3);
-				else if (highScore < 3 && value >= levelScore.TwoStar)
-					UserDefault.SetIntegerForKey(maxLevel, 2);
-				else if (highScore < 2 && value >= levelScore.OneStar)
-					UserDefault.SetIntegerForKey(maxLevel, 1);
+					UserDefault.SetIntegerForKey(starsKey, 3);
+				else if (storedStars < 3 && value >= levelScore.TwoStar)
+					UserDefault.SetIntegerForKey(starsKey, 2);
+				else if (storedStars < 2 && value >= levelScore.OneStar)
+					UserDefault.SetIntegerForKey(starsKey, 1);
 				
 				UserDefault.Flush();
 				break;

@@ -17,7 +17,7 @@ namespace VelbeNix
 		private float timer;
 		private float time;
 		private float duration;
-		private float speed = 1;
+		private float stepInterval = 1;
 		private float start;
 		private float finish;
 		private bool reverse;
@@ -27,14 +27,14 @@ namespace VelbeNix
 		{
 			// One alpha step of 0.01 happens every duration/100 seconds, so a full 0-to-1 fade
 			// takes about duration seconds. For example, 2s gives a step every 0.02s.
-			speed = duration / 100;
+			stepInterval = duration / 100;
 			this.duration = duration;
 			this.reverse = reverse;
 		}
 		
 		public Fade(float duration, bool reverse, float start, float finish)
 		{
-			speed = duration / 100;
+			stepInterval = duration / 100;
 			this.duration = duration;
 			
 			this.reverse = reverse;
@@ -66,7 +66,7 @@ namespace VelbeNix
 				if( Target.GetType() == typeof(SpriteUV) )
 				{
 					SpriteUV sprite = (SpriteUV)Target;
-					if(timer >= speed)
+					if(timer >= stepInterval)
 					{
 						if(!reverse)
 						{
@@ -89,20 +89,20 @@ namespace VelbeNix
 				
 				if( Target.GetType() == typeof(Label) )
 				{
-					Label sprite = (Label)Target;
-					if(timer >= speed)
+					Label label = (Label)Target;
+					if(timer >= stepInterval)
 					{
 						if(!reverse)
 						{
-							if(sprite.Color.A < 1)
-								sprite.Color.A += .01f;
+							if(label.Color.A < 1)
+								label.Color.A += .01f;
 							else
 								Stop();
 						}
 						else
 						{
-							if(sprite.Color.A > 0)
-								sprite.Color.A -= .01f;
+							if(label.Color.A > 0)
+								label.Color.A -= .01f;
 							else
 								Stop();
 						}
@@ -114,7 +114,7 @@ namespace VelbeNix
 				if( Target.GetType() == typeof(SpriteTile) )
 				{
 					SpriteTile sprite = (SpriteTile)Target;
-					if(timer >= speed)
+					if(timer >= stepInterval)
 					{
 						if(!reverse)
 						{
@@ -138,7 +138,7 @@ namespace VelbeNix
 				if(Target.GetType() == typeof(SoundHolder))
 				{
 					SoundHolder sound = (SoundHolder)Target;
-					if(timer >= speed)
+					if(timer >= stepInterval)
 					{
 						string id = sound.Get();
 						float soundLevel = AudioCache.GetEffectVolume(id);
@@ -206,7 +206,7 @@ namespace VelbeNix
 		public void setDuration(float duration)
 		{
 			// Sets the step interval directly, not the total duration as the constructor does.
-			speed = duration;
+			stepInterval = duration;
 		}
 		
 		public void Reset()

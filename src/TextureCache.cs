@@ -182,10 +182,10 @@ namespace VelbeNix
         /// <summary>
         /// Logs when the frame is missing, but the lookup still throws afterwards.
         /// </summary>
-        public static TRS GetTextureTRS(string filename){
-            if(!FrameCache.frame_TRS.ContainsKey(filename))
+        public static TRS GetTextureTRS(string frame){
+            if(!FrameCache.frame_TRS.ContainsKey(frame))
                 Console.WriteLine("Sprite Frame has not been Cached");
-            return FrameCache.frame_TRS[filename];
+            return FrameCache.frame_TRS[frame];
         }
         
         

@@ -310,9 +310,6 @@ namespace VelbeNix
 			
 			foreach (ScoreItem ranked in MarathonLocalScores)
 			{
-				int rank_score = ranked.Score;
-				int rank_level = ranked.Level;
-				string rank_name = ranked.UserName;
 				if (topten < 10)
 				{
 					topten++;
@@ -320,9 +317,9 @@ namespace VelbeNix
 					// 21.
 					int s = MARATHON_LOCAL_SCORES + (topten * 4) - 4;
 					int l = MARATHON_LOCAL_LEVELS + (topten * 4) - 4;
-					SetIntegerForKey(s, rank_score);
-					SetIntegerForKey(l, rank_level);
-					SetStringForKey(rank_name, topten);
+					SetIntegerForKey(s, ranked.Score);
+					SetIntegerForKey(l, ranked.Level);
+					SetStringForKey(ranked.UserName, topten);
 				}
 			}
 			
@@ -437,8 +434,8 @@ namespace VelbeNix
 					int k3 = PUZZLE_COMPLETE + (level * 2) - 2;
 					SetBoolForKey(k3, true);
 					k3 = PUZZLES_COMPLETE;
-					int current_level_complete = GetIntegerForKey(k3);
-					SetIntegerForKey(k3, current_level_complete + 1);
+					int puzzlesComplete = GetIntegerForKey(k3);
+					SetIntegerForKey(k3, puzzlesComplete + 1);
 					k3 = PUZZLES_TIME;
 					// PUZZLES_TIME gains only the solving attempt's time. The level's own
 					// PUZZLE_TIME already holds the sum of every attempt.
@@ -535,10 +532,10 @@ namespace VelbeNix
 			return GetBoolForKey(k);
 		}
 		
-		public static string GetStringForKey(int topten)
+		public static string GetStringForKey(int rank)
 		{
-			int offset_bytes = GetLocalStringOffset(topten);
-			int users_bytes = GetLocalByteOffset(topten);
+			int offset_bytes = GetLocalStringOffset(rank);
+			int users_bytes = GetLocalByteOffset(rank);
 
 			byte[] thissize = new byte[4];
 			for (int i = 0; i < 4; i++)
@@ -571,14 +568,14 @@ namespace VelbeNix
 			// The encoded name is cut to the 32-byte slot, 16 characters.
 			if (val.Length > 16)
 				val = val.Substring(0, 16);
-			int bytecount = val.Length;
+			int charCount = val.Length;
 			
 			byte[] bytes = Encoding.Unicode.GetBytes(val);
 			
 			for (int i = 0; i < bytes.Length; i++)
 				persistentMemoryData[offset_bytes + i] = bytes[i];
 			
-			byte[] size = BitConverter.GetBytes(bytecount);
+			byte[] size = BitConverter.GetBytes(charCount);
 			
 			 for (int i = 0; i < size.Length; i++)
 				persistentMemoryData[users_bytes + i] = size[i];
@@ -701,7 +698,7 @@ namespace VelbeNix
 				persistentMemoryData[offset + i] = bytes[i];
 		}
 		
-		public static void SetBoolForKey(int name, bool val)
+		public static void SetBoolForKey(int offset, bool val)
 		{
 			if (persistentMemoryData == null)
 				init();
@@ -714,7 +711,7 @@ namespace VelbeNix
 				boolint = 0;
 			
 			// One byte: 1 for true, 0 for false.
-			persistentMemoryData[name] = (byte)boolint;
+			persistentMemoryData[offset] = (byte)boolint;
 		}
 		
 		public static int GetIntegerForKey(int offset)
