@@ -126,7 +126,7 @@ namespace VelbeNix {
 			pagePanel.Visible = true;
 			
 			_uiScene = new Sce.PlayStation.HighLevel.UI.Scene();
-			_uiScene.ScreenOrientation = Sce.PlayStation.HighLevel.UI.ScreenOrientation.Portrait;
+			_uiScene.ScreenOrientation = ScreenOrientation.Portrait;
 			_uiScene.RootWidget.AddChildLast(contentPanel);
 			
 			UISystem.SetScene(_uiScene);
@@ -216,7 +216,7 @@ namespace VelbeNix {
 			
 			// The 1-pixel black frame is centred on the screen and scaled to the design
 			// resolution, so it dims the whole screen behind the panel.
-			sprite_DimBG = TextureCache.createWithSpriteFrameName(string.Format("{0}-px-black-menu.png", 1));
+			sprite_DimBG = TextureCache.createWithSpriteFrameName("1-px-black-menu.png");
 			sprite_DimBG.Position = CIConfig.DESIGN_RESOLUTION / 2.0f;
 			sprite_DimBG.Scale = CIConfig.DESIGN_RESOLUTION;
 			sprite_DimBG.Visible = false;
@@ -254,7 +254,7 @@ namespace VelbeNix {
 			label_ChallengeTitle.Scale = new Vector2(font_TitleScale);
 			sprite_DialogueBG.AddChild(label_ChallengeTitle);
 
-			map_Description = new FontMap(new Sce.PlayStation.Core.Imaging.Font(FontAlias.System, 22, FontStyle.Bold), 512);
+			map_Description = new FontMap(new Font(FontAlias.System, 22, FontStyle.Bold), 512);
 			label_ChallengeDesc = new GameEngine2D.Label();
 			label_ChallengeDesc.FontMap = map_Description;
 			label_ChallengeDesc.BlendMode = bm;
@@ -571,20 +571,20 @@ namespace VelbeNix {
 			label_Target.Position = new Vector2(label_Target.Position.X, other_Y - label_Target.GetlContentLocalBounds().Size.Y * font_CriteriaScale - extraWidth);
 		
 			// Centring the header text.
-			float xLast = label_ChallengeTitle.GetlContentLocalBounds().Point11.X * font_TitleScale;
+			float textWidth = label_ChallengeTitle.GetlContentLocalBounds().Point11.X * font_TitleScale;
 			// The title is centred on Y by moving it back half its scaled width.
-			label_ChallengeTitle.Position = new Vector2(topOfDialogue + (label_ChallengeTitle.CharWorldHeight * font_TitleScale)*2.1f, -xLast/2);
+			label_ChallengeTitle.Position = new Vector2(topOfDialogue + (label_ChallengeTitle.CharWorldHeight * font_TitleScale)*2.1f, -textWidth/2);
 			label_ChallengeTitleShadow.Position = new Vector2(label_ChallengeTitle.Position.X + 4.0f, label_ChallengeTitle.Position.Y);
 
-			xLast = label_ChallengeDesc.GetlContentLocalBounds().Point11.X;
-			label_ChallengeDesc.Position = new Vector2(-239, -xLast/2);
+			textWidth = label_ChallengeDesc.GetlContentLocalBounds().Point11.X;
+			label_ChallengeDesc.Position = new Vector2(-239, -textWidth/2);
 
 			sprite_DimBG.Visible = true;
 			sprite_DialogueBG.Visible = true;
 		}
 
 		//==========================================
-		public void HideChallengeOver(){
+		public void HideChallengeOverview(){
 			pagePanel.Enabled = true;
 			pagePanel.Focusable = true;
 
@@ -622,7 +622,7 @@ namespace VelbeNix {
 		public override void Update(float dt){
 			// The UI layer gets the raw touch data every frame, otherwise the tile labels never
 			// see their touch events.
-			UISystem.Update(Sce.PlayStation.Core.Input.Touch.GetData(0));
+			UISystem.Update(Touch.GetData(0));
 
 			Vector2 worldPos = Director.Instance.CurrentScene.Camera.GetTouchPos(0, false);
 			if(Input2.Touch00.Down)
@@ -646,14 +646,14 @@ namespace VelbeNix {
 				if(sprite_DialogueBG.Visible){
 					if(sprite_DialogueBG.IsWorldPointInsideContentLocalBounds(worldPos)){
 						if(sprite_BackButton.IsWorldPointInsideContentLocalBounds(worldPos)){
-							HideChallengeOver();
+							HideChallengeOverview();
 						}
 						else if(sprite_Play.IsWorldPointInsideContentLocalBounds(worldPos)){
 							StartLevel(level_Selected);
 						}
 					}
 					else{
-						HideChallengeOver();
+						HideChallengeOverview();
 					}
 				}
 				else{

@@ -622,11 +622,11 @@ namespace VelbeNix
 			UserDefault.UpdatePuzzleStats(pLevel,pMoves,pBlocks,pTime);
 			
 			//Retrieve stats from UserDefault for the level and update screen labels
-			float pTime2 = UserDefault.GetPuzzleTime(pLevel);
+			float totalTime = UserDefault.GetPuzzleTime(pLevel);
 			int pAttempts = UserDefault.GetPuzzleAttempts(pLevel);
 			int pTarget = PuzzleCache.GetPuzzleLevelTarget(pLevel);
 			
-			SetScores (pMoves,pTarget,pAttempts,pTime2);
+			SetScores (pMoves,pTarget,pAttempts,totalTime);
 			
 			//If puzzle completed with target moves or less
 			if (pBlocks == 0 && pMoves <= pTarget)
@@ -875,8 +875,8 @@ namespace VelbeNix
 				}
 				
 
-				// Uses >=, so equalling the stored best also counts as a record and posts the
-				// score. Posting sends this run's score and level, not mScore.
+				// Uses >=, so matching the tenth local score also posts the score. Posting sends
+				// this run's score and level, not mScore.
 				if (mScore >= tenthLocalScore)
 				{
 					// Clears the flag directly instead of calling EnableButtons(false), so the

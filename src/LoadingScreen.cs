@@ -71,8 +71,6 @@ namespace VelbeNix
 			label_Loading.Rotate(new Vector2(0, 1));
 			this.AddChild(label_Loading);
 			
-			Bounds2 balls_loading_bounds = widget_Loading.GetlContentLocalBounds ();
-			
 			widget_Loading.Position = new Vector2 (CIConfig.DESIGN_RESOLUTION.X / 2.0f - 80, CIConfig.DESIGN_RESOLUTION.Y / 2.0f);
 			// Subtracting half the scaled width (scale 0.48) centres the rotated text on the
 			// screen's vertical middle.

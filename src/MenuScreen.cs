@@ -533,7 +533,6 @@ namespace VelbeNix
 			// One random angle from 0 to 359 degrees is shared by all three layers so that they
 			// stay aligned.
 			float rotation = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad (CIConfig.RANDOM.Next(0, 360));
-			Vector2 tmp = new Vector2 (rotation);
 
 			explosionBot = TextureCache.createWithSpriteFrameName ("explode-1.png");
 			explosionBot.CenterSprite ();

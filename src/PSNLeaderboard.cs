@@ -465,7 +465,7 @@ namespace VelbeNix
 			// update the UI System - as long as the dialog chooser isnt up
 			if (sprite_dialogbackground.Visible	== false)
 			{
-				SystemUI.UISystem.Update(Sce.PlayStation.Core.Input.Touch.GetData(0));
+				SystemUI.UISystem.Update(Touch.GetData(0));
 			}
 			// Control the visibility of the "go to your rank" button
 		
@@ -862,7 +862,7 @@ namespace VelbeNix
 			// On login the 30 second login timer is replaced by a 50 second score timer.
 			// gettingScores makes a later timeout show the retry dialog instead of the login
 			// failure.
-			if(Sce.PlayStation.Core.Services.Network.State == NetworkState.NP_ONLINE)
+			if(Network.State == NetworkState.NP_ONLINE)
 			{
 				retrievalState = RetrievalState.GetMarathon;
 				CenterLabel(label_ConnectingState, "Please Wait, Retreiving Data...", CIConfig.DESIGN_RESOLUTION.X/2);
@@ -1633,18 +1633,18 @@ namespace VelbeNix
 			label_Line1.Text = labelOne;
 			label_Line2.Text = labelTwo;
 			
-			float textSize;
-			float textSize1;
+			float line1Width;
+			float line2Width;
 			float shiftHeight;
 			Bounds2 dimension = label_Line1.GetlContentLocalBounds();
-			textSize= (dimension).Size.X;
+			line1Width= (dimension).Size.X;
 			dimension = label_Line1.GetlContentLocalBounds();
 			shiftHeight = (dimension).Size.Y*(label_Line1.HeightScale*4.5f);
 			dimension = label_Line2.GetlContentLocalBounds();
-			textSize1 = (dimension).Size.X;
+			line2Width = (dimension).Size.X;
 			
-			label_Line1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X/2.0f-50, CIConfig.DESIGN_RESOLUTION.Y/2-(textSize/2));
-			label_Line2.Position = new Vector2((label_Line1.Position.X+shiftHeight), CIConfig.DESIGN_RESOLUTION.Y/2-(textSize1/2));
+			label_Line1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X/2.0f-50, CIConfig.DESIGN_RESOLUTION.Y/2-(line1Width/2));
+			label_Line2.Position = new Vector2((label_Line1.Position.X+shiftHeight), CIConfig.DESIGN_RESOLUTION.Y/2-(line2Width/2));
 		}
 		
 		/// <summary>
@@ -2133,13 +2133,13 @@ namespace VelbeNix
 		
 		public void SetupSceneObjects()
 		{
-			mainFont = new Sce.PlayStation.HighLevel.UI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(30.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
+			mainFont = new SystemUI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(30.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
 			
 			// All Time Panel
 			label_AllTime = new SystemUI.Label();
 			label_AllTime.Text = "All Time";
 
-			label_AllTime.Font = new Sce.PlayStation.HighLevel.UI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
+			label_AllTime.Font = new SystemUI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
 			label_AllTime.Width = ViewWidth;
 			label_AllTime.Height = 100.0f*CIConfig.VIEW_SCALE;
 			label_AllTime.HorizontalAlignment = SystemUI.HorizontalAlignment.Center;
@@ -2166,7 +2166,7 @@ namespace VelbeNix
 			label_Monthly = new SystemUI.Label();
 			label_Monthly.Text = "Monthly";
 
-			label_Monthly.Font = new Sce.PlayStation.HighLevel.UI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
+			label_Monthly.Font = new SystemUI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
 			label_Monthly.Width = ViewWidth;
 			label_Monthly.Height = 100.0f*CIConfig.VIEW_SCALE;
 			label_Monthly.HorizontalAlignment = SystemUI.HorizontalAlignment.Center;
@@ -2194,7 +2194,7 @@ namespace VelbeNix
 			label_Weekly = new SystemUI.Label();
 			label_Weekly.Text = "Weekly";
 
-			label_Weekly.Font = new Sce.PlayStation.HighLevel.UI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
+			label_Weekly.Font = new SystemUI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
 			label_Weekly.Width = ViewWidth;
 			label_Weekly.Height = 100.0f*CIConfig.VIEW_SCALE;
 			label_Weekly.HorizontalAlignment = SystemUI.HorizontalAlignment.Center;
@@ -2221,7 +2221,7 @@ namespace VelbeNix
 			label_Daily = new SystemUI.Label();
 			label_Daily.Text = "Daily";
 
-			label_Daily.Font = new Sce.PlayStation.HighLevel.UI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
+			label_Daily.Font = new SystemUI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
 			label_Daily.Width = ViewWidth;
 			label_Daily.Height = 100.0f*CIConfig.VIEW_SCALE;
 			label_Daily.HorizontalAlignment = SystemUI.HorizontalAlignment.Center;
@@ -2248,7 +2248,7 @@ namespace VelbeNix
 			label_Friends = new SystemUI.Label();
 			label_Friends.Text = "Friends";
 
-			label_Friends.Font = new Sce.PlayStation.HighLevel.UI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
+			label_Friends.Font = new SystemUI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
 			label_Friends.Width = ViewWidth;
 			label_Friends.Height = 100.0f*CIConfig.VIEW_SCALE;
 			label_Friends.HorizontalAlignment = SystemUI.HorizontalAlignment.Center;
@@ -2296,7 +2296,7 @@ namespace VelbeNix
 			label_Local = new SystemUI.Label();
 			label_Local.Text = "Local Leaderboard";
 
-			label_Local.Font = new Sce.PlayStation.HighLevel.UI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
+			label_Local.Font = new SystemUI.UIFont ("/Application/Resources/Fonts/font-Crystal.ttf", (int)(48.0f*CIConfig.VIEW_SCALE), FontStyle.Regular);
 			label_Local.Width = ViewWidth;
 			label_Local.Height = 100.0f*CIConfig.VIEW_SCALE;
 			label_Local.HorizontalAlignment = SystemUI.HorizontalAlignment.Center;
@@ -2323,14 +2323,14 @@ namespace VelbeNix
 
 			FontMap fontMapCI = TextureCache.GetFontMap("font-Crystal.ttf");
 
-			label_LeaderboardTitle = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_LeaderboardTitle = new Label();
 			label_LeaderboardTitle.FontMap = fontMapCI;
 			label_LeaderboardTitle.HeightScale = 0.75f;
 			label_LeaderboardTitle.Rotate(new Vector2(0.0f, 1.0f));
 			CenterLabel(label_LeaderboardTitle, "Marathon Mode",40.0f);
 			AddChild(label_LeaderboardTitle, -1);
 
-			label_Column1 = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Column1 = new Label();
 			label_Column1.FontMap = fontMapCI;
 			label_Column1.HeightScale = 0.28f;
 			label_Column1.Rotate(new Vector2(0.0f, 1.0f));
@@ -2338,7 +2338,7 @@ namespace VelbeNix
 			label_Column1.Color.A = 0.7f;
 			AddChild(label_Column1, -1);
 
-			label_Column2 = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Column2 = new Label();
 			label_Column2.FontMap = fontMapCI;
 			label_Column2.HeightScale = 0.28f;
 			label_Column2.Rotate(new Vector2(0.0f, 1.0f));
@@ -2346,7 +2346,7 @@ namespace VelbeNix
 			label_Column2.Color.A = 0.7f;
 			AddChild(label_Column2, -1);
 
-			label_Column3 = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Column3 = new Label();
 			label_Column3.FontMap = fontMapCI;
 			label_Column3.HeightScale = 0.28f;
 			label_Column3.Rotate(new Vector2(0.0f, 1.0f));
@@ -2354,7 +2354,7 @@ namespace VelbeNix
 			label_Column3.Color.A = 0.7f;
 			AddChild(label_Column3, -1);
 
-			label_Column4 = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Column4 = new Label();
 			label_Column4.FontMap = fontMapCI;
 			label_Column4.HeightScale = 0.28f;
 			label_Column4.Rotate(new Vector2(0.0f, 1.0f));	
@@ -2362,7 +2362,7 @@ namespace VelbeNix
 			label_Column4.Color.A = 0.7f;
 			AddChild(label_Column4, -1);
 
-			label_ConnectingState = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_ConnectingState = new Label();
 			label_ConnectingState.FontMap = fontMapCI;
 			label_ConnectingState.HeightScale = 0.28f;
 			label_ConnectingState.Rotate(new Vector2(0.0f, 1.0f));
@@ -2454,14 +2454,14 @@ namespace VelbeNix
 
 			AddChild(sprite_showLocal, 1);
 			
-			label_Line1 = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Line1 = new Label();
 			label_Line1.FontMap = fontMapCI;
 			label_Line1.HeightScale = 0.30f;
 			label_Line1.Rotate(new Vector2(0.0f, 1.0f));
 			label_Line1.Visible = false;
 			AddChild(label_Line1, 1);
 			
-			label_Line2 = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Line2 = new Label();
 			label_Line2.FontMap = fontMapCI;
 			label_Line2.HeightScale = 0.30f;
 			label_Line2.Rotate(new Vector2(0.0f, 1.0f));

@@ -79,10 +79,10 @@ namespace VelbeNix
 			label_TrackTitle.Text = AudioCache.GetTrackName();
 			float scale = 0.34f;
 			label_TrackTitle.Scale = new Vector2(scale);
-			float yPos;
+			float titleWidth;
 			Bounds2 labelBounds = label_TrackTitle.GetlContentLocalBounds();
-			yPos = labelBounds.Point11.X * scale;
-			label_TrackTitle.Position = new Vector2(sprite_TrackListBg.Position.X + font.CharPixelHeight * scale / 2, -yPos / 2);
+			titleWidth = labelBounds.Point11.X * scale;
+			label_TrackTitle.Position = new Vector2(sprite_TrackListBg.Position.X + font.CharPixelHeight * scale / 2, -titleWidth / 2);
 			label_TrackTitle.Rotate(new Vector2(0, 1));
 			AddChild(label_TrackTitle);
 			

@@ -484,7 +484,7 @@ namespace VelbeNix
 			sprite_DialogueBG.Visible = true;
 		}
 		
-		public void HidePuzzleOver()
+		public void HidePuzzleOverview()
 		{
 			sprite_DimBG.Visible = false;
 			sprite_DialogueBG.Visible = false;
@@ -553,7 +553,7 @@ namespace VelbeNix
 					{
 						if(sprite_BackButton.IsWorldPointInsideContentLocalBounds(this.GetTouchPos(0, false)) == true)
 						{
-							HidePuzzleOver();
+							HidePuzzleOverview();
 						}
 						else if(sprite_Play.IsWorldPointInsideContentLocalBounds(this.GetTouchPos(0, false)) == true)
 						{
@@ -562,7 +562,7 @@ namespace VelbeNix
 					}
 					else
 					{
-						HidePuzzleOver();
+						HidePuzzleOverview();
 					}
 				}
 				else

@@ -676,7 +676,7 @@ namespace VelbeNix
                 this.sfxOldVolume = 0;
                 // Same clamping as the music slider, but nudged by a full unit. Bar bounds are
                 // shared because both bars use the same sprite and Y position.
-                this.sprite_SfxSlider.Position = new Vector2(sliderFX_XPos, soundBarBottom - sliderBottom + 1); ;
+                this.sprite_SfxSlider.Position = new Vector2(sliderFX_XPos, soundBarBottom - sliderBottom + 1);
 
             }
             else if (sprite_SfxSlider.Position.Y + sliderTop > soundBarTop)

@@ -170,8 +170,8 @@ namespace VelbeNix
 						
 						public static void openBrowser()
 						{
-								Sce.PlayStation.Core.Environment.Shell.Action action = Sce.PlayStation.Core.Environment.Shell.Action.BrowserAction("http://www.studio.example");							
-								Sce.PlayStation.Core.Environment.Shell.Execute(ref action);
+								Shell.Action action = Shell.Action.BrowserAction("http://www.studio.example");							
+								Shell.Execute(ref action);
 						}
 			
 						/// <summary>

@@ -30,12 +30,12 @@ namespace VelbeNix
 		/// </summary>
 		private static void EnableDebug ()
 		{
-			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawContentLocalBounds;
-			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawContentWorldBounds;
-			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawGrid;
-			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawPivot;
-			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.DrawTransform;
-			Sce.PlayStation.HighLevel.GameEngine2D.Director.Instance.DebugFlags |= Sce.PlayStation.HighLevel.GameEngine2D.DebugFlags.Log;
+			Director.Instance.DebugFlags |= DebugFlags.DrawContentLocalBounds;
+			Director.Instance.DebugFlags |= DebugFlags.DrawContentWorldBounds;
+			Director.Instance.DebugFlags |= DebugFlags.DrawGrid;
+			Director.Instance.DebugFlags |= DebugFlags.DrawPivot;
+			Director.Instance.DebugFlags |= DebugFlags.DrawTransform;
+			Director.Instance.DebugFlags |= DebugFlags.Log;
 		}
 		
 		private static void DebugInitAudio ()
