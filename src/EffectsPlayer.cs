@@ -257,7 +257,7 @@ namespace VelbeNix
 				ShowPowerUpScale(pos, crystalType, powerUpScale);
 			}
 
-			System.Console.WriteLine(powerUpScale);
+			Console.WriteLine(powerUpScale);
 
 			/**
 			 *
@@ -305,7 +305,7 @@ namespace VelbeNix
 			floatingScore.RunAction (seq_moveText);
 
 			// floating multi
-			if (multi > 1 || (int)crystalType >= (int)CrystalType.Multi || Game.Goal != GameGoal.Score)
+			if (multi > 1 || crystalType >= CrystalType.Multi || Game.Goal != GameGoal.Score)
 			{
 				Label floatingMulti = new Label();
 				floatingMulti.FontMap = fontMap_FloatingMulti;
@@ -342,9 +342,9 @@ namespace VelbeNix
 				floatingMulti.Scale = new Vector2(scale);
 				// Same rotated-width trick as the score label. The extra X offset moves the bonus
 				// text sideways so it doesn't overlap the score.
-				float height2 = floatingMulti.GetlContentLocalBounds().Point11.X * scale;
+				float multiHeight = floatingMulti.GetlContentLocalBounds().Point11.X * scale;
 
-				floatingMulti.Position = new Vector2(pos.X + floatingMulti.CharWorldHeight * scale / 2f, pos.Y - height2 / 2f);
+				floatingMulti.Position = new Vector2(pos.X + floatingMulti.CharWorldHeight * scale / 2f, pos.Y - multiHeight / 2f);
 				floatingMulti.Rotate(new Vector2(0, 1));
 
 				labels_FloatingScore.Add(floatingMulti);
@@ -438,21 +438,21 @@ namespace VelbeNix
                 sprite_PowerBarTop.Color = CIConfig.GetColour(crystalType);
                 sprite_PowerBarBottom.Color = CIConfig.GetColour(crystalType);
 
-				Vector2 axe = new Vector2 (0, 1);
+				Vector2 axis = new Vector2 (0, 1);
 
 				Sequence seq_OuterRotation = new Sequence ();
 
-				seq_OuterRotation.Add (new RotateBy (axe, 0.2f));
-				seq_OuterRotation.Add (new RotateBy (axe, 0.2f));
-				seq_OuterRotation.Add (new RotateBy (axe, 0.2f));
-				seq_OuterRotation.Add (new RotateBy (axe, 0.2f));
+				seq_OuterRotation.Add (new RotateBy (axis, 0.2f));
+				seq_OuterRotation.Add (new RotateBy (axis, 0.2f));
+				seq_OuterRotation.Add (new RotateBy (axis, 0.2f));
+				seq_OuterRotation.Add (new RotateBy (axis, 0.2f));
 
 				Sequence seq_InnerRotation = new Sequence ();
 
-				seq_InnerRotation.Add (new RotateBy (axe, 0.2f));
-				seq_InnerRotation.Add (new RotateBy (axe, 0.2f));
-				seq_InnerRotation.Add (new RotateBy (axe, 0.2f));
-				seq_InnerRotation.Add (new RotateBy (axe, 0.2f));
+				seq_InnerRotation.Add (new RotateBy (axis, 0.2f));
+				seq_InnerRotation.Add (new RotateBy (axis, 0.2f));
+				seq_InnerRotation.Add (new RotateBy (axis, 0.2f));
+				seq_InnerRotation.Add (new RotateBy (axis, 0.2f));
 
 				sprite_PowerBarTop.RunAction(seq_OuterRotation);
 				sprite_PowerBarBottom.RunAction(seq_InnerRotation);
@@ -604,7 +604,7 @@ namespace VelbeNix
 
 			steamParticles.Position = new Vector2(0, 60);
 
-			Sce.PlayStation.HighLevel.GameEngine2D.Scheduler.Instance.ScheduleUpdateForTarget(steamParticles, -1, false);
+			Scheduler.Instance.ScheduleUpdateForTarget(steamParticles, -1, false);
 
 			// The particle node is disposed when the layer exits, so callers must not keep it past
 			// that point.

@@ -26,7 +26,7 @@ namespace VelbeNix
             for(int i =0; i < blockPos.Length; i++)
             {
                 // One random rotation is shared by all three sprites at a block position.
-                float ranAngle   = (float)CIConfig.RANDOM.Next(0, 360); 
+                float ranAngle   = CIConfig.RANDOM.Next(0, 360); 
                   
                 ranAngle = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(ranAngle);
 

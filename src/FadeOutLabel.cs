@@ -17,14 +17,14 @@ namespace VelbeNix
 
 		bool reverse = false;
 		
-		float speed = 1.0f;
+		float stepInterval = 1.0f;
 
 			
 		public FadeOutLabel(float duration)
 		{
 			// Alpha falls in 100 steps of 0.01, so each step takes duration/100; e.g. 2 seconds
 			// gives 0.02 s per step.
-			speed = duration / 100;
+			stepInterval = duration / 100;
 		}
 		
 		public override void Run()
@@ -45,10 +45,10 @@ namespace VelbeNix
 				{
 					if (label.Color.A > 0.0f)
 					{
-						while (timer >= speed)
+						while (timer >= stepInterval)
 						{
 							label.Color.A -= 0.01f;
-							timer -= speed;
+							timer -= stepInterval;
 						}
 					}
 					else Stop();
@@ -69,7 +69,7 @@ namespace VelbeNix
 		{
 			// Unlike the constructor, this sets the time per step directly, not the total
 			// duration.
-			speed = duration;
+			stepInterval = duration;
 		}
 		
 		public void Reset()

@@ -15,14 +15,14 @@ namespace VelbeNix
 	/// </summary>
 	public class HUDLayer : CILayer
 	{
-		private Sce.PlayStation.HighLevel.GameEngine2D.Label label_Left;
-		private Sce.PlayStation.HighLevel.GameEngine2D.Label label_Right;
+		private Label label_Left;
+		private Label label_Right;
 		
-		private Sce.PlayStation.HighLevel.GameEngine2D.Label label_ShadowLeft;
-		private Sce.PlayStation.HighLevel.GameEngine2D.Label label_ShadowRight;
+		private Label label_ShadowLeft;
+		private Label label_ShadowRight;
 		
 		private float fontScale = 0.5f;
-		private Sce.PlayStation.HighLevel.GameEngine2D.Base.FontMap myFontMap;
+		private FontMap myFontMap;
 		
 		private string leftDefault = 0.ToString();
 		private string rightDefault = 1.ToString();
@@ -78,21 +78,21 @@ namespace VelbeNix
 		}
 		
 		public void AddMainLabels() {
-			label_Left = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Left = new Label();
 			label_Left.FontMap = myFontMap;
 			label_Left.Position = new Vector2(80, 500);
 			// Rotating by (0,1) turns the text a quarter turn, so the layout runs along Y; X stays
 			// fixed at 80 and Y carries the alignment.
 			label_Left.Rotate(new Vector2(0,1));
 			label_Left.Scale = new Vector2(fontScale);
-			label_Left.Text = string.Format("{0}", 0);
+			label_Left.Text = "0";
 			
-			label_Right = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_Right = new Label();
 			label_Right.FontMap = myFontMap;
 			label_Right.Position = new Vector2(80, 653);
 			label_Right.Rotate(new Vector2(0,1));
 			label_Right.Scale = new Vector2(fontScale);
-			label_Right.Text = string.Format("{0}", 1);
+			label_Right.Text = "1";
 			
 			RenderLayer.AddChild(label_Right, CIRenderLayer.LAYER_HUD);
 			RenderLayer.AddChild(label_Left, CIRenderLayer.LAYER_HUD);
@@ -139,7 +139,7 @@ namespace VelbeNix
 		
 		private void AddShadowLabels(string score, string level)
 		{
-			label_ShadowLeft = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_ShadowLeft = new Label();
 			label_ShadowLeft.FontMap = myFontMap;
 			// Estimates 27 units per character instead of measuring the text. For example,
 			// "999999" gives 530 - 162 = 368.
@@ -148,9 +148,9 @@ namespace VelbeNix
 			label_ShadowLeft.Rotate(new Vector2(0,1));
 			label_ShadowLeft.Scale = new Vector2(0.48f);
 			label_ShadowLeft.Text = score;
-			label_ShadowLeft.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 0.1f);
+			label_ShadowLeft.Color = new Vector4(1.0f, 1.0f, 1.0f, 0.1f);
 			
-			label_ShadowRight = new Sce.PlayStation.HighLevel.GameEngine2D.Label();
+			label_ShadowRight = new Label();
 			label_ShadowRight.FontMap = myFontMap;
 			startY = 670 - (level.Length * 27);
 			label_ShadowRight.Position = new Vector2(80, startY);
@@ -158,7 +158,7 @@ namespace VelbeNix
 			label_ShadowRight.Scale = new Vector2(0.48f);
 			label_ShadowRight.Text = level;
 			
-			label_ShadowRight.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 0.1f);
+			label_ShadowRight.Color = new Vector4(1.0f, 1.0f, 1.0f, 0.1f);
 			
 			RenderLayer.AddChild(label_ShadowLeft,CIRenderLayer.LAYER_HUD);
 			RenderLayer.AddChild(label_ShadowRight,CIRenderLayer.LAYER_HUD);
@@ -170,8 +170,7 @@ namespace VelbeNix
 		/// </summary>
 		public void StartRollingScore(float dt)
 		{
-			float rollingAmount = (rollingIncrement * dt);
-			displayScore += rollingAmount;
+			displayScore += rollingIncrement * dt;
 			
 			if(displayScore < actualScore)
 			{

@@ -102,8 +102,8 @@ namespace VelbeNix
                 sprite_LevelUp1 = TextureCache.createWithSpriteFrameName("level_up_" + imagenum + ".png");  
                 AddChild(sprite_LevelUp1);  
             }  
-            sprite_LevelUp.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.MiddleRight);  
-            sprite_LevelUp1.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.MiddleLeft);  
+            sprite_LevelUp.CenterSprite(TRS.Local.MiddleRight);  
+            sprite_LevelUp1.CenterSprite(TRS.Local.MiddleLeft);  
             sprite_LevelUp.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
             sprite_LevelUp1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 + 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  
   
@@ -122,8 +122,7 @@ namespace VelbeNix
   
         private void CreateDoubleLevelUp(int imagenum)  
         {  
-            int[] digitArray = new int[2];  
-            digitArray = SplitIntToDigits(imagenum);  
+            int[] digitArray = SplitIntToDigits(imagenum);  
             if(sprite_LevelUp1 == null)  
             {  
                 sprite_LevelUp1 = TextureCache.createWithSpriteFrameName("level_up_" + digitArray[0] + ".png");  
@@ -134,9 +133,9 @@ namespace VelbeNix
                 sprite_LevelUp2 = TextureCache.createWithSpriteFrameName("level_up_" + digitArray[1] + ".png");  
                 AddChild(sprite_LevelUp2);  
             }  
-            sprite_LevelUp.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.MiddleRight);  
-            sprite_LevelUp1.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.BottomLeft);  
-            sprite_LevelUp2.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.TopLeft);  
+            sprite_LevelUp.CenterSprite(TRS.Local.MiddleRight);  
+            sprite_LevelUp1.CenterSprite(TRS.Local.BottomLeft);  
+            sprite_LevelUp2.CenterSprite(TRS.Local.TopLeft);  
   
             float digitsHeight;  
             Bounds2 tempBound1 = sprite_LevelUp1.GetlContentLocalBounds();  
@@ -203,15 +202,15 @@ namespace VelbeNix
            
             if(startReverseSeq)  
             {  
-                float tempx = sprite_LevelUp.Position.X;  
-                float tempx1 = sprite_LevelUp1.Position.X;  
+                float textX = sprite_LevelUp.Position.X;  
+                float digitsX = sprite_LevelUp1.Position.X;  
   
                 // Each sprite moves 20 units per frame until it is back at its offscreen start.
                 // The animation ends only when both have arrived.
                 if(sprite_LevelUp.Position.X > CIConfig.DESIGN_RESOLUTION.X / 2 - 2000)  
                 {  
-                    tempx -= 20;  
-                    sprite_LevelUp.Position = new Vector2(tempx, sprite_LevelUp.Position.Y);  
+                    textX -= 20;  
+                    sprite_LevelUp.Position = new Vector2(textX, sprite_LevelUp.Position.Y);  
                 }  
                 else  
                 {  
@@ -219,11 +218,11 @@ namespace VelbeNix
                 }  
                 if(sprite_LevelUp1.Position.X < CIConfig.DESIGN_RESOLUTION.X / 2 + 2000)  
                 {  
-                    tempx1 += 20;  
-                    sprite_LevelUp1.Position = new Vector2(tempx1, sprite_LevelUp1.Position.Y);  
+                    digitsX += 20;  
+                    sprite_LevelUp1.Position = new Vector2(digitsX, sprite_LevelUp1.Position.Y);  
                     if(twoDigits)  
                     {  
-                        sprite_LevelUp2.Position = new Vector2(tempx1, sprite_LevelUp2.Position.Y);  
+                        sprite_LevelUp2.Position = new Vector2(digitsX, sprite_LevelUp2.Position.Y);  
                     }  
                 }  
                 else  

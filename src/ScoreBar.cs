@@ -155,10 +155,10 @@ namespace VelbeNix
         {
             // Uses the same two-thirds mapping as the marker placement, so a lit marker lines up
             // with the fill.
-            var percent = ( barHeight / (starThree*1.5f) )* currentScore ;
+            var fillScale = ( barHeight / (starThree*1.5f) )* currentScore ;
             // The fill only grows. A lower score than the one already shown leaves both the bar
             // and the stars unchanged.
-            if(sprite_ScoreBar.Scale.Y <= percent)
+            if(sprite_ScoreBar.Scale.Y <= fillScale)
             {
                 sprite_ScoreBar.Scale =  new Vector2(1.0f, (barHeight/(starThree*1.5f))*currentScore);
                 sprite_ScoreBar2.Scale = sprite_ScoreBar.Scale;

@@ -27,12 +27,12 @@ namespace VelbeNix
             twinkleBottom = TextureCache.createWithSpriteFrameName("twinkles-0.png");
             // Rotation given as a direction vector; (0,1) turns the sprite a quarter turn.
             twinkleBottom.Rotation = new Vector2(0f, 1f);
-            twinkleBottom.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.Center);
+            twinkleBottom.CenterSprite(TRS.Local.Center);
 
             twinkleTop = TextureCache.createWithSpriteFrameName("twinkles-0.png");
             twinkleTop.Rotation = new Vector2(0f, 1f);
             twinkleTop.BlendMode = new BlendMode(true, new BlendFunc(BlendFuncMode.Add, BlendFuncFactor.SrcAlpha, BlendFuncFactor.One));
-            twinkleTop.CenterSprite(Sce.PlayStation.HighLevel.GameEngine2D.Base.TRS.Local.Center);
+            twinkleTop.CenterSprite(TRS.Local.Center);
 
             // Order sets draw order: the tinted base first, the additive highlight over it.
             AddChild(twinkleBottom);
@@ -94,7 +94,7 @@ namespace VelbeNix
         {
             // Fallback of a quarter block size, but the switch below always overwrites it.
             spriteOffset = new Vector2(-block.Grid.blockSize/4f,block.Grid.blockSize/4f);
-            Vector4 boxColor = EffectsPlayer.GetCrystalColour(crystalType);
+            Vector4 crystalColour = EffectsPlayer.GetCrystalColour(crystalType);
 
             // Hand-tuned pixel offsets place the sparkle on each colour's gem art; other types get
             // no offset.
@@ -124,7 +124,7 @@ namespace VelbeNix
             twinkleTop.Position = spriteOffset;
             twinkleBottom.Position = spriteOffset;
             // Only the base is tinted; the additive top keeps its own colour as a highlight.
-            twinkleBottom.Color = boxColor;
+            twinkleBottom.Color = crystalColour;
         }
     }
 }

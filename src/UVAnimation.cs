@@ -45,10 +45,10 @@ namespace VelbeNix
         /// <summary>
         /// Restores the original frame of the sprite.
         /// </summary>
-        /// <param name="conditional">True to restore the first frame when the animation stops</param>
-        public void restoreOriginalFrame(bool conditional)
+        /// <param name="restore">True to restore the first frame when the animation stops</param>
+        public void restoreOriginalFrame(bool restore)
         {
-            restoreFrame = conditional;
+            restoreFrame = restore;
         }
 
         public override void Run()
