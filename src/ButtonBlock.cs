@@ -30,7 +30,7 @@ namespace VelbeNix
         {
             Position = position;
             blockSprite = sprite;
-            // The sprite starts fallHeight plus one button width to the left of its rest position.
+            // The sprite starts fallHeight plus one button width left of x = 0, level with its rest position.
             blockSprite.Position = new Vector2(-(fallHeight + ButtonSize.X), Position.Y);
             blockSprite.Visible = true;
             blockSprite.Quad.S = ButtonSize;
@@ -88,8 +88,8 @@ namespace VelbeNix
         }
 
         /// <summary>
-        /// This hides the sprite and parks it one quad width left of its rest position. The state
-        /// is set directly to avoid recursing through SetState.
+        /// This hides the sprite and parks it one quad width left of x = 0, level with its rest
+        /// position. The state is set directly to avoid recursing through SetState.
         /// </summary>
         public void Reset(){
             blockSprite.Visible = false;

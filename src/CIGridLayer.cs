@@ -43,7 +43,7 @@ namespace VelbeNix
 			/// Initializes a new instance of the <see cref="VelbeNix.CIGridLayer+PopAction"/> class.
 			/// </summary>
 			/// <param name="popInterval">Pop interval.</param>
-			/// <param name="popWithScore">The number of blocks to pop to add score, If true.</param>
+			/// <param name="popWithScore">If true, pops go through OnBlockTapped and add score.</param>
 			public PopAction(float popInterval, bool popWithScore) {
 				this.popWithScore = popWithScore;
 				this.popInterval = popInterval;
@@ -180,19 +180,18 @@ namespace VelbeNix
 		/// Freezes the remaining blocks.
 		/// </summary>
 		public class FreezeRemainingBlocks: ActionBase {
-			protected bool popWithScore;
-			protected float popInterval;
+			protected float freezeInterval;
 			protected float tick;
 			protected CIGridLayer Grid;
 
-			protected Queue<IceBlock> blocksToPop = new Queue<IceBlock>();
+			protected Queue<IceBlock> blocksToFreeze = new Queue<IceBlock>();
 
 			/// <summary>
 			/// Initializes a new instance of the <see cref="VelbeNix.CIGridLayer+FreezeRemainingBlocks"/> class.
 			/// </summary>
 			/// <param name="interval">Interval.</param>
 			public FreezeRemainingBlocks(float interval) {
-				popInterval = interval;
+				freezeInterval = interval;
 			}
 
 			/// <summary>
@@ -202,9 +201,9 @@ namespace VelbeNix
 			{
 				Grid = (CIGridLayer)Target;
 				tick = 0;
-				blocksToPop.Clear ();
+				blocksToFreeze.Clear ();
 				// The queue is built before base.Run. Update then freezes one live block every
-				// popInterval seconds, in row-major order.
+				// freezeInterval seconds, in row-major order.
 				GetBlocks ();
 				base.Run ();
 			}
@@ -218,12 +217,12 @@ namespace VelbeNix
 			{
 				base.Update (dt);
 				tick += dt;
-				if (tick >= popInterval) {
-					tick -= popInterval;
+				if (tick >= freezeInterval) {
+					tick -= freezeInterval;
 					IceBlock block;
 					do {
-						if (blocksToPop.Count > 0) {
-							block = blocksToPop.Dequeue ();
+						if (blocksToFreeze.Count > 0) {
+							block = blocksToFreeze.Dequeue ();
 						} else {
 							Stop ();
 							return;
@@ -244,7 +243,7 @@ namespace VelbeNix
 					for (int c = 0; c < Grid.gridColumns; c++) {
 						var ice = Grid.iceBlocks [c, r];
 						if (ice.State != BlockState.Inactive) {
-							blocksToPop.Enqueue (ice);
+							blocksToFreeze.Enqueue (ice);
 						}
 					}
 				}
@@ -321,8 +320,6 @@ namespace VelbeNix
 		public int droppedBlockTotal = 0;
 		public int currentTrackRow = 0;
 
-		public int testPower = 0;
-
 		public bool firstBgm =false;
 
 		// Game screen has cross fade for dialogs, perform this in it's own run and set to false on Grid pause, this fixes possible
@@ -365,13 +362,13 @@ namespace VelbeNix
 			for (int c = 0; c < gridColumns; c++) {
 				for (int r = 0; r < gridRows; r++) {
 					SpriteTile iceSprite = TextureCache.SpriteFromFile("game_atlas_objects.png");
-					SpriteTile crystalSprite = TextureCache.SpriteFromFile("game_atlas_objects.png");
-					iceBlocks[c, r] = new IceBlock(this, iceSprite, crystalSprite);
+					SpriteTile overlaySprite = TextureCache.SpriteFromFile("game_atlas_objects.png");
+					iceBlocks[c, r] = new IceBlock(this, iceSprite, overlaySprite);
 
 					iceBlocks[c, r].SetGridLocation(c, r);
 					AddChild(iceBlocks[c, r]);
 					blockBatch.AddChild(iceSprite);
-					blockBatch.AddChild(crystalSprite);
+					blockBatch.AddChild(overlaySprite);
 
 					// The countdown array is filled column by column in the same nested order, so
 					// entry index = c * gridRows + r.
@@ -686,7 +683,7 @@ namespace VelbeNix
 		}
 
 		/// <summary>
-		/// Runs the initial drops of crystals, happens every 0.1f before game starts.
+		/// Runs the initial drops of crystals, one drop per scheduled call, before the game starts.
 		/// </summary>
 		/// <param name="dt">Dt.</param>
 		public virtual void RunInitialDrop(float dt) {
@@ -879,17 +876,17 @@ namespace VelbeNix
 					// processedBlocks makes sure each cluster is collected once. Every block
 					// belongs to exactly one neighbour group.
 					if (!processedBlocks.Contains(block)) {
-						List<IceBlock> list = new List<IceBlock>();
-						GetNeighbouringCellsOfSameType (block, list);
-						processedBlocks.AddRange (list);
+						List<IceBlock> cluster = new List<IceBlock>();
+						GetNeighbouringCellsOfSameType (block, cluster);
+						processedBlocks.AddRange (cluster);
 						CrystalType ctype= block.crystalType;
 						// Only ordinary crystals up to Yellow count. Each qualifying cluster also
 						// adds one random member to singleBlocks, for the twinkle effect.
-						if (list.Count >= minClusterSize && ctype != CrystalType.None && ctype <= CrystalType.Yellow) {
+						if (cluster.Count >= minClusterSize && ctype != CrystalType.None && ctype <= CrystalType.Yellow) {
 							if (singleBlocks != null) {
-								singleBlocks.Add (list [CIConfig.RANDOM.Next (list.Count)]);
+								singleBlocks.Add (cluster [CIConfig.RANDOM.Next (cluster.Count)]);
 							}
-							clusterBlocks.AddRange (list);
+							clusterBlocks.AddRange (cluster);
 						}
 					}
 				}
@@ -948,15 +945,15 @@ namespace VelbeNix
 					IceBlock block = iceBlocks [c, r];
 
 					if (!processedBlocks.Contains(block)) {
-						List<IceBlock> list = new List<IceBlock>();
-						GetNeighbouringCellsOfSameType (block, list);
-						processedBlocks.AddRange (list);
+						List<IceBlock> cluster = new List<IceBlock>();
+						GetNeighbouringCellsOfSameType (block, cluster);
+						processedBlocks.AddRange (cluster);
 						CrystalType ctype= block.crystalType;
 						// This uses the fixed threshold 3, not minClusterSize. Because of the
 						// column-first scan, the result is the first cluster found from column 0.
-						if (list.Count > 2 && ctype != CrystalType.None && ctype <= CrystalType.Yellow) {
+						if (cluster.Count > 2 && ctype != CrystalType.None && ctype <= CrystalType.Yellow) {
 							// Found the lowest cluster.
-							clusterBlocks.AddRange (list);
+							clusterBlocks.AddRange (cluster);
 							return clusterBlocks;
 						}
 					}

@@ -385,8 +385,8 @@ namespace VelbeNix
 
 					TextureCache.SetTile (overlaySprite, TEX_OFFSET_SWIRL);
 
-					Scheduler.Instance.Schedule (this, new DSchedulerFunc (SetVortex), VORTEX_CHANGE_TIME, false, 0);
-					Scheduler.Instance.Schedule (this, new DSchedulerFunc (RotateVortex), 0, false, 0);
+					Scheduler.Instance.Schedule (this, SetVortex, VORTEX_CHANGE_TIME, false, 0);
+					Scheduler.Instance.Schedule (this, RotateVortex, 0, false, 0);
 					
 					vortexRunning = true;
 				}
@@ -431,8 +431,8 @@ namespace VelbeNix
 				// block.
 				if (vortexRunning)
 				{
-					Unschedule (new DSchedulerFunc (SetVortex));
-					Unschedule (new DSchedulerFunc (RotateVortex));
+					Unschedule (SetVortex);
+					Unschedule (RotateVortex);
 					
 					overlaySprite.Angle = 0;
 					vortexType = CrystalType.None;

@@ -16,7 +16,7 @@ namespace VelbeNix{
         /// </summary>
         static Int32 PUBLIC_LEVEL_COUNT = 20;
         static Int32[] TARGET_MOVES = new Int32[]{ /* tutorial */ 4, 6, 6 /**/, 7, 6, 7, 8, 8, 9, 8, 10, 10, 12, 11, 10, 13, 13, 15, 9, 12, 15 };
-        public static Int32[] PUZZLE_DIFICULTY = new Int32[]{ /* tutorial */ 5, 5, 30 /**/, 15, 5, 5, 40, 50, 80, 35, 20, 30, 80, 90, 70, 95, 50, 95, 30, 100, 100 };
+        public static Int32[] PUZZLE_DIFFICULTY = new Int32[]{ /* tutorial */ 5, 5, 30 /**/, 15, 5, 5, 40, 50, 80, 35, 20, 30, 80, 90, 70, 95, 50, 95, 30, 100, 100 };
         
         
         

@@ -57,7 +57,7 @@ namespace VelbeNix
 			int nodeRow;
 			int offsetX;
 			int offsetY;
-			int up;
+			int direction;
 			int shift;
 
 			int[,] graphClone = new int[6,9];
@@ -361,9 +361,9 @@ namespace VelbeNix
 								offsetX = 0;
 								offsetY = 0;
 							
-								for(up = 0; up < 4; up++)
+								for(direction = 0; direction < 4; direction++)
 								{
-									switch(up)
+									switch(direction)
 									{
 									case 0: offsetX = 0; offsetY = 1; break;
 									case 1: offsetX = 0; offsetY = -1; break;

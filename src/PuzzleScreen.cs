@@ -409,7 +409,7 @@ namespace VelbeNix
 		public void ShowPuzzleOverview(int level)
 		{
 			// Levels are numbered from 1 and the difficulty table from 0.
-			SetDifficultyBar(PuzzleCache.PUZZLE_DIFICULTY[level-1]);
+			SetDifficultyBar(PuzzleCache.PUZZLE_DIFFICULTY[level-1]);
 			
 			int movesForComplete = PuzzleCache.GetPuzzleLevelTarget(level);
 			int movesMade = UserDefault.GetPuzzleMoves(level);
