@@ -19,14 +19,14 @@ namespace VelbeNix
 		{
 			if(!dict_AnimationCache.ContainsKey(animationName))
 			{
-				List<TRS> array = new List<TRS>();
+				List<TRS> frames = new List<TRS>();
 				
 				for(int i = startFrame; i <= endFrame; i++)
 				{
-					array.Add(FrameCache.frame_TRS[frameName + i + ".png"]);
+					frames.Add(FrameCache.frame_TRS[frameName + i + ".png"]);
 				}
 				
-				dict_AnimationCache[animationName] = array.ToArray();
+				dict_AnimationCache[animationName] = frames.ToArray();
 			}
 		}
 	}

@@ -203,15 +203,15 @@ namespace VelbeNix
 				// The track is split into eight equal parts after the trims; each intensity loops
 				// its own part. With Duration 80.0512 and loopEnd 0, part is 10, so intensity 0
 				// loops from 10.0512 to 20.03.
-				double time = (((_bgmPlayer.Duration - (loopStart + loopEnd)) / 8));
+				double part = (_bgmPlayer.Duration - (loopStart + loopEnd)) / 8;
 
 				// Loop is switched off while the bounds change and on again afterwards, so the new
 				// range takes effect together.
 				_bgmPlayer.Loop = false;
 
-				_bgmPlayer.LoopStart = loopStart + ((Intensity * 2 + 1) * time);
+				_bgmPlayer.LoopStart = loopStart + ((Intensity * 2 + 1) * part);
 
-				_bgmPlayer.LoopEnd = 0.03 + ((Intensity * 2 + 2) * time);
+				_bgmPlayer.LoopEnd = 0.03 + ((Intensity * 2 + 2) * part);
 
 				_bgmPlayer.Loop = true;
 
@@ -232,7 +232,7 @@ namespace VelbeNix
 			}
 		}
 
-		public static void SetEffectDuration (string filename, double time)
+		public static void SetEffectTime (string filename, double time)
 		{
 			if (_soundEffects.ContainsKey (filename)) {
 				_soundEffects [filename].Time = time;

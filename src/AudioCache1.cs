@@ -171,7 +171,7 @@ namespace VelbeNix
 
 
 
-        public static void SetEffectDuration(string filename, double time)
+        public static void SetEffectTime(string filename, double time)
         {
         }
 
@@ -255,11 +255,11 @@ namespace VelbeNix
         {
             // Keys are copied first because RemoveEffect changes _soundEffects, and changing a
             // dictionary while enumerating it throws.
-            List<string> soundEffects = new List<string>();
+            List<string> keys = new List<string>();
             foreach (KeyValuePair<string, SoundPlayer> pair in _soundEffects)
-                soundEffects.Add(pair.Key);
+                keys.Add(pair.Key);
 
-            foreach (string key in soundEffects)
+            foreach (string key in keys)
                 RemoveEffect(key);
         }
 

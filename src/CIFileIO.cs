@@ -10,11 +10,9 @@ namespace VelbeNix
 
 		public static bool WriteToData(byte[] data)
 		{
-			bool result = false;
-
 			// Empty or null input leaves any existing file untouched and reports false.
 			if ((data == null) || (data.Length == 0))
-				return result;
+				return false;
 			
 			if (File.Exists (DATA_FILE_LOC)) {
 				File.Delete(DATA_FILE_LOC);

@@ -108,7 +108,7 @@ namespace VelbeNix
 				case GameGoal.Time: value = (int)Math.Floor(SessionTime); break;
 				}
 
-				// Each challenge level owns four consecutive keys from CHALLENGE_STARS; level 1
+				// Each challenge level owns one 4-byte key from CHALLENGE_STARS; level 1
 				// uses the first.
 				starsKey = UserDefault.CHALLENGE_STARS + (Game.level * 4) - 4;
 				storedStars = UserDefault.GetIntegerForKey(starsKey);

@@ -207,8 +207,7 @@ namespace VelbeNix
 			// The level count comes from ChallengeCache.LEVELS.
 			for (int x = 1; x <= ChallengeCache.LEVELS.Length; x++)
 			{
-				int i = GetIntegerForKey(CHALLENGE_STARS + (x * 4) - 4);
-				result += i;
+				result += GetIntegerForKey(CHALLENGE_STARS + (x * 4) - 4);
 			}
 			return result;
 		}
@@ -460,7 +459,7 @@ namespace VelbeNix
 		
 		/*!
 	 	* @function		GetPuzzlesTime
-	 	* @return		int		Returns the total time taken to solve all the puzzles.
+	 	* @return		float	Returns the total time taken to solve all the puzzles.
 		* @discussion	This calculates the total time taken to complete all 11 which can be used in awarding
 		* the platnium trophy for just speed.
 	 	*/
@@ -537,20 +536,20 @@ namespace VelbeNix
 			int offset_bytes = GetLocalStringOffset(rank);
 			int users_bytes = GetLocalByteOffset(rank);
 
-			byte[] thissize = new byte[4];
+			byte[] size = new byte[4];
 			for (int i = 0; i < 4; i++)
-				thissize[i] = persistentMemoryData[users_bytes + i];
-			int instring = BitConverter.ToInt32(thissize, 0);
+				size[i] = persistentMemoryData[users_bytes + i];
+			int charCount = BitConverter.ToInt32(size, 0);
 			// The length slot holds a character count. The name takes twice that many bytes, since
 			// Encoding.Unicode uses 2 bytes per char. A count of 0 returns an empty string.
-			int needbytes = instring * 2;
+			int needbytes = charCount * 2;
 			byte[] userbytes = new byte[needbytes];
 			for (int i = 0; i < needbytes; i++)
 				userbytes[i] = persistentMemoryData[offset_bytes + i];
 			
 			string retrieved = "";
 			
-			if (instring != 0)
+			if (charCount != 0)
 				retrieved = Encoding.Unicode.GetString(userbytes);		
 			
 			return retrieved;
@@ -724,9 +723,7 @@ namespace VelbeNix
 			for (int i = 0; i < 4; i++)
 				bytes[i] = persistentMemoryData[offset + i];
 			
-			int val = BitConverter.ToInt32(bytes, 0);
-			
-			return val;
+			return BitConverter.ToInt32(bytes, 0);
 		}
 		public static float GetFloatForKey(int offset)
 		{
@@ -738,9 +735,7 @@ namespace VelbeNix
 			for (int i = 0; i < 4; i++)
 				bytes[i] = persistentMemoryData[offset + i];
 			
-			float val = BitConverter.ToSingle(bytes, 0);
-			
-			return val;
+			return BitConverter.ToSingle(bytes, 0);
 		}
 		
 		public static bool GetBoolForKey(int offset)
