@@ -145,23 +145,23 @@ namespace VelbeNix {
 				 		for(int r=1; r <= LEVEL_ROWS; r++){
 				 			levelCounter ++;
 				 			if(levelCounter < 13){
-				 				float xx = 0;
-				 				float yy = 0;
+				 				float coordX = 0;
+				 				float coordY = 0;
 				 				// The inner index r chooses the column at 1/5, 1/2 or 4/5 of the
 				 				// page width. The outer index c chooses the row height, so levels
 				 				// fill column by column within each row.
 				 				switch(r){
-				 					case 1: xx = currentPage.Width/5.0f; break;
-				 					case 2: xx = currentPage.Width/2.0f; break;
-				 					case 3: xx = currentPage.Width/5.0f*4.0f; break;
+				 					case 1: coordX = currentPage.Width/5.0f; break;
+				 					case 2: coordX = currentPage.Width/2.0f; break;
+				 					case 3: coordX = currentPage.Width/5.0f*4.0f; break;
 				 				}
 				 				switch(c){
-				 					case 1: yy = (currentPage.Height/6.0f*1.875f); break;
-				 					case 2: yy = (currentPage.Height/6.0f*3.225f); break;
-				 					case 3: yy = (currentPage.Height/6.0f*4.575f); break;
+				 					case 1: coordY = (currentPage.Height/6.0f*1.875f); break;
+				 					case 2: coordY = (currentPage.Height/6.0f*3.225f); break;
+				 					case 3: coordY = (currentPage.Height/6.0f*4.575f); break;
 				 				}
 
-								Vector2 pos = new Vector2(xx, yy);
+								Vector2 pos = new Vector2(coordX, coordY);
 								// Add blocks
 								currentPage.AddChildLast(createLevelBlock(pos, levelCounter));
 								currentPage.AddChildLast(createLevelStars(pos, levelCounter));
@@ -270,7 +270,7 @@ namespace VelbeNix {
 			// Easy and Hard are placed 210 either side of Medium and pushed out by half their own
 			// height. Their outer edges then set the ends of the difficulty bar.
 			sprite_Easy.Position = new Vector2(-60.0f, -210.0f - sprite_Easy.GetlContentLocalBounds().Size.Y / 2.0f );
-			float lineStart = sprite_Easy.Position.Y;
+			float easyY = sprite_Easy.Position.Y;
 			dialog.AddChild(sprite_Easy);
 
 			SpriteUV sprite_Medium = TextureCache.createWithSpriteFrameName("medium.png");
@@ -292,7 +292,7 @@ namespace VelbeNix {
 			
 			SpriteUV sprite_difficultyBlack = TextureCache.createWithSpriteFrameName("difficulty_bar_black.png");
 			sprite_difficultyBlack.CenterSprite(TRS.Local.BottomCenter);
-			sprite_difficultyBlack.Position = new Vector2(-35.0f, lineStart - halfEasyHeight);
+			sprite_difficultyBlack.Position = new Vector2(-35.0f, easyY - halfEasyHeight);
 			sprite_difficultyBlack.Scale = new Vector2(1.0f, difficultyRange);
 			dialog.AddChild(sprite_difficultyBlack);
 
@@ -300,7 +300,7 @@ namespace VelbeNix {
 			// Both bars are anchored at their bottom at the same point and grow along Y by Scale.
 			// The white bar is added after the list, so it draws over the black one.
 			sprite_difficultyBar.CenterSprite(TRS.Local.BottomCenter);
-			sprite_difficultyBar.Position = new Vector2(-35.0f, lineStart - halfEasyHeight);
+			sprite_difficultyBar.Position = new Vector2(-35.0f, easyY - halfEasyHeight);
 			sprite_difficultyBar.Color = new Vector4(255.0f, 255.0f, 255.0f, 255.0f);
 			sprite_difficultyBar.Scale = new Vector2(1.0f, 200);
 
@@ -452,8 +452,8 @@ namespace VelbeNix {
 			
 			if(level <= levels_unlocked){
 				// Get Stars
-				int anchor = UserDefault.CHALLENGE_STARS + (level) * 4 - 4;
-				int stars = UserDefault.GetIntegerForKey(anchor);
+				int starsKey = UserDefault.CHALLENGE_STARS + (level) * 4 - 4;
+				int stars = UserDefault.GetIntegerForKey(starsKey);
 				switch(stars){
 					case 0: star.Image = new ImageAsset(TextureCache.GetTexture("menu-stars0.png"), false); 
 							star.CropArea = FrameCache.frame_ImageRect["menu-stars0.png"]; break;
@@ -690,9 +690,9 @@ namespace VelbeNix {
 			for(int i=0; i < ChallengeCache.LEVELS.Length; i++){
 				// This must stay in step with the stride of 4 in createLevelStars. Index i here is
 				// level i + 1.
-				int anchor = UserDefault.CHALLENGE_STARS + i * 4;
+				int starsKey = UserDefault.CHALLENGE_STARS + i * 4;
 				
-				if(UserDefault.GetIntegerForKey(anchor) > 0){
+				if(UserDefault.GetIntegerForKey(starsKey) > 0){
 					count++;
 				}
 			}			

@@ -80,8 +80,7 @@ namespace VelbeNix
 
 			if (credit == "ZANYFRAME" | credit == "THE HARBOUR STUDIO (THS)" | credit == "SONY" | credit == "COMPUTER ENTERTAINMENT AMERICA" | credit == "PLAYSTATION MOBILE" | credit == "SPECIAL THANKS TO:") {
 				this.credit.Font = titleFont;
-				// UIColor channels run from 0 to 1, so values of 255 and 5 fall outside that
-				// range.
+				// UIColor channels run from 0 to 1, so values of 255 fall outside that range.
 				this.credit.TextColor = new UIColor (255f, 255f, 255f, 1.0f);
 			} else {
 				this.credit.Font = creditFont;

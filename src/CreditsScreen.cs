@@ -119,7 +119,7 @@ namespace VelbeNix
 				// item.Index is used directly as a list index, so it must stay below the total of
 				// the section counts.
 				creditName = CreditListItemStrings[item.Index];
-				currentItem.onUpdate(item.Index+1, creditName.ToString());
+				currentItem.onUpdate(item.Index+1, creditName);
 			}
 		}
 		

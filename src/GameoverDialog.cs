@@ -851,9 +851,9 @@ namespace VelbeNix
 		
 		
 		/// <summary>
-		/// Runs as the last step of the reveal sequence. In Puzzle and Challenge it only reads
-		/// stats back and turns the buttons on. In Marathon the buttons stay off while a record
-		/// score is posted. Update turns them on again once the submission overlay closes.
+		/// Runs as the last step of the reveal sequence. In Puzzle and Challenge it only turns
+		/// the buttons on. In Marathon the buttons stay off while a record score is posted.
+		/// Update turns them on again once the submission overlay closes.
 		/// </summary>
 		private void SubmitHighScore()
 		{
@@ -864,14 +864,14 @@ namespace VelbeNix
 				int tenthLocalScore = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_SCORES+36);
 				int mScore = Game.ScoreHandler.Score;
 				
-				int local_score = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_SCORES);
+				int topLocalScore = UserDefault.GetIntegerForKey(UserDefault.MARATHON_LOCAL_SCORES);
 				
-				// When a stored local score beats this run and the device is online, the stored
+				// When the top local score beats this run and the device is online, the stored
 				// score is written as the high score and used for the record comparison below.
-				if (local_score > mScore && online)
+				if (topLocalScore > mScore && online)
 				{
-					UserDefault.SetIntegerForKey(UserDefault.MARATHON_HIGH_SCORE, local_score);
-					mScore = local_score;
+					UserDefault.SetIntegerForKey(UserDefault.MARATHON_HIGH_SCORE, topLocalScore);
+					mScore = topLocalScore;
 				}
 				
 

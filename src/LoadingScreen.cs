@@ -57,10 +57,10 @@ namespace VelbeNix
 			
 			//A background to goto for loading
 			FrameCache.addSpriteFramesWithFile("loading_spritesheet", true);
-			SpriteUV widget_Loading = TextureCache.createWithSpriteFrameName("new-loading.png");
+			SpriteUV sprite_Loading = TextureCache.createWithSpriteFrameName("new-loading.png");
 			
-			widget_Loading.CenterSprite();
-			this.AddChild(widget_Loading);
+			sprite_Loading.CenterSprite();
+			this.AddChild(sprite_Loading);
 			//Label
 			FontMap font_LoadingOne = TextureCache.GetFontMap("font-Crystal.ttf");
 			label_Loading = new Label();
@@ -71,7 +71,7 @@ namespace VelbeNix
 			label_Loading.Rotate(new Vector2(0, 1));
 			this.AddChild(label_Loading);
 			
-			widget_Loading.Position = new Vector2 (CIConfig.DESIGN_RESOLUTION.X / 2.0f - 80, CIConfig.DESIGN_RESOLUTION.Y / 2.0f);
+			sprite_Loading.Position = new Vector2 (CIConfig.DESIGN_RESOLUTION.X / 2.0f - 80, CIConfig.DESIGN_RESOLUTION.Y / 2.0f);
 			// Subtracting half the scaled width (scale 0.48) centres the rotated text on the
 			// screen's vertical middle.
 			label_Loading.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2.0f + 180, CIConfig.DESIGN_RESOLUTION.Y / 2.0f - (label_Loading.GetlContentLocalBounds().Size.X / 2) * 0.48f);

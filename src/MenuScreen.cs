@@ -5,7 +5,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Vector2 = Sce.PlayStation.Core.Vector2;
 
 namespace VelbeNix
 {
@@ -564,12 +563,12 @@ namespace VelbeNix
 			AddChild (explosionMid);
 			AddChild (explosionTop);
 
-			UVAnimation anim = new UVAnimation ("animExplode", 0.6f, false);
-			explosionBot.RunAction (anim);
-			UVAnimation anim2 = new UVAnimation ("animExplode", 0.6f, false);
-			explosionMid.RunAction (anim2);
-			UVAnimation anim3 = new UVAnimation ("animExplode", 0.6f, false);
-			explosionTop.RunAction (anim3);
+			UVAnimation botAnim = new UVAnimation ("animExplode", 0.6f, false);
+			explosionBot.RunAction (botAnim);
+			UVAnimation midAnim = new UVAnimation ("animExplode", 0.6f, false);
+			explosionMid.RunAction (midAnim);
+			UVAnimation topAnim = new UVAnimation ("animExplode", 0.6f, false);
+			explosionTop.RunAction (topAnim);
 		}
 		
 		/// <summary>

@@ -88,7 +88,7 @@ namespace VelbeNix
 		private 		float ViewWidth 		= CIConfig.GetViewPortHeight(); 
 		private 		float ViewHeight 		= CIConfig.GetViewPortWidth();
 		private 		ScoreItem localScoreItem;
-		private 		PopulateListItems popList;
+		private 		PopulateListItems boardRow;
 		
 		private 	bool		showRank;
 		private 	bool 		receivingData;
@@ -1567,8 +1567,8 @@ namespace VelbeNix
 			textWidth= (dimension).Size.X;
 			textHeight = (label.GetlContentLocalBounds()).Size.Y * label.HeightScale;
 			
-			// For example, with a text width of 200 and DESIGN_RESOLUTION.Y of 960, the label
-			// starts at Y 380.
+			// For example, with a text width of 200 and DESIGN_RESOLUTION.Y of 900, the label
+			// starts at Y 350.
 			label.Position = new Vector2(yPos+ textHeight, (CIConfig.DESIGN_RESOLUTION.Y/2-(textWidth/2)));
 			
 		}
@@ -1580,11 +1580,7 @@ namespace VelbeNix
 		private void LeftAlignLabel(Label label, string text, float xPos, float yPos)
 		{
 			label.Text = text;
-			float textWidth;
 			float textHeight;
-			Bounds2 dimension = label.GetlContentLocalBounds();
-			textWidth= (dimension).Size.X;
-			textWidth = textWidth*label.HeightScale;
 			textHeight = (label.GetlContentLocalBounds()).Size.Y * label.HeightScale;
 			
 			label.Position = new Vector2(yPos+(textHeight), xPos+100.0f);
@@ -1758,7 +1754,7 @@ namespace VelbeNix
 			int iterator=0;
             
 			// by default
-			List<PopulateListItems> nameList = list_MarathonAllTime;
+			List<PopulateListItems> boardList = list_MarathonAllTime;
 			
 			int listAmount =0;
 			ScoreListItem scoreItem = (ScoreListItem)item;
@@ -1768,27 +1764,27 @@ namespace VelbeNix
 				case RetrievalState.GetMarathon:
 				{
 					listAmount = list_MarathonAllTime.Count;
-					nameList = list_MarathonAllTime;
+					boardList = list_MarathonAllTime;
 				break;
 				}
 				case RetrievalState.GetPuzzle:
 				{
 					listAmount = list_PuzzleAllTime.Count;
-					nameList = list_PuzzleAllTime;
+					boardList = list_PuzzleAllTime;
 				break;
 				}
 				case RetrievalState.GetChallenge:
 				{
 					listAmount = (list_ChallengeAll.Count);
-					nameList = list_ChallengeAll;
+					boardList = list_ChallengeAll;
 				break;
 				}
 			}
 			
 			// Reads element 0 before the check, so the list must never be empty; PopulateLists
 			// guarantees this with the placeholder row.
-			popList = nameList[0];
-			string username = (popList.username).ToString();
+			boardRow = boardList[0];
+			string username = (boardRow.username).ToString();
 			if (listAmount == 1 && username == "NULL")
 			{
 				scoreItem.onUpdate("","","","",true,true);
@@ -1799,15 +1795,15 @@ namespace VelbeNix
 			// listOffset and highlight state, so the result equals a single pass.
 			while (iterator < listAmount)
 			{
-				popList = nameList[index];
+				boardRow = boardList[index];
 				// listOffset tracks the last row drawn. Update uses it to decide whether the jump
 				// button is shown.
 				listOffset = index+1;
 				// The player is identified by the username in the main response, so the friends
 				// board is matched against that same name.
-				if (m_data.username == popList.username.ToString())
+				if (m_data.username == boardRow.username.ToString())
 				{
-					scoreItem.onUpdate((index+1).ToString(),popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), true, false);
+					scoreItem.onUpdate((index+1).ToString(),boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), true, false);
 					
 					AllTimeRank= index+1;
 					// update our rank with the new found one, since this changes from time boards.
@@ -1821,25 +1817,25 @@ namespace VelbeNix
 					{
 					// Stores the player's all-time board score locally, but only when it differs,
 					// to avoid needless writes.
-					if(UserDefault.GetMarathonPsnScore() != popList.score)
+					if(UserDefault.GetMarathonPsnScore() != boardRow.score)
 						{
-						UserDefault.UpdateMarathonPsnScore(popList.score);
+						UserDefault.UpdateMarathonPsnScore(boardRow.score);
 						}
 					break;
 					}
 					case RetrievalState.GetPuzzle:
 					{
-					if(UserDefault.GetPuzzlePsnScore() != popList.score)
+					if(UserDefault.GetPuzzlePsnScore() != boardRow.score)
 						{
-						UserDefault.UpdatePuzzlePsnScore(popList.score);
+						UserDefault.UpdatePuzzlePsnScore(boardRow.score);
 						}
 					break;
 					}
 					case RetrievalState.GetChallenge:
 					{
-						if(UserDefault.GetChallengePsnScore() != popList.score)
+						if(UserDefault.GetChallengePsnScore() != boardRow.score)
 						{
-						UserDefault.UpdateChallengePsnScore(popList.score);
+						UserDefault.UpdateChallengePsnScore(boardRow.score);
 						}
 					break;
 					}
@@ -1847,7 +1843,7 @@ namespace VelbeNix
 				}
 				else
 				{
-					scoreItem.onUpdate((index+1).ToString(), popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), false, false);
+					scoreItem.onUpdate((index+1).ToString(), boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), false, false);
 				}
 				iterator++;
 			}
@@ -1864,7 +1860,7 @@ namespace VelbeNix
 			
 			// This default is replaced in every case of the switch below, because retrievalState
 			// is always one of the three modes.
-			List<PopulateListItems> nameList = list_MarathonAllTime;
+			List<PopulateListItems> boardList = list_MarathonAllTime;
 			
 			int listAmount = 0;
 			ScoreListItem scoreItem = (ScoreListItem)item;
@@ -1874,25 +1870,25 @@ namespace VelbeNix
 				case RetrievalState.GetMarathon:
 				{
 					listAmount = list_MarathonMonthly.Count;
-					nameList = list_MarathonMonthly;
+					boardList = list_MarathonMonthly;
 				break;
 				}
 				case RetrievalState.GetPuzzle:
 				{
 					listAmount = list_PuzzleMonthly.Count;
-					nameList = list_PuzzleMonthly;
+					boardList = list_PuzzleMonthly;
 				break;
 				}
 				case RetrievalState.GetChallenge:
 				{
 					listAmount = list_ChallengeMonthly.Count;
-					nameList = list_ChallengeMonthly;
+					boardList = list_ChallengeMonthly;
 				break;
 				}
 			}
 			
-			popList = nameList[0];
-			string username = (popList.username).ToString();
+			boardRow = boardList[0];
+			string username = (boardRow.username).ToString();
 			if (listAmount == 1 && username == "NULL")
 			{
 				scoreItem.onUpdate("","","","",true,true);
@@ -1901,17 +1897,17 @@ namespace VelbeNix
 			
 			while (iterator < listAmount)
 			{
-				popList = nameList[index];
+				boardRow = boardList[index];
 				listOffset = index+1;
-				if (m_data.username == popList.username.ToString())
+				if (m_data.username == boardRow.username.ToString())
 				{
-					scoreItem.onUpdate((index+1).ToString(),popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), true, false);
+					scoreItem.onUpdate((index+1).ToString(),boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), true, false);
 					MonthlyRank= index+1;
 					UserRank = MonthlyRank;
 				}
 				else
 				{
-					scoreItem.onUpdate((index+1).ToString(), popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), false, false);
+					scoreItem.onUpdate((index+1).ToString(), boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), false, false);
 				}
 	
 				iterator++;
@@ -1923,7 +1919,7 @@ namespace VelbeNix
 			var index = item.Index;
 			int iterator=0;
 			
-			List<PopulateListItems> nameList = list_MarathonAllTime;
+			List<PopulateListItems> boardList = list_MarathonAllTime;
 			
 			int listAmount =0;
 			ScoreListItem scoreItem = (ScoreListItem)item;
@@ -1933,26 +1929,26 @@ namespace VelbeNix
 				case RetrievalState.GetMarathon:
 				{
 					listAmount = list_MarathonWeekly.Count;
-					nameList = list_MarathonWeekly;
+					boardList = list_MarathonWeekly;
 				break;
 				}
 				case RetrievalState.GetPuzzle:
 				{
 					listAmount = list_PuzzleWeekly.Count;
-					nameList = list_PuzzleWeekly;
+					boardList = list_PuzzleWeekly;
 				break;
 				}
 				case RetrievalState.GetChallenge:
 				{
 					listAmount = list_ChallengeWeekly.Count;
-					nameList = list_ChallengeWeekly;
+					boardList = list_ChallengeWeekly;
 				break;
 				}
 			}
 			
 			// see when has scored, remove the empty list
-			popList = nameList[0];
-			string username = (popList.username).ToString();
+			boardRow = boardList[0];
+			string username = (boardRow.username).ToString();
 			if (listAmount == 1 && username == "NULL")
 			{
 				scoreItem.onUpdate("","","","",true,true);
@@ -1961,11 +1957,11 @@ namespace VelbeNix
 			
 			while (iterator < listAmount)
 			{
-				popList = nameList[index];
+				boardRow = boardList[index];
 				listOffset= index+1;
-				if (m_data.username == popList.username.ToString())
+				if (m_data.username == boardRow.username.ToString())
 				{
-					scoreItem.onUpdate((index+1).ToString(),popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), true, false);
+					scoreItem.onUpdate((index+1).ToString(),boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), true, false);
 					
 					WeeklyRank= index+1;
 					// update our rank with the new found one, since this changes from time boards.
@@ -1973,7 +1969,7 @@ namespace VelbeNix
 				}
 				else
 				{					
-					scoreItem.onUpdate((index+1).ToString(), popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), false, false);
+					scoreItem.onUpdate((index+1).ToString(), boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), false, false);
 				}
 				
 				iterator++;
@@ -1985,7 +1981,7 @@ namespace VelbeNix
 			var index = item.Index;
 			int iterator=0;
 			
-			List<PopulateListItems> nameList = list_MarathonDaily;
+			List<PopulateListItems> boardList = list_MarathonDaily;
 			
 			int listAmount =0;
 			ScoreListItem scoreItem = (ScoreListItem)item;
@@ -1995,25 +1991,25 @@ namespace VelbeNix
 				case RetrievalState.GetMarathon:
 				{
 					listAmount = list_MarathonDaily.Count;
-					nameList = list_MarathonDaily;
+					boardList = list_MarathonDaily;
 				break;
 				}
 				case RetrievalState.GetPuzzle:
 				{
 					listAmount = list_PuzzleDaily.Count;
-					nameList = list_PuzzleDaily;
+					boardList = list_PuzzleDaily;
 				break;
 				}
 				case RetrievalState.GetChallenge:
 				{
 					listAmount = list_ChallengeDaily.Count;
-					nameList = list_ChallengeDaily;
+					boardList = list_ChallengeDaily;
 				break;
 				}
 			}
 			
-			popList = nameList[0];
-			string username = (popList.username).ToString();
+			boardRow = boardList[0];
+			string username = (boardRow.username).ToString();
 			if (listAmount == 1 && username == "NULL")
 			{
 				scoreItem.onUpdate("","","","",true,true);
@@ -2023,11 +2019,11 @@ namespace VelbeNix
 			
 			while (iterator < listAmount)
 			{
-				popList = nameList[index];
+				boardRow = boardList[index];
 				listOffset =index+1;
-				if (m_data.username == popList.username.ToString())
+				if (m_data.username == boardRow.username.ToString())
 				{
-					scoreItem.onUpdate((index+1).ToString(),popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), true, false);
+					scoreItem.onUpdate((index+1).ToString(),boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), true, false);
 					
 					DailyRank= index+1;
 					// update our rank with the new found one, since this changes from time boards.
@@ -2035,7 +2031,7 @@ namespace VelbeNix
 				}
 				else
 				{					
-					scoreItem.onUpdate((index+1).ToString(), popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), false, false);
+					scoreItem.onUpdate((index+1).ToString(), boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), false, false);
 				}
 				iterator++;
 			}
@@ -2046,7 +2042,7 @@ namespace VelbeNix
 			var index = item.Index;
 			int iterator=0;
 				
-				List<PopulateListItems> nameList = list_MarathonAllTime;
+				List<PopulateListItems> boardList = list_MarathonAllTime;
 			
 				int listAmount =0;
 				ScoreListItem scoreItem = (ScoreListItem)item;
@@ -2056,25 +2052,25 @@ namespace VelbeNix
 				case RetrievalState.GetMarathon:
 				{
 					listAmount = list_MarathonFriends.Count;
-					nameList = list_MarathonFriends;
+					boardList = list_MarathonFriends;
 				break;
 				}
 				case RetrievalState.GetPuzzle:
 				{
 					listAmount = list_PuzzleFriends.Count;
-					nameList = list_PuzzleFriends;
+					boardList = list_PuzzleFriends;
 				break;
 				}
 				case RetrievalState.GetChallenge:
 				{
 					listAmount = list_ChallengeFriends.Count;
-					nameList = list_ChallengeFriends;
+					boardList = list_ChallengeFriends;
 				break;
 				}
 				}
 			
-			popList = nameList[0];
-			string username = (popList.username).ToString();
+			boardRow = boardList[0];
+			string username = (boardRow.username).ToString();
 			if (listAmount == 1 && username == "NULL")
 			{
 				scoreItem.onUpdate("","","","",true,true);
@@ -2084,11 +2080,11 @@ namespace VelbeNix
 				
 			while (iterator < listAmount)
 			{
-				popList = nameList[index];
+				boardRow = boardList[index];
 				listOffset = index+1;
-				if (m_data.username == popList.username.ToString())
+				if (m_data.username == boardRow.username.ToString())
 				{
-					scoreItem.onUpdate((index+1).ToString(),popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), true, false);
+					scoreItem.onUpdate((index+1).ToString(),boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), true, false);
 					
 					FriendsRank= index+1;
 					// update our rank with the new found one, since this changes from time boards.
@@ -2096,7 +2092,7 @@ namespace VelbeNix
 				}
 				else
 				{					
-					scoreItem.onUpdate((index+1).ToString(), popList.username.ToString(), popList.score.ToString(), popList.meta.ToString(), false, false);
+					scoreItem.onUpdate((index+1).ToString(), boardRow.username.ToString(), boardRow.score.ToString(), boardRow.meta.ToString(), false, false);
 				}
 				iterator++;
 			}

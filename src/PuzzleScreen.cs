@@ -106,7 +106,7 @@ namespace VelbeNix
 				for (int page = 1; page <= PAGE_COUNT; page++)
 				{
 					pagePanel.AddPage();
-					var showPage = pagePanel.GetPage(page - 1);
+					var currentPage = pagePanel.GetPage(page - 1);
 	
 					// Here "row" sets the X position and "col" sets the Y position. Because row is
 					// the inner loop, levels are numbered left to right across a line, then
@@ -126,17 +126,17 @@ namespace VelbeNix
 								{
 									case 1:
 									{
-										coordX = showPage.Width / 5;
+										coordX = currentPage.Width / 5;
 										break;
 									}
 									case 2:
 									{
-										coordX = showPage.Width / 2;
+										coordX = currentPage.Width / 2;
 										break;
 									}
 									case 3:
 									{
-										coordX = showPage.Width / 5 * 4;
+										coordX = currentPage.Width / 5 * 4;
 										break;
 									}
 								}
@@ -145,17 +145,17 @@ namespace VelbeNix
 								{
 									case 1:
 									{
-										coordY = showPage.Height / 6 * 1.875f;
+										coordY = currentPage.Height / 6 * 1.875f;
 										break;
 									}
 									case 2:
 									{
-										coordY = showPage.Height / 6 * 3.225f;
+										coordY = currentPage.Height / 6 * 3.225f;
 										break;
 									}
 									case 3:
 									{
-										coordY = showPage.Height / 6 * 4.575f;
+										coordY = currentPage.Height / 6 * 4.575f;
 										break;
 									}
 								}
@@ -163,9 +163,9 @@ namespace VelbeNix
 								Vector2 levelpos = new Vector2(coordX,coordY);
 								// The order of adding sets the draw order: block first, then the
 								// status strip, then the number on top.
-								showPage.AddChildLast(createLevelBlocks(levelpos, level));
-								showPage.AddChildLast(createLevelStatus(levelpos, level));
-								showPage.AddChildLast(createLevelNumber(levelpos, level));
+								currentPage.AddChildLast(createLevelBlocks(levelpos, level));
+								currentPage.AddChildLast(createLevelStatus(levelpos, level));
+								currentPage.AddChildLast(createLevelNumber(levelpos, level));
 							}
 						}
 					}
@@ -419,10 +419,10 @@ namespace VelbeNix
 			label_PuzzleTitle.Text = movesForComplete + " Move Puzzle";
 			label_PuzzleTitleShadow.Text = movesForComplete + " Move Puzzle";
 			Bounds2 labelBound = label_PuzzleTitle.GetlContentLocalBounds();
-			float labelX = labelBound.Point11.X * 0.6f;
+			float titleWidth = labelBound.Point11.X * 0.6f;
 			// The title is placed just inside the top of the dialog, two font lines down, and
 			// centred horizontally by shifting it half its scaled width (scale 0.6).
-			label_PuzzleTitle.Position = new Vector2(topOfDialogue + label_PuzzleTitle.CharWorldHeight*0.6f*2.1f,-labelX/2);
+			label_PuzzleTitle.Position = new Vector2(topOfDialogue + label_PuzzleTitle.CharWorldHeight*0.6f*2.1f,-titleWidth/2);
 			// The shadow is the same text offset by 4 units, drawn beneath the additive title.
 			label_PuzzleTitleShadow.Position = new Vector2(label_PuzzleTitle.Position.X+4,label_PuzzleTitle.Position.Y);
 			
@@ -473,11 +473,11 @@ namespace VelbeNix
 			}
 			
 			Bounds2 resultBounds = label_Result1.GetlContentLocalBounds();
-			float resultX = resultBounds.Size.X * fontScale;
+			float resultWidth = resultBounds.Size.X * fontScale;
 			
 			// Each result line is centred by shifting it half its scaled width. The two lines sit
 			// at different offsets (50 and 90) on the rotated vertical axis.
-			label_Result1.Position = new Vector2(50f, -resultX/2);
+			label_Result1.Position = new Vector2(50f, -resultWidth/2);
 			label_Result2.Position = new Vector2(90f, -(label_Result2.GetlContentLocalBounds().Size.X * fontScale)/2);
 
 			sprite_DimBG.Visible = true;

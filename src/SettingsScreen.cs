@@ -6,10 +6,6 @@ using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.UI;
 
-using Sce.PlayStation.HighLevel.UI.Gum;
-using Sce.PlayStation.HighLevel.UI.Gum.BaseWidgets;
-using Sce.PlayStation.HighLevel.UI.Gum.DataStructures;
-
 using Sce.PlayStation.Core.Environment;
 
 using Sce.PlayStation.Core.Audio;
@@ -84,15 +80,15 @@ namespace VelbeNix
             settingsText.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10f * .9f, CIConfig.DESIGN_RESOLUTION.Y / 2f);
             AddChild(settingsText);
 
-            SpriteUV speaker1 = TextureCache.createWithSpriteFrameName("music_mute-menu.png");
-            speaker1.CenterSprite(TRS.Local.Center);
-            speaker1.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10 * 4 - xOffsetLoc, CIConfig.DESIGN_RESOLUTION.Y / 10 * 1.6f);
-            speakerIconSpriteList.AddChild(speaker1);
+            SpriteUV musicSpeakerMute = TextureCache.createWithSpriteFrameName("music_mute-menu.png");
+            musicSpeakerMute.CenterSprite(TRS.Local.Center);
+            musicSpeakerMute.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10 * 4 - xOffsetLoc, CIConfig.DESIGN_RESOLUTION.Y / 10 * 1.6f);
+            speakerIconSpriteList.AddChild(musicSpeakerMute);
 
-            SpriteUV speaker2 = TextureCache.createWithSpriteFrameName("music_on-menu.png");
-            speaker2.CenterSprite(TRS.Local.Center);
-            speaker2.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10 * 4 - xOffsetLoc, CIConfig.DESIGN_RESOLUTION.Y / 10 * 8.4f);
-            speakerIconSpriteList.AddChild(speaker2);
+            SpriteUV musicSpeakerOn = TextureCache.createWithSpriteFrameName("music_on-menu.png");
+            musicSpeakerOn.CenterSprite(TRS.Local.Center);
+            musicSpeakerOn.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 10 * 4 - xOffsetLoc, CIConfig.DESIGN_RESOLUTION.Y / 10 * 8.4f);
+            speakerIconSpriteList.AddChild(musicSpeakerOn);
 
             SpriteUV sfxSpeakerMute = TextureCache.createWithSpriteFrameName("sfx_mute-menu.png");
             sfxSpeakerMute.CenterSprite(TRS.Local.Center);

@@ -213,13 +213,13 @@ namespace VelbeNix
 			
 			// Touch position is taken from the current scene's camera so it is in the same world
 			// space as the sprites tested below.
-			var touch = Director.Instance.CurrentScene.Camera.GetTouchPos(0, false);
+			var touchPos = Director.Instance.CurrentScene.Camera.GetTouchPos(0, false);
 			
 			// The close button grows to 1.2 on press as feedback. The close itself waits for the
 			// release so it matches what the finger lifts off.
 			if(Input2.Touch00.Press == true)
 			{
-				if(sprite_CloseButton.IsWorldPointInsideContentLocalBounds(touch))
+				if(sprite_CloseButton.IsWorldPointInsideContentLocalBounds(touchPos))
 				{
 					sprite_CloseButton.Scale = new Vector2(1.2f);
 				}
@@ -229,9 +229,9 @@ namespace VelbeNix
 				// A release inside the dialog closes it only when it lands on the close button, so
 				// swipes across the pages keep it open. A release anywhere outside the dialog
 				// closes it.
-				if(sprite_Background.IsWorldPointInsideContentLocalBounds(touch))
+				if(sprite_Background.IsWorldPointInsideContentLocalBounds(touchPos))
 				{
-					if(sprite_CloseButton.IsWorldPointInsideContentLocalBounds(touch))
+					if(sprite_CloseButton.IsWorldPointInsideContentLocalBounds(touchPos))
 					{
 						// Unscheduling here stops this method from running again until
 						// ShowTutorial schedules it once more; hiding alone would leave it

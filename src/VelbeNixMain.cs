@@ -16,7 +16,7 @@ namespace VelbeNix
 			// Must run first: the UI system below is initialised with the director's GL context.
 			// The sizes are capacities for sprites and draw helpers, and a null context lets the
 			// director create its own.
-			Director.Initialize (500u, 400u, (GraphicsContext)null);
+			Director.Initialize (500u, 400u, null);
 			
 			// set up the UI system
 			UISystem.Initialize (Director.Instance.GL.Context);
