@@ -227,8 +227,8 @@ namespace VelbeNix
 				explosionBlendList.RemoveChild(explosionTop, true);
 			}));
 
-			explosionMid.RunAction(new TileAnimation(explosionBase, 0, 16, explosionSpeed, false));
-			explosionTop.RunAction(new TileAnimation(explosionBase, 0, 16, explosionSpeed, false));
+			explosionMid.RunAction(new TileAnimation(explosionMid, 0, 16, explosionSpeed, false));
+			explosionTop.RunAction(new TileAnimation(explosionTop, 0, 16, explosionSpeed, false));
 			explosionBase.RunAction(seq_Base);
 
 			AudioCache.PlayEffect("icepop.wav");

@@ -5,8 +5,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Math = System.Math;
 
-using VelbeNix;
-
 namespace VelbeNix
 {
 	/// <summary>
@@ -24,8 +22,8 @@ namespace VelbeNix
 		private float fontScale = 0.5f;
 		private FontMap myFontMap;
 		
-		private string leftDefault = 0.ToString();
-		private string rightDefault = 1.ToString();
+		private string leftDefault = "0";
+		private string rightDefault = "1";
 		
 		// for incrementing score label smoothly till the correct score is reached
 		int actualScore;
@@ -51,7 +49,7 @@ namespace VelbeNix
 					AddShadowLabels("MOVES USED", "LIMIT");
 					break;
 				case GameType.Challenge:
-					AddShadowLabels(999999.ToString(), "TIME");
+					AddShadowLabels("999999", "TIME");
 					break;
 				default:
 					// The default branch shows the stored marathon high score and high level as
@@ -137,26 +135,26 @@ namespace VelbeNix
 			label_Right.Position = new Vector2(80, newY);
 		}
 		
-		private void AddShadowLabels(string score, string level)
+		private void AddShadowLabels(string leftText, string rightText)
 		{
 			label_ShadowLeft = new Label();
 			label_ShadowLeft.FontMap = myFontMap;
 			// Estimates 27 units per character instead of measuring the text. For example,
 			// "999999" gives 530 - 162 = 368.
-			int startY = 530 - (score.Length * 27);
+			int startY = 530 - (leftText.Length * 27);
 			label_ShadowLeft.Position = new Vector2(80, startY);
 			label_ShadowLeft.Rotate(new Vector2(0,1));
 			label_ShadowLeft.Scale = new Vector2(0.48f);
-			label_ShadowLeft.Text = score;
+			label_ShadowLeft.Text = leftText;
 			label_ShadowLeft.Color = new Vector4(1.0f, 1.0f, 1.0f, 0.1f);
 			
 			label_ShadowRight = new Label();
 			label_ShadowRight.FontMap = myFontMap;
-			startY = 670 - (level.Length * 27);
+			startY = 670 - (rightText.Length * 27);
 			label_ShadowRight.Position = new Vector2(80, startY);
 			label_ShadowRight.Rotate(new Vector2(0,1));
 			label_ShadowRight.Scale = new Vector2(0.48f);
-			label_ShadowRight.Text = level;
+			label_ShadowRight.Text = rightText;
 			
 			label_ShadowRight.Color = new Vector4(1.0f, 1.0f, 1.0f, 0.1f);
 			

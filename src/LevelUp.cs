@@ -138,11 +138,11 @@ namespace VelbeNix
             sprite_LevelUp2.CenterSprite(TRS.Local.TopLeft);  
   
             float digitsHeight;  
-            Bounds2 tempBound1 = sprite_LevelUp1.GetlContentLocalBounds();  
-            Bounds2 tempBound2 = sprite_LevelUp2.GetlContentLocalBounds();  
+            Bounds2 firstDigitBounds = sprite_LevelUp1.GetlContentLocalBounds();  
+            Bounds2 secondDigitBounds = sprite_LevelUp2.GetlContentLocalBounds();  
             // Two digits are stacked vertically. Their combined height centres the pair on the
             // middle of the screen.
-            digitsHeight = tempBound1.Size.Y + tempBound2.Size.Y;  
+            digitsHeight = firstDigitBounds.Size.Y + secondDigitBounds.Size.Y;  
   
             // Starts where the one-digit case does, which is also where the return ends.
             sprite_LevelUp.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2 - 2000, CIConfig.DESIGN_RESOLUTION.Y / 2);  

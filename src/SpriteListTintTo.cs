@@ -8,7 +8,6 @@ namespace VelbeNix
 	// Highlevel 2d GameEngine
 	using Sce.PlayStation.HighLevel.GameEngine2D;
 	using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-	using Sce.PlayStation.HighLevel.GameEngine2D.Collision;
 	using Sce.PlayStation.HighLevel.UI;
 
 	/*!

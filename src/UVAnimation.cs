@@ -108,7 +108,7 @@ namespace VelbeNix
                         frame = 1;
                     }
                 }
-                // Right after Stop this shows the last frame, or frame 0 when it is restored.
+                // Right after Stop this shows the last frame, or the first frame when it is restored.
                 attached_sprite.UV = frames[frame-1];
                 attached_sprite.Quad.S = attached_sprite.UV.S * attached_sprite.TextureInfo.TextureSizef * scale;
                 attached_sprite.CenterSprite(pivot);
