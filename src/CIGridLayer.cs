@@ -209,7 +209,7 @@ namespace VelbeNix
 			}
 
 			/// <summary>
-			/// Update the specified dt. Update is only called every time the pop interval has passed. This is similar to how
+			/// Update the specified dt. Update is only called every time the freeze interval has passed. This is similar to how
 			/// other pop actions such as PopRemainingBlocks work.
 			/// </summary>
 			/// <param name="dt">Dt.</param>
@@ -407,10 +407,10 @@ namespace VelbeNix
 		/// <summary>
 		/// Sets the highest block dropped.
 		/// </summary>
-		/// <param name="block">Block.</param>
-		public virtual void SetHighestBlock(int block) {
-			if (highestBlock != block) {
-				highestBlock = block;
+		/// <param name="highest">Highest.</param>
+		public virtual void SetHighestBlock(int highest) {
+			if (highestBlock != highest) {
+				highestBlock = highest;
 			}
 		}
 
@@ -431,13 +431,13 @@ namespace VelbeNix
 		}
 
 		/// <summary>
-		/// Sets the score bar. This will be defined in base classes.
+		/// Sets the score bar. This will be defined in sub-classes.
 		/// </summary>
 		public virtual void SetScoreBar() {
 		}
 
 		/// <summary>
-		/// Inits the score bar. This will be defined in base classes.
+		/// Inits the score bar. This will be defined in sub-classes.
 		/// </summary>
 		public virtual void InitScoreBar() {
 		}

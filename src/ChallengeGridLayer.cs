@@ -59,7 +59,7 @@ namespace VelbeNix
 			timeRemaining = GameConfig.TimeLimit;
 			
 			Game.HUD.SetDefaultLabelValues(
-				0.ToString(),
+				"0",
 				GetRemainingTimeString()
 				);
 			base.OnEnter ();

@@ -61,7 +61,7 @@ namespace VelbeNix
 			// bar.
 			MaxMoves = PuzzleCache.GetPuzzleLevelTarget(Game.level);
 			
-			Game.HUD.SetDefaultLabelValues( 0.ToString(), MaxMoves.ToString() );
+			Game.HUD.SetDefaultLabelValues( "0", MaxMoves.ToString() );
 			Game.Goal = GameGoal.Moves;
 		}
 		
