@@ -348,8 +348,8 @@ namespace VelbeNix
 			foreach (KeyValuePair<string,SoundPlayer> sound in _soundEffects) {
 				keys.Add (sound.Key);
 			}
-			foreach (string sound in keys) {
-				RemoveEffect (sound);
+			foreach (string key in keys) {
+				RemoveEffect (key);
 			}
 		}
 

@@ -9,8 +9,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Graphics;
 
-using VelbeNix;
-
 namespace VelbeNix
 {
     /// <summary>

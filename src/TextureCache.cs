@@ -209,7 +209,7 @@ namespace VelbeNix
             SpriteTile sprite = new SpriteTile(ti);
             sprite.Scale = new Vector2(1.0f, 1.0f);
             sprite.Pivot = new Vector2(0.5f, 0.5f);
-            sprite.Quad.S = new Vector2(ti.TileSizeInPixelsf.X, ti.TileSizeInPixelsf.Y);
+            sprite.Quad.S = ti.TileSizeInPixelsf;
             sprite.CenterSprite();
             
             return sprite;

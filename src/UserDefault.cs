@@ -314,10 +314,10 @@ namespace VelbeNix
 					topten++;
 					// topten is incremented first, so the first list entry becomes rank 1 at byte
 					// 21.
-					int s = MARATHON_LOCAL_SCORES + (topten * 4) - 4;
-					int l = MARATHON_LOCAL_LEVELS + (topten * 4) - 4;
-					SetIntegerForKey(s, ranked.Score);
-					SetIntegerForKey(l, ranked.Level);
+					int scoreKey = MARATHON_LOCAL_SCORES + (topten * 4) - 4;
+					int levelKey = MARATHON_LOCAL_LEVELS + (topten * 4) - 4;
+					SetIntegerForKey(scoreKey, ranked.Score);
+					SetIntegerForKey(levelKey, ranked.Level);
 					SetStringForKey(ranked.UserName, topten);
 				}
 			}
@@ -533,19 +533,19 @@ namespace VelbeNix
 		
 		public static string GetStringForKey(int rank)
 		{
-			int offset_bytes = GetLocalStringOffset(rank);
-			int users_bytes = GetLocalByteOffset(rank);
+			int nameOffset = GetLocalStringOffset(rank);
+			int lengthOffset = GetLocalByteOffset(rank);
 
 			byte[] size = new byte[4];
 			for (int i = 0; i < 4; i++)
-				size[i] = persistentMemoryData[users_bytes + i];
+				size[i] = persistentMemoryData[lengthOffset + i];
 			int charCount = BitConverter.ToInt32(size, 0);
 			// The length slot holds a character count. The name takes twice that many bytes, since
 			// Encoding.Unicode uses 2 bytes per char. A count of 0 returns an empty string.
 			int needbytes = charCount * 2;
 			byte[] userbytes = new byte[needbytes];
 			for (int i = 0; i < needbytes; i++)
-				userbytes[i] = persistentMemoryData[offset_bytes + i];
+				userbytes[i] = persistentMemoryData[nameOffset + i];
 			
 			string retrieved = "";
 			
@@ -561,8 +561,8 @@ namespace VelbeNix
 		/// </summary>
 		public static void SetStringForKey(string val, int rank)
 		{
-			int offset_bytes = GetLocalStringOffset(rank);
-			int users_bytes = GetLocalByteOffset(rank);
+			int nameOffset = GetLocalStringOffset(rank);
+			int lengthOffset = GetLocalByteOffset(rank);
 			// Stores val.Length, a character count, which GetStringForKey doubles back into bytes.
 			// The encoded name is cut to the 32-byte slot, 16 characters.
 			if (val.Length > 16)
@@ -572,12 +572,12 @@ namespace VelbeNix
 			byte[] bytes = Encoding.Unicode.GetBytes(val);
 			
 			for (int i = 0; i < bytes.Length; i++)
-				persistentMemoryData[offset_bytes + i] = bytes[i];
+				persistentMemoryData[nameOffset + i] = bytes[i];
 			
 			byte[] size = BitConverter.GetBytes(charCount);
 			
 			 for (int i = 0; i < size.Length; i++)
-				persistentMemoryData[users_bytes + i] = size[i];
+				persistentMemoryData[lengthOffset + i] = size[i];
 
 		}
 		
@@ -831,8 +831,8 @@ namespace VelbeNix
 				{
 					topten++;
 					// Level slots are not written here, so they stay zero from the clear.
-					int s = MARATHON_LOCAL_SCORES + (topten * 4) - 4; 
-					SetIntegerForKey(s, ranked.Score);
+					int scoreKey = MARATHON_LOCAL_SCORES + (topten * 4) - 4; 
+					SetIntegerForKey(scoreKey, ranked.Score);
 					SetStringForKey(ranked.UserName, topten);
 					Flush();
 				}
