@@ -37,7 +37,7 @@ namespace VelbeNix
 						Game = game;
 						
 						// Buttons sit in a column near the right edge; x is half the width minus
-						// padding and half a button, measured from the centred pivot.
+						// one and a half paddings and half a button, measured from the centred pivot.
 						float x_pos = DIALOG_SIZE.X / 2.0f - (DIALOG_PADDING * 1.5f + BUTTON_SIZE.X / 2.0f);
 						// y starts two paddings plus half a button above the bottom edge, relative
 						// to the dialog centre.
@@ -82,7 +82,7 @@ namespace VelbeNix
 						
 						
 						
-						//start game offscreen
+						//start the retry button offscreen
 						sprite_ButtonReset.Position = OFFSCREEN_POSITION;
 					
 						
@@ -99,7 +99,7 @@ namespace VelbeNix
 				public void SetTitle (string fileName)
 				{
 						if (this.sprite_Title != null) {
-								this.RemoveChild (this.sprite_Title, false); //Don't need to dispose as sprite removed from texture on textureCache.reset()
+								this.RemoveChild (this.sprite_Title, false); //Don't need to dispose as sprite removed from texture on TextureCache.DisposeAllTextures()
 								this.sprite_Title = null;
 						}
 						
@@ -231,7 +231,7 @@ namespace VelbeNix
 												Game.level++;
 												((PuzzleGridLayer)Game.GridLayer).LoadLevel ();
 												Game.Reset ();
-										} else { //If game is challenge and we can go to the next level (aka puzzle is completed and we are not on level 10
+										} else { //If game is challenge and we can go to the next level (aka puzzle is completed and we are not on the last level
 												Director.Instance.ReplaceScene (new TransitionSolidFade (new LoadingScreen (new ChallengeScreen (Game.level + 1), 1.0f)) { Duration = 1.0f });
 										}
 								} else if (sprite_ButtonHome.IsWorldPointInsideContentLocalBounds (touch_pos)) {

@@ -40,7 +40,7 @@ namespace VelbeNix
         public Sequence moveScale = new Sequence ();
         public DelayTime delay = new DelayTime (0.1f);
 
-        public TextureInfo text_Info;
+        public TextureInfo textureInfo;
         public SpriteList crystalSpriteList;
         public DraggableCrystal draggableCrystal;
         public SpriteUV trayOverlay;
@@ -110,8 +110,8 @@ namespace VelbeNix
         public void CarouselSetup ()
         {
             StartDraggableCrystal ();
-            text_Info = TextureCache.cachedInfos ["game_atlas_objects.png"];
-            crystalSpriteList = new SpriteList (text_Info);
+            textureInfo = TextureCache.cachedInfos ["game_atlas_objects.png"];
+            crystalSpriteList = new SpriteList (textureInfo);
             float crystalSide = grid.blockSize + IceBlock.SPRITE_PADDING_BLOCK;
             Vector2 crystalSize = new Vector2 (crystalSide);
 
@@ -332,8 +332,8 @@ namespace VelbeNix
             if (burnerEnabled) {
                 burnerOn.RunAction (myBurnerAnim);
             }
-            crystalSpriteList.Color = new Vector4 (1.0f, 1.0f, 1.0f, 1.0f);
-            draggableCrystal._sprite.Color = new Vector4 (1.0f, 1.0f, 1.0f, 1.0f);
+            crystalSpriteList.Color = Colors.White;
+            draggableCrystal._sprite.Color = Colors.White;
             for (int i = 0; i < crystalTrayLength; i++) {
                 crystalTray [i].Reset ();
             }

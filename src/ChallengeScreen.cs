@@ -261,7 +261,7 @@ namespace VelbeNix {
 			label_ChallengeDesc.Rotate(new Vector2(0.0f, 1.0f));
 			sprite_DialogueBG.AddChild(label_ChallengeDesc);
 			
-			SpriteList dialog = new SpriteList(TextureCache.cachedInfos["spritesheet_menu"]);
+			SpriteList uiList = new SpriteList(TextureCache.cachedInfos["spritesheet_menu"]);
 
 			// DFFICULTY BAR
 			SpriteUV sprite_Easy = TextureCache.createWithSpriteFrameName("easy.png");
@@ -271,18 +271,18 @@ namespace VelbeNix {
 			// height. Their outer edges then set the ends of the difficulty bar.
 			sprite_Easy.Position = new Vector2(-60.0f, -210.0f - sprite_Easy.GetlContentLocalBounds().Size.Y / 2.0f );
 			float easyY = sprite_Easy.Position.Y;
-			dialog.AddChild(sprite_Easy);
+			uiList.AddChild(sprite_Easy);
 
 			SpriteUV sprite_Medium = TextureCache.createWithSpriteFrameName("medium.png");
 			sprite_Medium.CenterSprite();
 			sprite_Medium.Position = new Vector2(-60.0f, 0.0f);
-			dialog.AddChild(sprite_Medium);
+			uiList.AddChild(sprite_Medium);
 
 			SpriteUV sprite_Hard = TextureCache.createWithSpriteFrameName("hard.png");
 			sprite_Hard.CenterSprite();
 			float halfHardHeight = sprite_Hard.GetlContentLocalBounds().Size.Y / 2;	// To set length of bar
 			sprite_Hard.Position = new Vector2(-60.0f, 210.0f + sprite_Hard.GetlContentLocalBounds().Size.Y / 2.0f);
-			dialog.AddChild(sprite_Hard);
+			uiList.AddChild(sprite_Hard);
 
 			// This is the span from the outer edge of Easy to the outer edge of Hard. It is used
 			// as the full length of the bar.
@@ -294,7 +294,7 @@ namespace VelbeNix {
 			sprite_difficultyBlack.CenterSprite(TRS.Local.BottomCenter);
 			sprite_difficultyBlack.Position = new Vector2(-35.0f, easyY - halfEasyHeight);
 			sprite_difficultyBlack.Scale = new Vector2(1.0f, difficultyRange);
-			dialog.AddChild(sprite_difficultyBlack);
+			uiList.AddChild(sprite_difficultyBlack);
 
 			sprite_difficultyBar = TextureCache.createWithSpriteFrameName("difficulty_bar_white.png");
 			// Both bars are anchored at their bottom at the same point and grow along Y by Scale.
@@ -309,17 +309,17 @@ namespace VelbeNix {
 			SpriteUV sprite_Cluster = TextureCache.createWithSpriteFrameName("cluster_challenge.png");
 			sprite_Cluster.CenterSprite(TRS.Local.BottomCenter);
 			sprite_Cluster.Position = new Vector2(20.0f, start_Line);
-			dialog.AddChild(sprite_Cluster);
+			uiList.AddChild(sprite_Cluster);
 
 			SpriteUV sprite_Aim = TextureCache.createWithSpriteFrameName("aim_challenge.png");
 			sprite_Aim.CenterSprite(TRS.Local.BottomCenter);
 			sprite_Aim.Position = new Vector2(110.0f, start_Line);
-			dialog.AddChild(sprite_Aim);
+			uiList.AddChild(sprite_Aim);
 
 			SpriteUV sprite_Timer = TextureCache.createWithSpriteFrameName("timer_challenge.png");
 			sprite_Timer.CenterSprite(TRS.Local.BottomCenter);
 			sprite_Timer.Position = new Vector2(200.0f, start_Line);
-			dialog.AddChild(sprite_Timer);
+			uiList.AddChild(sprite_Timer);
 
 			 // Back option
 			sprite_BackButton = TextureCache.createWithSpriteFrameName("back1.png");
@@ -339,23 +339,23 @@ namespace VelbeNix {
 			SpriteUV sprite_Score1 = TextureCache.createWithSpriteFrameName("star_background.png");
 			sprite_Score1.CenterSprite(TRS.Local.TopCenter);
 			sprite_Score1.Position = new Vector2(20.0f, end_Line);
-			dialog.AddChild(sprite_Score1);
+			uiList.AddChild(sprite_Score1);
 
 			SpriteUV sprite_Score2 = TextureCache.createWithSpriteFrameName("star_background.png");
 			sprite_Score2.CenterSprite(TRS.Local.TopCenter);
 			sprite_Score2.Position = new Vector2(110.0f, end_Line);
-			dialog.AddChild(sprite_Score2);
+			uiList.AddChild(sprite_Score2);
 
 			SpriteUV sprite_Score3 = TextureCache.createWithSpriteFrameName("star_background.png");
 			sprite_Score3.CenterSprite(TRS.Local.TopCenter);
 			sprite_Score3.Position = new Vector2(200.0f, end_Line);
-			dialog.AddChild(sprite_Score3);
+			uiList.AddChild(sprite_Score3);
 
-			float end_Line2 = sprite_Score1.Position.Y - (sprite_Score1.GetlContentLocalBounds().Size.Y * 0.92f);
+			float star_Line = sprite_Score1.Position.Y - (sprite_Score1.GetlContentLocalBounds().Size.Y * 0.92f);
 			SpriteUV sprite_Star1 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star1.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star1.Position = new Vector2(20.0f, end_Line2);
-			dialog.AddChild(sprite_Star1);
+			sprite_Star1.Position = new Vector2(20.0f, star_Line);
+			uiList.AddChild(sprite_Star1);
 
 			// Stars are stacked by half a star's height, which gives 1, 2 and 3 stars over the
 			// three score targets.
@@ -363,30 +363,30 @@ namespace VelbeNix {
 
 			SpriteUV sprite_Star2 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star2.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star2.Position = new Vector2(110.0f, end_Line2);
-			dialog.AddChild(sprite_Star2);
+			sprite_Star2.Position = new Vector2(110.0f, star_Line);
+			uiList.AddChild(sprite_Star2);
 
 			SpriteUV sprite_Star3 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star3.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star3.Position = new Vector2(110.0f, end_Line2 + halfStarHeight);
-			dialog.AddChild(sprite_Star3);
+			sprite_Star3.Position = new Vector2(110.0f, star_Line + halfStarHeight);
+			uiList.AddChild(sprite_Star3);
 
 			SpriteUV sprite_Star4 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star4.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star4.Position = new Vector2(200.0f, end_Line2);
-			dialog.AddChild(sprite_Star4);
+			sprite_Star4.Position = new Vector2(200.0f, star_Line);
+			uiList.AddChild(sprite_Star4);
 
 			SpriteUV sprite_Star5 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star5.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star5.Position = new Vector2(200.0f, end_Line2 + halfStarHeight);
-			dialog.AddChild(sprite_Star5);
+			sprite_Star5.Position = new Vector2(200.0f, star_Line + halfStarHeight);
+			uiList.AddChild(sprite_Star5);
 
 			SpriteUV sprite_Star6 = TextureCache.createWithSpriteFrameName("star.png");
 			sprite_Star6.CenterSprite(TRS.Local.BottomCenter);
-			sprite_Star6.Position = new Vector2(200.0f, end_Line2 + halfStarHeight + halfStarHeight);
-			dialog.AddChild(sprite_Star6);
+			sprite_Star6.Position = new Vector2(200.0f, star_Line + halfStarHeight + halfStarHeight);
+			uiList.AddChild(sprite_Star6);
 
-			sprite_DialogueBG.AddChild(dialog);
+			sprite_DialogueBG.AddChild(uiList);
 			sprite_DialogueBG.AddChild(sprite_difficultyBar);
 
 			float criteriaHeight = sprite_Cluster.GetlContentLocalBounds().Size.Y;

@@ -23,7 +23,7 @@ namespace VelbeNix
 		public ListPanel creditsListPanel;
 		private readonly List<string> CreditListItemStrings;
 		public Scene _creditsUiScene;
-		private readonly ListSectionCollection section;
+		private readonly ListSectionCollection sections;
 		
 		/// <summary>
 		/// The list shows CreditListItemStrings by item index, so the section counts below must add
@@ -41,7 +41,7 @@ namespace VelbeNix
 			
 			// Each count must match the run of strings it covers, or the later names shift into
 			// the wrong section.
-			section  = new ListSectionCollection() { new ListSection("ZANYFRAME", 6), new ListSection("THE HARBOUR STUDIO (THS)", 19), new ListSection("SONY COMPUTER \n ENTERTAINMENT AMERICA \n - PLAYSTATION MOBILE", 9),
+			sections  = new ListSectionCollection() { new ListSection("ZANYFRAME", 6), new ListSection("THE HARBOUR STUDIO (THS)", 19), new ListSection("SONY COMPUTER \n ENTERTAINMENT AMERICA \n - PLAYSTATION MOBILE", 9),
 				new ListSection("SPECIAL THANKS TO:", 10)};
 			inTitle = title;
 		}
@@ -60,14 +60,14 @@ namespace VelbeNix
 			// filled at once.
 			creditsListPanel.SetListItemUpdater(new ListItemUpdater(ListItemUpdater));
 			creditsListPanel.SetListItemCreator(new ListItemCreator(CreditListItem.Creator));
-			creditsListPanel.Sections = section;
+			creditsListPanel.Sections = sections;
 			creditsListPanel.UpdateItems();
 			// Scheduling this node makes the scheduler call Update each frame, which drives
 			// UISystem input and back handling.
 			Scheduler.Instance.ScheduleUpdateForTarget(this, 0, false);
 			RegisterDisposeOnExitRecursive();
 			
-			creditsListPanel.Sections = section;
+			creditsListPanel.Sections = sections;
 			creditsListPanel.UpdateItems();
 		}
 		

@@ -138,7 +138,7 @@ namespace VelbeNix
 				CreateMarathonGameOver();
 				
 				sprite_score1High = TextureCache.createWithSpriteFrameName("new-icon.png");
-				sprite_score1High.Position = new Vector2(label_score1.Position.X, label_score1.Position.Y);
+				sprite_score1High.Position = label_score1.Position;
 				sprite_score1High.Scale = new Vector2(0.46f);
 				sprite_score1High.Visible = false;
 				AddChild (sprite_score1High);

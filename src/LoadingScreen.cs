@@ -88,7 +88,7 @@ namespace VelbeNix
 		
 		public override void OnSceneLoaded ()
 		{
-			// FIRST PART UNLOADS EVERYTHING AND LOADS NEW ASSETS
+			// FIRST PART UNLOADS EVERYTHING
 			Sequence loadSeq = new Sequence ();
 			// Caches are emptied before the next scene caches its assets, and the two steps run
 			// 0.5 s apart.

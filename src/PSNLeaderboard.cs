@@ -472,7 +472,7 @@ namespace VelbeNix
 			if (showRank == false)
 			{
 				// Hides the jump button while the list is near the top (listOffset under 12). It
-				// is also hidden while the player's rank lies in the ten rows ending at
+				// is also hidden while the player's rank lies strictly between listOffset-10 and
 				// listOffset. For example, with listOffset 30, ranks 21 to 29 hide it.
 				if(listOffset < 12 || (UserRank > listOffset-10 && UserRank < listOffset))
 				{
@@ -2112,7 +2112,7 @@ namespace VelbeNix
 			// MarathonLocalScores.Count.
 			localScoreItem = UserDefault.MarathonLocalScores[item.Index];
 			// theres no scores and the list is empty
-			if (localScoreItem.UserName.ToString() == "" && localScoreItem.Score.ToString() == "0")
+			if (localScoreItem.UserName == "" && localScoreItem.Score.ToString() == "0")
 			{
 				if( item.Index == 0)
 				{
@@ -2121,7 +2121,7 @@ namespace VelbeNix
 			}
 			else
 			{
-				scoreItem.onUpdate((index+1).ToString(), localScoreItem.UserName.ToString(), localScoreItem.Score.ToString(), localScoreItem.Level.ToString(), false, false);
+				scoreItem.onUpdate((index+1).ToString(), localScoreItem.UserName, localScoreItem.Score.ToString(), localScoreItem.Level.ToString(), false, false);
 			}
 		}
 		

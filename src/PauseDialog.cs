@@ -67,7 +67,7 @@ namespace VelbeNix
 			AddChild(sprite_TrackNext);
 			
 			sprite_TrackPrev = TextureCache.createWithSpriteFrameName("track_left.png");
-			sprite_TrackPrev.Quad.S = new Vector2(sprite_TrackNext.Quad.S.X, sprite_TrackNext.Quad.S.Y);
+			sprite_TrackPrev.Quad.S = sprite_TrackNext.Quad.S;
 			sprite_TrackPrev.CenterSprite();
 			sprite_TrackPrev.Position = new Vector2(sprite_TrackListBg.Position.X - 2, -220);
 			AddChild(sprite_TrackPrev);

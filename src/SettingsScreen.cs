@@ -155,8 +155,8 @@ namespace VelbeNix
             bgmVolume = bgmOldVolume;
             sfxVolume = sfxOldVolume;
             // The 512-unit bar is centred vertically, and barOffset is the gap below it. With a
-            // design height of 544, barOffset = (544 - 512) / 2 = 16, so volume 0.5 puts the
-            // slider at 0.5 * 512 + 16 = 272.
+            // design height of 900, barOffset = (900 - 512) / 2 = 194, so volume 0.5 puts the
+            // slider at 0.5 * 512 + 194 = 450.
             barOffset = (CIConfig.DESIGN_RESOLUTION.Y - barRange) / 2f;
 
             // Same mapping as SetBGMVolume in reverse, so a saved volume reopens at the slider
@@ -696,7 +696,7 @@ namespace VelbeNix
                 AudioCache.SetBackGroundVolume(bgmVolume);
                 // The engine receives the raw value, but anything under 0.07 is kept as 0. That 0
                 // is what gets saved, so a slider left near the bottom reopens muted. With
-                // barOffset 16, Y = 47.36 gives 0.06, which plays at 0.06 but is saved as 0.
+                // barOffset 194, Y = 224.72 gives 0.06, which plays at 0.06 but is saved as 0.
                 if (bgmVolume < 0.07f)
                 {
                     bgmVolume = 0;
@@ -728,10 +728,10 @@ namespace VelbeNix
         /// is centred on Y with half its width, and the second line sits one line height further
         /// along X.
         /// </summary>
-        private void SetLabels(string labelOne, string labelTwo, bool center)
+        private void SetLabels(string lineOne, string lineTwo, bool center)
         {
-            this.label_FirstLine.Text = labelOne;
-            this.label_SecondLine.Text = labelTwo;
+            this.label_FirstLine.Text = lineOne;
+            this.label_SecondLine.Text = lineTwo;
 
             float lineOneWidth = label_FirstLine.GetlContentLocalBounds().Size.X;
             float lineOneHeight = label_FirstLine.GetlContentLocalBounds().Size.Y;
@@ -740,8 +740,8 @@ namespace VelbeNix
 
             if (center)
             {
-                // If lineOneWidth is 200 and half the design height is 272, the first line starts
-                // at Y = 272 - 100 = 172.
+                // If lineOneWidth is 200 and half the design height is 450, the first line starts
+                // at Y = 450 - 100 = 350.
                 this.label_FirstLine.Position = new Vector2(CIConfig.DESIGN_RESOLUTION.X / 2f, (CIConfig.DESIGN_RESOLUTION.Y / 2f) - (lineOneWidth / 2));
                 this.label_SecondLine.Position = new Vector2(label_FirstLine.Position.X + lineOneHeight, (CIConfig.DESIGN_RESOLUTION.Y / 2f) - (lineTwoWidth / 2));
             }
