@@ -42,9 +42,9 @@ namespace VelbeNix
         /// </summary>
         public static int rotateDirection = 1;  
   
-        public BlockMeltAction(int meltedCount, CrystalType crystalType)  
+        public BlockMeltAction(int meltCount, CrystalType crystalType)  
         {  
-            this.meltCount = meltedCount;  
+            this.meltCount = meltCount;  
             // Each crystal type owns seven consecutive tiles, starting at (type - 1) * 7. Example:
             // type 2 uses tiles 7 to 13. A type of 0 gives a negative start.
             this.startTile = ((int)crystalType - 1) * CRYSTAL_FRAMES;  

@@ -17,7 +17,7 @@ namespace VelbeNix
 		public static readonly Vector2 SIZE_EXPLOSION = new Vector2 (320.0f);
 		public static readonly Vector2 POS_OFFSCREEN = new Vector2 (-1000000.0f);
 
-		private static readonly float explosionSpeed = 0.4f;
+		private static readonly float explosionDuration = 0.4f;
 		private static readonly Vector4 CRY_COL_BLUE = new Vector4(0.0f, 0.8f, 1.0f, 1.0f);
 		
 		private Vector4 clusterColor;
@@ -213,7 +213,7 @@ namespace VelbeNix
 
 			Sequence seq_Base = new Sequence();
 
-			seq_Base.Add(new TileAnimation(explosionBase, 0, 16, explosionSpeed, false));
+			seq_Base.Add(new TileAnimation(explosionBase, 0, 16, explosionDuration, false));
 			// Only the base sequence cleans up. All three tiles go back to the pool together once
 			// the 16-frame base animation ends, after 0.4 s.
 			seq_Base.Add(new CallFunc(delegate
@@ -227,8 +227,8 @@ namespace VelbeNix
 				explosionBlendList.RemoveChild(explosionTop, true);
 			}));
 
-			explosionMid.RunAction(new TileAnimation(explosionMid, 0, 16, explosionSpeed, false));
-			explosionTop.RunAction(new TileAnimation(explosionTop, 0, 16, explosionSpeed, false));
+			explosionMid.RunAction(new TileAnimation(explosionMid, 0, 16, explosionDuration, false));
+			explosionTop.RunAction(new TileAnimation(explosionTop, 0, 16, explosionDuration, false));
 			explosionBase.RunAction(seq_Base);
 
 			AudioCache.PlayEffect("icepop.wav");
@@ -275,12 +275,11 @@ namespace VelbeNix
 			float scale = 0.44f;
 
 			floatingScore.Scale = new Vector2(scale);
-            Bounds2 bound = floatingScore.GetlContentLocalBounds();
 
 			// The label is turned 90 degrees, so its local width becomes its on-screen height.
 			// Example: a 200-unit-wide text at scale 0.44 is 88 tall and is shifted down 44 to
 			// centre it on pos.
-			float height = bound.Point11.X * scale;
+			float height = floatingScore.GetlContentLocalBounds().Point11.X * scale;
 
 			floatingScore.Position = new Vector2(pos.X, pos.Y - height / 2f);
 			floatingScore.Rotate(new Vector2(0, 1));

@@ -166,7 +166,7 @@ namespace VelbeNix
 		/// Runs each frame while scheduled and climbs toward actualScore. It snaps to the exact
 		/// value and unschedules itself once reached or passed.
 		/// </summary>
-		public void StartRollingScore(float dt)
+		public void UpdateRollingScore(float dt)
 		{
 			displayScore += rollingIncrement * dt;
 			
@@ -181,7 +181,7 @@ namespace VelbeNix
 				displayScore = actualScore;
 				UpdateLabelLeft(actualScore.ToString());
 				
-				Scheduler.Instance.Unschedule(this, StartRollingScore);
+				Scheduler.Instance.Unschedule(this, UpdateRollingScore);
 				scoreScheduled = false;
 			}
 		}
@@ -199,7 +199,7 @@ namespace VelbeNix
 				// target and the rate.
 				if(!scoreScheduled)
 				{
-					Scheduler.Instance.Schedule(this, StartRollingScore, 0f, false, 1);
+					Scheduler.Instance.Schedule(this, UpdateRollingScore, 0f, false, 1);
 					scoreScheduled = true;
 				}
 			}

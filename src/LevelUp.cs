@@ -47,8 +47,7 @@ namespace VelbeNix
 
         public void RunLevelUpAnimation(int level)  
         {  
-            // Only lengths 1 and 2 start an animation. Levels of 100 or more, and negative ones,
-            // do nothing.
+            // Only lengths 1 and 2 start an animation, so levels of 100 or more do nothing.
             int len = GetIntegerLength(level);  
   
             // Drop a reverse still queued by the last level up.
@@ -94,12 +93,12 @@ namespace VelbeNix
             return _digitList.ToArray();  
         }  
 
-        private void CreateSingleLevelUp(int imagenum)  
+        private void CreateSingleLevelUp(int level)  
         {  
             // Always true here, because RunLevelUpAnimation has just cleared this sprite.
             if(sprite_LevelUp1 == null)  
             {  
-                sprite_LevelUp1 = TextureCache.createWithSpriteFrameName("level_up_" + imagenum + ".png");  
+                sprite_LevelUp1 = TextureCache.createWithSpriteFrameName("level_up_" + level + ".png");  
                 AddChild(sprite_LevelUp1);  
             }  
             sprite_LevelUp.CenterSprite(TRS.Local.MiddleRight);  
@@ -120,9 +119,9 @@ namespace VelbeNix
             Scheduler.Instance.ScheduleUpdateForTarget(this, 0, false);  
         }  
   
-        private void CreateDoubleLevelUp(int imagenum)  
+        private void CreateDoubleLevelUp(int level)  
         {  
-            int[] digitArray = SplitIntToDigits(imagenum);  
+            int[] digitArray = SplitIntToDigits(level);  
             if(sprite_LevelUp1 == null)  
             {  
                 sprite_LevelUp1 = TextureCache.createWithSpriteFrameName("level_up_" + digitArray[0] + ".png");  

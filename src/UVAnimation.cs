@@ -26,7 +26,7 @@ namespace VelbeNix
         int loopDelayLeft;
         
         int runCount;
-        int setLoopCount;
+        int loopCount;
         
         TRS[] frames;
 
@@ -121,7 +121,7 @@ namespace VelbeNix
         /// <param name="runCount">Run Count</param>
 		public void SetLoopCount(int runCount){
 			this.runCount = runCount;
-			setLoopCount = runCount;
+			loopCount = runCount;
 		}
 		
         /// <summary>
@@ -158,7 +158,7 @@ namespace VelbeNix
         {
             // On the first Run, attached_sprite is still null because it is captured on the first
             // Update. The UV reset only takes effect from the second Run onward.
-            runCount = setLoopCount;
+            runCount = loopCount;
             counter = 0;
             frame = 1;
             if (attached_sprite != null)
