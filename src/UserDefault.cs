@@ -399,29 +399,29 @@ namespace VelbeNix
 				// Attempts must be counted before the check below. A count of 1 then marks the
 				// first attempt, whose result is stored over the zeroed slots.
 				UpdatePuzzleAttempts(level);
-				int k1 = PUZZLE_BLOCKS + (level * 4) - 4;
-				int k2 = PUZZLE_MOVES + (level * 4) - 4;
-				int currentBt = GetIntegerForKey(k1);
-				int currentMv = GetIntegerForKey(k2);
+				int blocksKey = PUZZLE_BLOCKS + (level * 4) - 4;
+				int movesKey = PUZZLE_MOVES + (level * 4) - 4;
+				int currentBt = GetIntegerForKey(blocksKey);
+				int currentMv = GetIntegerForKey(movesKey);
 				
 				if (GetPuzzleAttempts(level) == 1)
 				{
-					SetIntegerForKey(k1, blocks);
-					SetIntegerForKey(k2, moves);
+					SetIntegerForKey(blocksKey, blocks);
+					SetIntegerForKey(movesKey, moves);
 				} 
 				else if (blocks < currentBt)
 				{
 					// The best result is the fewest blocks left. Moves decide only when the block
 					// counts are equal.
-					SetIntegerForKey(k1, blocks);
-					SetIntegerForKey(k2, moves);
+					SetIntegerForKey(blocksKey, blocks);
+					SetIntegerForKey(movesKey, moves);
 				}
 				else if (blocks == currentBt)
 				{
 					if (moves < currentMv)
 					{
-						SetIntegerForKey(k1, blocks);
-						SetIntegerForKey(k2, moves);
+						SetIntegerForKey(blocksKey, blocks);
+						SetIntegerForKey(movesKey, moves);
 					}
 				}
 				int target = PuzzleCache.GetPuzzleLevelTarget(level);
@@ -430,16 +430,16 @@ namespace VelbeNix
 				if (moves <= target && blocks == 0)
 				{
 					//If the level is solved
-					int k3 = PUZZLE_COMPLETE + (level * 2) - 2;
-					SetBoolForKey(k3, true);
-					k3 = PUZZLES_COMPLETE;
-					int puzzlesComplete = GetIntegerForKey(k3);
-					SetIntegerForKey(k3, puzzlesComplete + 1);
-					k3 = PUZZLES_TIME;
+					int key = PUZZLE_COMPLETE + (level * 2) - 2;
+					SetBoolForKey(key, true);
+					key = PUZZLES_COMPLETE;
+					int puzzlesComplete = GetIntegerForKey(key);
+					SetIntegerForKey(key, puzzlesComplete + 1);
+					key = PUZZLES_TIME;
 					// PUZZLES_TIME gains only the solving attempt's time. The level's own
 					// PUZZLE_TIME already holds the sum of every attempt.
-					float solved_time = GetFloatForKey(k3);
-					SetFloatForKey(k3, solved_time + time);
+					float solved_time = GetFloatForKey(key);
+					SetFloatForKey(key, solved_time + time);
 				}
 			}
 			
